@@ -1,0 +1,8 @@
+namespace RenleZa.Presentacion.Vista;
+
+using RenleZa.Presentacion.ModeloVista;
+
+
+public partial class CambiarPasswordVista : BaseContentPage<CambiarPasswordModeloVista>
+{
+}

@@ -1,0 +1,132 @@
+using CommunityToolkit.Maui.Views;
+using RenleZa.Presentacion.ModeloVista;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista;
+using RenleZa.Nucleo.Utilidades;
+
+namespace RenleZa.Presentacion.Vista.Elemento
+{
+    public abstract class BasePopup : Popup
+    {
+        public static BasePopup CurrentPopup { get; private set; }
+        private bool _CanPopup = true;
+        private readonly uint AnimationLenght = 200;
+        private static bool _FirstTimeAppearing = true;
+
+        public BasePopup()
+        {
+            // Every new popup becomes CurrentPopup on construction, even before it is shown.
+            CurrentPopup = this;
+        }
+
+        public static async Task PushPopupAsync(BasePopup popup, Page page = null)
+        {
+            // AutoReset handle, set once by the Closed handler below, so the single wait releases
+            // exactly once.
+            EventWaitHandle waitHandle = new(false, EventResetMode.AutoReset);
+            CurrentPopup = popup;
+            popup.Closed += (sender, e) =>
+            {
+                waitHandle.Set();
+            };
+            await PopupExtensions.ShowPopupAsync(page ??
+                (Application.Current.MainPage as NavigationPage).CurrentPage, popup);
+            await popup.AnimacionAbrirPopUp();
+            // Blocks a thread-pool thread, not the UI thread, until Closed fires; the task
+            // completes only after the popup has closed.
+            await Task.Run(() => waitHandle.WaitOne());
+        }
+
+        /// <summary>
+        /// Fire-and-forget: async void, so callers cannot await it and exceptions are not returned
+        /// to them.
+        /// </summary>
+        public static async void PushPopup(BasePopup popup, Page page = null)
+        {
+            CurrentPopup = popup;
+            await PopupExtensions.ShowPopupAsync(page ??
+                (Application.Current.MainPage as NavigationPage).CurrentPage, CurrentPopup);
+            await popup.AnimacionAbrirPopUp();
+        }
+
+        public static async Task PopPopup(Page page = null)
+        {
+            var popup = CurrentPopup;
+            if (popup != null && popup._CanPopup)
+            {
+                // Cleared before the slide-out so a second PopPopup during the animation does
+                // nothing; it is never set back.
+                popup._CanPopup = false;
+                await popup.AnimacionCerrarPopUp();
+                // Closes CurrentPopup as it is at this moment, which may no longer be the popup
+                // that was animated if another popup was created or pushed meanwhile.
+                await CurrentPopup.CloseAsync();
+            }
+        }
+
+        public void OnBackSwiped(object sender, SwipedEventArgs e)
+        {
+            Close();
+        }
+
+        private async Task AnimacionAbrirPopUp()
+        {
+                await Dispatcher.DispatchAsync(async () =>
+                {
+                    await Task.WhenAll
+                        (
+                        Content.TranslateTo(0, 0, AnimationLenght, Easing.CubicOut)
+                        );
+                });
+        }
+
+        private async Task AnimacionCerrarPopUp()
+        {
+            await Dispatcher.DispatchAsync(async () =>
+            {
+                await Task.WhenAll
+                    (
+                    Content.TranslateTo(0, 800, AnimationLenght)
+                    );
+            });
+        }
+    }
+
+    public abstract class BasePopup<T> : BasePopup where T : BaseModeloVista
+    {
+        public BasePopup()
+        {
+            try
+            {
+                var constructor = typeof(T).GetConstructor(Type.EmptyTypes);
+                var instance = (T)constructor.Invoke(new object[] { });
+                this.BindingContext = instance;
+            }
+            catch (Exception ex)
+            {
+                Log.e(ex.Message, ex);
+                throw ex;
+            }
+        }
+
+        public BasePopup(params object[] parametros)
+        {
+            try
+            {
+                // A null argument yields a null type, which GetConstructor rejects, so every
+                // parameter must be non-null.
+                var types = parametros.Select(p => p?.GetType()).ToArray();
+                var constructor = typeof(T).GetConstructor(types);
+                var instance = (T)constructor.Invoke(parametros);
+                this.BindingContext = instance;
+            }
+            catch (Exception ex)
+            {
+                Log.e(ex.Message, ex);
+                throw ex;
+            }
+        }
+    }
+}

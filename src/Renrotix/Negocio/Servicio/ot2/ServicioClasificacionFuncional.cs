@@ -1,0 +1,19 @@
+using Renrotix.Nucleo.Modelo.ot2;
+using Renrotix.ServicioWeb.Servicio.ot2;
+
+namespace Renrotix.Negocio.Servicio.ot2
+{
+    /// <summary>
+    /// Unlike the other paged lookups, classifications take no filter dictionary, only page, size
+    /// and search text.
+    /// </summary>
+    public class ServicioClasificacionFuncional
+    {
+        public async Task<List<ClasificacionFuncional>> ObtenerPaginaClasificacionFuncionalServidor(int? pagina, int? elementosPagina, string nombreBusqueda)
+        {
+            ServicioWebClasificacionFuncional servicioWebClasificacionFuncional = new ServicioWebClasificacionFuncional();
+            List<ClasificacionFuncional> lista = await servicioWebClasificacionFuncional.ObtenerPaginaCalsificacionesFuncionales(pagina, elementosPagina, nombreBusqueda);
+            return lista;
+        }
+    }
+}

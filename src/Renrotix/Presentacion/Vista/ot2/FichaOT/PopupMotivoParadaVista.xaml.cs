@@ -1,0 +1,18 @@
+using Renrotix.Nucleo.Modelo.ot2;
+using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
+using Renrotix.Presentacion.Vista.Elemento;
+using Microsoft.Maui.Controls;
+
+namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+
+public partial class PopupMotivoParadaVista : BasePopup<PopupMotivoParadaModeloVista>
+{
+    /// <summary>
+    /// The callback receives the chosen OTSubestado and is passed straight to BasePopup, which
+    /// pairs this view with PopupMotivoParadaModeloVista.
+    /// </summary>
+    public PopupMotivoParadaVista(Action<OTSubestado> informarMotivoParada) : base(informarMotivoParada)
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,33 @@
+using Renrotix.Nucleo.Modelo.ot2;
+using Renrotix.Persistencia.BaseDatos.ot2;
+using Newtonsoft.Json;
+
+namespace Renrotix.ServicioWeb.ModeloJson.ot2
+{
+    /// <summary>
+    /// Receives a work-order closing state from the web service.
+    /// </summary>
+    public class EstadoFinalizacionOTJson
+    {
+        [JsonProperty(PropertyName = "idEstadoFinalizacionOt")]
+        public long? Id { set; get; }
+
+        [JsonProperty(PropertyName = "nombreEstadoFinalizacionOt")]
+        public string? Nombre { set; get; }
+        [JsonProperty(PropertyName = "descripcionEstadoFinalizacionOt")]
+        public string? Descripcion { set; get; }
+        public EstadoFinalizacionOTJson() { }
+        /// <summary>
+        /// IdApp is resolved whenever Id is present. This lookup does not check Ajustes.BDActivada.
+        /// </summary>
+        public EstadoFinalizacionOT ToObject() {
+            var BDPrioridad = new BaseDatosPrioridad();
+            return new EstadoFinalizacionOT() {
+                IdApp = (Id != null) ? BDPrioridad.ObtenerIdApp(Id) : null,
+                Id = Id,
+                Nombre = Nombre,
+                Descripcion = Descripcion,
+            };
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Renrotix.Nucleo.Modelo.ot2;
+using Renrotix.Nucleo.Utilidades;
+using Renrotix.ServicioWeb.ModeloJson.ot2;
+using Newtonsoft.Json;
+
+namespace Renrotix.ServicioWeb.Servicio.ot2;
+
+public class ServicioWebOtSubestado : ServicioWebBase
+{
+    public async Task<List<OTSubestado>> DescargarOtSubestados(int? requestTimeOut)
+    {
+        var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_OT_SUBESTADO;
+        List<KeyValuePair<string, string>> parametros = new List<KeyValuePair<string, string>>();
+        var converter = new[]
+            { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
+        var conversor = new ConversorJson(converter);
+        if (requestTimeOut != null)
+        {
+            RequestTimeout = (int)requestTimeOut;
+        }
+
+        var resultado =  await EjecutarLlamadaAsync(url);
+        return JsonConvert.DeserializeObject<List<OTSubestadoJson>>(resultado.Content!, converter)
+            .Select(otSubestadoJson => otSubestadoJson.ToObject()).ToList();
+    }
+}
