@@ -1,0 +1,524 @@
+// Stands in for the Android host: what the phone's screen would show, read from the app's element tree as
+// text, and the elements a tap, a typed text or a choice can reach.
+using System.Collections;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows.Input;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui;
+
+namespace Anfitrion;
+
+/// <summary>Something on screen the user can reach: tap it, type into it or choose in it.</summary>
+public sealed class Objetivo
+{
+    public string Tipo { get; init; }
+    public IReadOnlyList<string> Nombres { get; init; }
+    public Element Elemento { get; init; }
+    /// <summary>0 page, 1 side menu, 2 popup.</summary>
+    public int Capa { get; init; }
+    public Action Pulsar { get; init; }
+    public Action<string> Escribir { get; init; }
+    public Func<string, bool> Elegir { get; init; }
+    public bool Activo => Elemento is not VisualElement v || v.IsEnabled;
+}
+
+public sealed class LectorPantalla
+{
+    static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> vistasElementos = new();
+    static readonly MethodInfo enviarToque = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic);
+    static readonly MethodInfo grupoLista = typeof(TemplatedItemsList<ItemsView<Cell>, Cell>).GetMethod("GetGroup", BindingFlags.Instance | BindingFlags.NonPublic, [typeof(int)]);
+
+    readonly List<string> lineas = [];
+    readonly List<Objetivo> objetivos = [];
+    List<string> textos;
+    int sangria, capa;
+
+    public IReadOnlyList<Objetivo> Objetivos => objetivos;
+    public string Contenido => string.Join(Environment.NewLine, lineas);
+    public List<Page> Cadena { get; } = [];
+    public Page Pagina { get; private set; }
+
+    /// <summary>The page shown: the top modal page, or the window's page, followed down navigation, flyout and tabs.</summary>
+    public static Page Visible(Page pagina, List<Page> cadena = null)
+    {
+        cadena?.Add(pagina);
+        return pagina switch
+        {
+            NavigationPage n when n.CurrentPage != null => Visible(n.CurrentPage, cadena),
+            FlyoutPage f when f.Detail != null => Visible(f.Detail, cadena),
+            TabbedPage t when t.CurrentPage != null => Visible(t.CurrentPage, cadena),
+            Shell s when s.CurrentPage != null => Visible(s.CurrentPage, cadena),
+            _ => pagina
+        };
+    }
+
+    public static Page Raiz(Window ventana) => ventana.Navigation.ModalStack.LastOrDefault() ?? ventana.Page;
+
+    public void Leer(Window ventana)
+    {
+        var raiz = Raiz(ventana);
+        if (raiz == null)
+        {
+            Linea("(pantalla vacía)");
+            return;
+        }
+        Pagina = Visible(raiz, Cadena);
+        foreach (var pagina in Cadena)
+            Dialogos.MarcarMostrada(pagina);
+        Linea($"== {Cadena.Select(p => p.Title).LastOrDefault(t => !string.IsNullOrWhiteSpace(t)) ?? Pagina.GetType().Name} ==");
+
+        foreach (var pestanas in Cadena.OfType<TabbedPage>())
+        {
+            var partes = pestanas.Children.Select(hijo =>
+            {
+                string nombre = hijo.Title ?? hijo.GetType().Name;
+                Anadir("pestaña", hijo, [nombre], () => pestanas.CurrentPage = hijo);
+                return hijo == pestanas.CurrentPage ? $"[*{nombre}*]" : $"[{nombre}]";
+            });
+            Linea("pestañas: " + string.Join(" ", partes.ToList()));
+        }
+
+        var barra = Cadena.SelectMany(p => p.ToolbarItems).ToList();
+        if (barra.Count > 0)
+        {
+            var partes = barra.Select(item =>
+            {
+                string nombre = Primero(item.Text, Fuente(item.IconImageSource), item.StyleId, item.AutomationId) ?? "botón";
+                Anadir("barra", item, [item.Text, Fuente(item.IconImageSource), item.StyleId, item.AutomationId],
+                    () => ((IMenuItemController)item).Activate());
+                return $"[{nombre}]" + (item.IsEnabled ? "" : "(desactivado)");
+            });
+            Linea("barra: " + string.Join(" ", partes.ToList()));
+        }
+
+        Vista(Pagina);
+
+        foreach (var flyout in Cadena.OfType<FlyoutPage>().Where(f => f.IsPresented && f.Flyout != null))
+        {
+            capa = 1;
+            Linea("-- menú lateral (abierto) --");
+            Vista(flyout.Flyout);
+        }
+        capa = 0;
+    }
+
+    /// <summary>Reads an open popup, on top of the page.</summary>
+    public void LeerPopup(Element contenido)
+    {
+        capa = 2;
+        Linea("-- ventana emergente --");
+        if (contenido != null)
+            Vista(contenido);
+        capa = 0;
+    }
+
+    public void Linea(string texto) => lineas.Add(new string(' ', sangria * 2) + texto);
+
+    void Anadir(string tipo, Element elemento, IEnumerable<string> nombres, Action pulsar = null, Action<string> escribir = null, Func<string, bool> elegir = null) =>
+        objetivos.Add(new Objetivo
+        {
+            Tipo = tipo, Elemento = elemento, Capa = capa, Pulsar = pulsar, Escribir = escribir, Elegir = elegir,
+            Nombres = nombres.Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()).Distinct().ToList()
+        });
+
+    void Texto(string texto)
+    {
+        if (!string.IsNullOrWhiteSpace(texto))
+            textos?.Add(texto.Trim());
+    }
+
+    void Vista(Element elemento)
+    {
+        if (elemento is VisualElement visual && !visual.IsVisible)
+            return;
+        string desactivado = elemento is VisualElement { IsEnabled: false } ? " (desactivado)" : "";
+        switch (elemento)
+        {
+            case Label etiqueta:
+                string texto = Una(etiqueta.Text ?? etiqueta.FormattedText?.ToString());
+                if (string.IsNullOrWhiteSpace(texto))
+                    return;
+                Texto(texto);
+                if (Tocable(etiqueta))
+                {
+                    Anadir("enlace", etiqueta, [texto, etiqueta.StyleId, etiqueta.AutomationId], () => Tocar(etiqueta));
+                    Linea($"[{texto}]{desactivado}");
+                }
+                else
+                    Linea(texto);
+                return;
+            case Button boton:
+                string nombreBoton = Primero(boton.Text, Fuente(boton.ImageSource), boton.StyleId, boton.AutomationId) ?? "botón";
+                Texto(boton.Text);
+                Anadir("botón", boton, [boton.Text, Fuente(boton.ImageSource), boton.StyleId, boton.AutomationId], () =>
+                {
+                    var control = (IButtonController)boton;
+                    control.SendPressed();
+                    control.SendReleased();
+                    control.SendClicked();
+                });
+                Linea($"[{Una(nombreBoton)}]{desactivado}");
+                return;
+            case ImageButton botonImagen:
+                string nombreImagen = Primero(Fuente(botonImagen.Source), botonImagen.StyleId, botonImagen.AutomationId) ?? "imagen";
+                Anadir("botón", botonImagen, [Fuente(botonImagen.Source), botonImagen.StyleId, botonImagen.AutomationId], () =>
+                {
+                    var control = (IButtonController)botonImagen;
+                    control.SendPressed();
+                    control.SendReleased();
+                    control.SendClicked();
+                });
+                Linea($"[imagen: {nombreImagen}]{desactivado}");
+                return;
+            case Image imagen:
+                if (Tocable(imagen))
+                {
+                    string nombre = Primero(Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId) ?? "imagen";
+                    Anadir("imagen", imagen, [Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId], () => Tocar(imagen));
+                    Linea($"[imagen: {nombre}]{desactivado}");
+                }
+                return;
+            case InputView campo:
+                var nombresCampo = Nombres(campo, campo.Placeholder);
+                string valor = campo is Entry { IsPassword: true } ? new string('*', campo.Text?.Length ?? 0) : Una(campo.Text);
+                Anadir("campo", campo, nombresCampo, escribir: t => Enfocado(campo, () => campo.Text = t));
+                Linea($"campo {Etiqueta(nombresCampo, "campo")} = \"{valor}\"{(campo.IsReadOnly ? " (solo lectura)" : desactivado)}");
+                return;
+            case Picker selector:
+                var nombresSelector = Nombres(selector, selector.Title);
+                var opciones = selector.Items.ToList();
+                Anadir("selector", selector, nombresSelector, elegir: opcion =>
+                {
+                    int indice = Coincidencia(opciones, opcion);
+                    if (indice < 0)
+                        return false;
+                    Enfocado(selector, () => selector.SelectedIndex = indice);
+                    return true;
+                });
+                string elegido = selector.SelectedIndex >= 0 && selector.SelectedIndex < opciones.Count ? opciones[selector.SelectedIndex] : "";
+                Texto(elegido);
+                Linea($"selector {Etiqueta(nombresSelector, "selector")} = \"{elegido}\"  (opciones: {string.Join(" | ", opciones.Take(12))}{(opciones.Count > 12 ? " ..." : "")}){desactivado}");
+                return;
+            case DatePicker fecha:
+                var nombresFecha = Nombres(fecha, null);
+                Anadir("campo", fecha, nombresFecha, escribir: t => Enfocado(fecha, () => fecha.Date = DateTime.Parse(t, CultureInfo.GetCultureInfo("es-ES"))));
+                Linea($"fecha {Etiqueta(nombresFecha, "fecha")} = {fecha.Date:dd/MM/yyyy}{desactivado}");
+                return;
+            case TimePicker hora:
+                var nombresHora = Nombres(hora, null);
+                Anadir("campo", hora, nombresHora, escribir: t => Enfocado(hora, () => hora.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture)));
+                Linea($"hora {Etiqueta(nombresHora, "hora")} = {hora.Time:hh\\:mm}{desactivado}");
+                return;
+            case Switch interruptor:
+                var nombresInterruptor = Nombres(interruptor, null, true);
+                Anadir("interruptor", interruptor, nombresInterruptor, () => interruptor.IsToggled = !interruptor.IsToggled);
+                Linea($"interruptor {Etiqueta(nombresInterruptor, "interruptor")} = {(interruptor.IsToggled ? "sí" : "no")}{desactivado}");
+                return;
+            case CheckBox casilla:
+                var nombresCasilla = Nombres(casilla, null, true);
+                Anadir("interruptor", casilla, nombresCasilla, () => casilla.IsChecked = !casilla.IsChecked);
+                Linea($"casilla {Etiqueta(nombresCasilla, "casilla")} = {(casilla.IsChecked ? "sí" : "no")}{desactivado}");
+                return;
+            case RadioButton radio:
+                string textoRadio = radio.Content?.ToString();
+                Anadir("interruptor", radio, [textoRadio, radio.StyleId, radio.AutomationId], () => radio.IsChecked = true);
+                Linea($"({(radio.IsChecked ? "x" : " ")}) {textoRadio}{desactivado}");
+                return;
+            case Slider deslizador:
+                var nombresDeslizador = Nombres(deslizador, null);
+                Anadir("campo", deslizador, nombresDeslizador, escribir: t => deslizador.Value = double.Parse(t, CultureInfo.InvariantCulture));
+                Linea($"valor {Etiqueta(nombresDeslizador, "valor")} = {deslizador.Value.ToString(CultureInfo.InvariantCulture)}");
+                return;
+            case ActivityIndicator indicador:
+                if (indicador.IsRunning)
+                    Linea("(cargando...)");
+                return;
+            case WebView web:
+                Linea($"(web: {(web.Source as UrlWebViewSource)?.Url ?? "contenido"})");
+                return;
+            case ListView lista:
+                Lista(lista);
+                return;
+            case ItemsView elementos:
+                Elementos(elementos);
+                return;
+            case RefreshView refresco:
+                Anadir("refrescar", refresco, ["lista"], () => refresco.IsRefreshing = true);
+                break;
+        }
+        if (Complementos.EsCamara(elemento))
+        {
+            Anadir("cámara", elemento, ["cámara", "camara", elemento.StyleId]);
+            Linea("(cámara leyendo códigos: escriba qr <código>)");
+            return;
+        }
+        if (elemento is View zona && elemento is not Layout { Children.Count: 0 } && Tocable(zona))
+        {
+            var previos = textos;
+            textos = [];
+            Hijos(elemento);
+            Anadir("zona", zona, textos.Prepend(zona.AutomationId).Prepend(zona.StyleId), () => Tocar(zona));
+            previos?.AddRange(textos);
+            textos = previos;
+            return;
+        }
+        Hijos(elemento);
+    }
+
+    void Hijos(Element elemento)
+    {
+        foreach (var hijo in ((IVisualTreeElement)elemento).GetVisualChildren().OfType<Element>().ToList())
+            Vista(hijo);
+    }
+
+    void Lista(ListView lista)
+    {
+        if (lista.IsPullToRefreshEnabled)
+            Anadir("refrescar", lista, ["lista", lista.StyleId], () => lista.BeginRefresh());
+        if (lista.Header is View cabecera)
+            Vista(cabecera);
+        Linea(lista.IsRefreshing ? "lista (actualizando):" : "lista:");
+        sangria++;
+        var celdas = lista.TemplatedItems;
+        int numero = 0;
+        if (lista.IsGroupingEnabled)
+            for (int g = 0; g < celdas.Count; g++)
+            {
+                var grupo = (TemplatedItemsList<ItemsView<Cell>, Cell>)grupoLista.Invoke(celdas, [g]);
+                if (grupo.HeaderContent != null)
+                    Fila(grupo.HeaderContent, "#", null, ref numero, false);
+                for (int i = 0; i < grupo.Count; i++)
+                {
+                    var celda = grupo[i];
+                    int indiceGrupo = g, indice = i;
+                    Fila(celda, "-", () => lista.NotifyRowTapped(indiceGrupo, indice, celda), ref numero, true);
+                }
+            }
+        else
+            for (int i = 0; i < celdas.Count; i++)
+            {
+                var celda = celdas[i];
+                int indice = i;
+                Fila(celda, "-", () => lista.NotifyRowTapped(indice, celda), ref numero, true);
+            }
+        if (numero == 0)
+            Linea("(vacía)");
+        sangria--;
+        if (lista.Footer is View pie)
+            Vista(pie);
+    }
+
+    void Elementos(ItemsView vista)
+    {
+        var elementos = vista.ItemsSource?.Cast<object>().ToList() ?? [];
+        var agrupada = vista as GroupableItemsView;
+        Linea(vista is CarouselView ? "carrusel:" : "lista:");
+        sangria++;
+        int numero = 0;
+        var cache = vistasElementos.GetOrCreateValue(vista);
+        void Uno(object elemento, DataTemplate plantilla, string marca, bool fila)
+        {
+            if (!cache.TryGetValue(elemento, out var celda))
+            {
+                var elegida = plantilla is DataTemplateSelector selector ? selector.SelectTemplate(elemento, vista) : plantilla;
+                var contenido = elegida?.CreateContent();
+                celda = contenido as View ?? (contenido as ViewCell)?.View ?? new Label { Text = elemento?.ToString() };
+                celda.BindingContext = elemento;
+                celda.Parent = vista;
+                cache[elemento] = celda;
+            }
+            Action pulsar = null;
+            if (fila && vista is CarouselView carrusel)
+                pulsar = () => carrusel.CurrentItem = elemento;
+            else if (fila && vista is SelectableItemsView seleccionable && seleccionable.SelectionMode != SelectionMode.None)
+                pulsar = () =>
+                {
+                    if (seleccionable.SelectionMode == SelectionMode.Multiple)
+                        seleccionable.SelectedItems.Add(elemento);
+                    else
+                    {
+                        seleccionable.SelectedItem = null;
+                        seleccionable.SelectedItem = elemento;
+                    }
+                };
+            else if (fila && Tocable(celda))
+                pulsar = () => Tocar(celda);
+            Fila(celda, marca, pulsar, ref numero, fila);
+        }
+        foreach (var elemento in elementos)
+        {
+            if (agrupada is { IsGrouped: true } && elemento is IEnumerable grupo)
+            {
+                if (agrupada.GroupHeaderTemplate != null)
+                    Uno(elemento, agrupada.GroupHeaderTemplate, "#", false);
+                foreach (var hijo in grupo)
+                    Uno(hijo, vista.ItemTemplate, "-", true);
+            }
+            else
+                Uno(elemento, vista.ItemTemplate, "-", true);
+        }
+        if (elementos.Count == 0)
+        {
+            if (vista.EmptyView is View vacia)
+                Vista(vacia);
+            else
+                Linea(vista.EmptyView?.ToString() ?? "(vacía)");
+        }
+        sangria--;
+    }
+
+    /// <summary>One list row: its texts joined on one line, reachable by them or as "fila N".</summary>
+    void Fila(object celda, string marca, Action pulsar, ref int numero, bool fila)
+    {
+        var previos = textos;
+        textos = [];
+        int inicio = lineas.Count;
+        sangria++;
+        switch (celda)
+        {
+            case ViewCell vista when vista.View != null:
+                Vista(vista.View);
+                break;
+            case TextCell texto:
+                Linea(texto.Text ?? "");
+                Texto(texto.Text);
+                if (!string.IsNullOrWhiteSpace(texto.Detail))
+                    Linea(texto.Detail);
+                Texto(texto.Detail);
+                break;
+            case SwitchCell interruptor:
+                Anadir("interruptor", interruptor, [interruptor.Text], () => interruptor.On = !interruptor.On);
+                Linea($"{interruptor.Text} = {(interruptor.On ? "sí" : "no")}");
+                Texto(interruptor.Text);
+                break;
+            case View vista:
+                Vista(vista);
+                break;
+        }
+        sangria--;
+        var partes = lineas.Skip(inicio).Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
+        lineas.RemoveRange(inicio, lineas.Count - inicio);
+        if (fila)
+        {
+            numero++;
+            Anadir("fila", celda as Element, textos.Append($"fila {numero}"), pulsar);
+        }
+        Linea($"{marca} {string.Join(" | ", partes)}");
+        previos?.AddRange(textos);
+        textos = previos;
+    }
+
+    List<string> Nombres(View vista, string propio, bool etiquetaDespues = false) =>
+        new[] { propio, string.IsNullOrWhiteSpace(propio) ? EtiquetaVecina(vista, etiquetaDespues) : null, vista.StyleId, vista.AutomationId }
+            .Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()).Distinct().ToList();
+
+    static string Etiqueta(List<string> nombres, string tipo) =>
+        nombres.Count == 0 ? "(sin nombre)" : nombres.Count == 1 ? $"«{nombres[0]}»" : $"«{nombres[0]}» ({string.Join(", ", nombres.Skip(1))})";
+
+    /// <summary>The text of the label just before (or after, for switches) the element in its layout.</summary>
+    static string EtiquetaVecina(View vista, bool despues)
+    {
+        if (vista.Parent is not Layout layout)
+            return null;
+        int indice = layout.Children.IndexOf(vista);
+        var candidatos = new List<int> { indice - 1 };
+        if (despues)
+            candidatos.Insert(0, indice + 1);
+        foreach (int i in candidatos)
+            if (i >= 0 && i < layout.Count && layout[i] is Label { IsVisible: true } etiqueta && !string.IsNullOrWhiteSpace(etiqueta.Text))
+                return Una(etiqueta.Text);
+        return null;
+    }
+
+    /// <summary>Runs a change as the user makes it: focus in, change, focus out.</summary>
+    static void Enfocado(VisualElement elemento, Action cambio)
+    {
+        ((IView)elemento).IsFocused = true;
+        try { cambio(); }
+        finally { ((IView)elemento).IsFocused = false; }
+    }
+
+    static ICommand Comando(Behavior comportamiento)
+    {
+        var tipo = comportamiento.GetType();
+        var evento = tipo.GetProperty("EventName")?.GetValue(comportamiento) as string;
+        if (evento != null && !evento.Contains("Tap", StringComparison.OrdinalIgnoreCase))
+            return null;
+        return tipo.GetProperty("Command")?.GetValue(comportamiento) as ICommand;
+    }
+
+    public static bool Tocable(View vista) =>
+        vista.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || vista.Behaviors.Any(b => Comando(b) != null);
+
+    public static void Tocar(View vista)
+    {
+        foreach (var toque in vista.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+            enviarToque.Invoke(toque, [vista, null]);
+        foreach (var comportamiento in vista.Behaviors.ToList())
+        {
+            var comando = Comando(comportamiento);
+            var parametro = comportamiento.GetType().GetProperty("CommandParameter")?.GetValue(comportamiento);
+            if (comando?.CanExecute(parametro) == true)
+                comando.Execute(parametro);
+        }
+    }
+
+    static string Fuente(ImageSource fuente) => fuente switch
+    {
+        FileImageSource archivo => Path.GetFileNameWithoutExtension(archivo.File),
+        UriImageSource uri => uri.Uri?.ToString(),
+        FontImageSource letra => letra.Glyph,
+        _ => null
+    };
+
+    static string Primero(params string[] textos) => textos.FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
+
+    static string Una(string texto) => texto == null ? null : string.Join(" / ", texto.Split('\n', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries));
+
+    public static string Normal(string texto)
+    {
+        var limpio = new StringBuilder();
+        foreach (char c in (texto ?? "").Normalize(NormalizationForm.FormD))
+            if (CharUnicodeInfo.GetUnicodeCategory(c) != UnicodeCategory.NonSpacingMark)
+                limpio.Append(char.ToLowerInvariant(c));
+        return string.Join(" ", limpio.ToString().Split(' ', StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    /// <summary>Index of the text that matches best (whole, then start, then part), or -1.</summary>
+    public static int Coincidencia(IList<string> textos, string buscado)
+    {
+        string b = Normal(buscado);
+        if (b.Length == 0)
+            return -1;
+        var normales = textos.Select(Normal).ToList();
+        foreach (Func<string, bool> regla in new Func<string, bool>[] { t => t == b, t => t.StartsWith(b), t => t.Contains(b) })
+        {
+            int indice = normales.FindIndex(t => regla(t));
+            if (indice >= 0)
+                return indice;
+        }
+        return -1;
+    }
+
+    /// <summary>The reachable element that best matches the name: top layer first, own texts before list rows.</summary>
+    public Objetivo Buscar(string nombre, Func<Objetivo, bool> filtro)
+    {
+        string b = Normal(nombre);
+        if (b.Length == 0)
+            return null;
+        int capaAlta = objetivos.Count == 0 ? 0 : objetivos.Max(o => o.Capa);
+        var candidatos = objetivos.Where(filtro).Where(o => capaAlta < 2 || o.Capa == 2)
+            .OrderByDescending(o => o.Capa).ThenBy(o => o.Tipo is "fila" or "zona" ? 1 : 0).ToList();
+        foreach (Func<string, bool> regla in new Func<string, bool>[] { t => t == b, t => t.StartsWith(b), t => t.Contains(b) })
+        {
+            var hallado = candidatos.FirstOrDefault(o => o.Nombres.Select(Normal).Any(regla));
+            if (hallado != null)
+                return hallado;
+        }
+        return null;
+    }
+}
