@@ -260,7 +260,10 @@ public sealed class LectorPantalla
         {
             var previos = textos;
             textos = [];
+            int inicio = lineas.Count;
             Hijos(elemento);
+            if (lineas.Count > inicio)
+                lineas[inicio] = $"{new string(' ', sangria * 2)}[» {lineas[inicio].TrimStart()}]";
             Anadir("zona", zona, textos.Prepend(zona.AutomationId).Prepend(zona.StyleId), () => Tocar(zona));
             previos?.AddRange(textos);
             textos = previos;
