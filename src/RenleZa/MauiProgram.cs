@@ -1,6 +1,5 @@
 using CommunityToolkit.Maui;
 using RenleZa.Nucleo.Componentes;
-using RenleZa.Nucleo.Extensiones;
 using RenleZa.Nucleo.Implementaciones;
 using RenleZa.Presentacion.Controles;
 using Microsoft.Extensions.Logging;

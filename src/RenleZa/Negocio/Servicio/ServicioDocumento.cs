@@ -27,8 +27,8 @@ namespace RenleZa.Negocio.Servicio
         {
             if (string.IsNullOrWhiteSpace(nombreConstante))
             {
-                Log.e(mensaje: "Nombre de constante no informada");
-                throw new NegocioException(message: Traductor.Traducir(palabra: "constante.error.obtenerConstante"));
+                Log.e(msg: "Nombre de constante no informada");
+                throw new NegocioException(message: Traductor.Traducir(key: "constante.error.obtenerConstante"));
             }
             
             ServicioWebGenericos swGenericos = new ServicioWebGenericos();
@@ -75,8 +75,8 @@ namespace RenleZa.Negocio.Servicio
 
             if (string.IsNullOrWhiteSpace(binarioImagen))
             {
-                Log.e(mensaje: "Binario vacío, no se ha encontrado ni en caché ni en servidor");
-                throw new NegocioException(message: Traductor.Traducir(palabra: "documento.error.obtenerImagen"));
+                Log.e(msg: "Binario vacío, no se ha encontrado ni en caché ni en servidor");
+                throw new NegocioException(message: Traductor.Traducir(key: "documento.error.obtenerImagen"));
             }
 
             // Decodes before caching, so a binary that fails to decode is never stored.
@@ -102,8 +102,8 @@ namespace RenleZa.Negocio.Servicio
             string binarioImagen = await serviGenericos.DescargarBinarioDocumento(idDocumento);
             if (string.IsNullOrWhiteSpace(binarioImagen))
             {
-                Log.e(mensaje: "Binario vacío, no se ha encontrado en servidor");
-                throw new NegocioException(message: Traductor.Traducir(palabra: "documento.error.obtenerArchivo"));
+                Log.e(msg: "Binario vacío, no se ha encontrado en servidor");
+                throw new NegocioException(message: Traductor.Traducir(key: "documento.error.obtenerArchivo"));
             }
 
             return Codificador.Base64StringToMemoryStream(binarioImagen);
@@ -126,8 +126,8 @@ namespace RenleZa.Negocio.Servicio
                 }
                 else
                 {
-                    Log.e(mensaje: "El documento no es una imagen.");
-                    throw new NegocioException(message: Traductor.Traducir(palabra: "documento.error.obtenerImagen"));
+                    Log.e(msg: "El documento no es una imagen.");
+                    throw new NegocioException(message: Traductor.Traducir(key: "documento.error.obtenerImagen"));
                 }
             }
 
@@ -140,8 +140,8 @@ namespace RenleZa.Negocio.Servicio
             
             if (documentoResultado == null)
             {
-                Log.e(mensaje: "El documento no tiene path, Id o es nulo.");
-                throw new NegocioException(message: Traductor.Traducir(palabra: "documento.error.obtenerImagen"));
+                Log.e(msg: "El documento no tiene path, Id o es nulo.");
+                throw new NegocioException(message: Traductor.Traducir(key: "documento.error.obtenerImagen"));
             }
             
             return documentoResultado;
@@ -167,8 +167,8 @@ namespace RenleZa.Negocio.Servicio
             
             if (documentoResultado == null)
             {
-                Log.e(mensaje: "El documento no tiene path, Id o es nulo.");
-                throw new NegocioException(message: Traductor.Traducir(palabra: "documento.error.obtenerArchivo"));
+                Log.e(msg: "El documento no tiene path, Id o es nulo.");
+                throw new NegocioException(message: Traductor.Traducir(key: "documento.error.obtenerArchivo"));
             }
             
             return documentoResultado;
@@ -338,10 +338,10 @@ namespace RenleZa.Negocio.Servicio
         /// </summary>
         public async Task<long?> ObtenerTamanoMaximoFicheroServidor()
         {
-            Log.i(mensaje: "Descargando Valor Constante " + Constantes.NOMBRE_CONSTANTE_TAMANO_MAXIMO_FICHERO + ".");
+            Log.i(msg: "Descargando Valor Constante " + Constantes.NOMBRE_CONSTANTE_TAMANO_MAXIMO_FICHERO + ".");
 
             ServicioWebGenericos serviGenericos = new ServicioWebGenericos();
-            string tamanoMaximoFicheroStr = await serviGenericos.ObtenerValorConstante(constante: Constantes.NOMBRE_CONSTANTE_TAMANO_MAXIMO_FICHERO);
+            string tamanoMaximoFicheroStr = await serviGenericos.ObtenerValorConstante(nombreConstante: Constantes.NOMBRE_CONSTANTE_TAMANO_MAXIMO_FICHERO);
             long? tamanoMaximoFichero = null;
             if (!string.IsNullOrWhiteSpace(tamanoMaximoFicheroStr) && long.TryParse(tamanoMaximoFicheroStr, out long tama))
             {
@@ -402,7 +402,7 @@ namespace RenleZa.Negocio.Servicio
                 // image and id at most once and returns.
                 if (!idImagenCabecera.HasValue && getValorConstante.Invoke() == null)
                 {
-                    Log.i(mensaje: "Valor de constante de servidor nulo y valor en local nulo.");
+                    Log.i(msg: "Valor de constante de servidor nulo y valor en local nulo.");
                     
                     setImagen.Invoke(imagenDefecto);
                     return;
@@ -410,7 +410,7 @@ namespace RenleZa.Negocio.Servicio
 
                 if (!idImagenCabecera.HasValue && getValorConstante.Invoke() != null)
                 {
-                    Log.i(mensaje: "Valor de constante de servidor nulo y valor en local informado.");
+                    Log.i(msg: "Valor de constante de servidor nulo y valor en local informado.");
 
                     setImagen.Invoke(imagenDefecto);
                     setValorConsante.Invoke(null);
@@ -419,7 +419,7 @@ namespace RenleZa.Negocio.Servicio
                 
                 if (idImagenCabecera.HasValue && getValorConstante.Invoke() == null)
                 {
-                    Log.i(mensaje: "Valor de constante de servidor informado y valor en local nulo.");
+                    Log.i(msg: "Valor de constante de servidor informado y valor en local nulo.");
 
                     setImagen.Invoke(imagenCabecera);
                     setValorConsante.Invoke(idImagenCabecera);
@@ -429,7 +429,7 @@ namespace RenleZa.Negocio.Servicio
                 
                 if (idImagenCabecera.HasValue && getValorConstante.Invoke() != null && !idImagenCabecera.Equals(getValorConstante.Invoke()))
                 {
-                    Log.i(mensaje: "Valor de constante de servidor informado y valor en local informado. Diferentes.");
+                    Log.i(msg: "Valor de constante de servidor informado y valor en local informado. Diferentes.");
                     
                     setImagen.Invoke(imagenCabecera);
                     setValorConsante.Invoke(idImagenCabecera);
@@ -441,13 +441,13 @@ namespace RenleZa.Negocio.Servicio
                 {
                     if (imagenDefectoCache == null && imagenCabecera != null)
                     {
-                        Log.i(mensaje: "Valor de constante de servidor informado y valor en local informado. Iguales. Valor caché nulo.");
+                        Log.i(msg: "Valor de constante de servidor informado y valor en local informado. Iguales. Valor caché nulo.");
                         
                         setImagen.Invoke(imagenCabecera);
                     }
                     else
                     {
-                        Log.i(mensaje: "Valor de constante de servidor informado y valor en local informado. Iguales.");
+                        Log.i(msg: "Valor de constante de servidor informado y valor en local informado. Iguales.");
                     }
                 }
             } 

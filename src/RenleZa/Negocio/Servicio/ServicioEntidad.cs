@@ -29,7 +29,7 @@ namespace RenleZa.Negocio.Servicio
         /// </summary>
         public async Task<Dictionary<string, DateTime>> ObtenerDatosTablas()
         {
-            Log.i(mensaje: "Inicio proceso de descarga de tablas de los catalogos.");
+            Log.i(msg: "Inicio proceso de descarga de tablas de los catalogos.");
 
             Stopwatch timer = new Stopwatch();
             timer.Start();
@@ -38,7 +38,7 @@ namespace RenleZa.Negocio.Servicio
             Dictionary<string, DateTime> datos = await serviGenericos.ObtenerDatosTablas();
             
             timer.Stop();
-            Log.i(mensaje: "El proceso de descarga de tablas de los catalogos ha terminado en " + (timer.Elapsed.TotalSeconds) + "s.");
+            Log.i(msg: "El proceso de descarga de tablas de los catalogos ha terminado en " + (timer.Elapsed.TotalSeconds) + "s.");
             return datos;      
         }
         
@@ -58,7 +58,7 @@ namespace RenleZa.Negocio.Servicio
             bool seTieneQueActualizar = !datosTablas.ContainsKey(nombreEntidad);
             if (!seTieneQueActualizar)
             {
-                seTieneQueActualizar = await basDatosEntidad.SeTieneQueActualizar(entidad: nombreEntidad, FechaActualizacion: datosTablas[nombreEntidad]);
+                seTieneQueActualizar = await basDatosEntidad.SeTieneQueActualizar(entidad: nombreEntidad, timestampServidor: datosTablas[nombreEntidad]);
             }
 
             return seTieneQueActualizar;

@@ -39,7 +39,7 @@ public class ServicioRegistroLog
         {
             // The send is fire-and-forget, so a failed upload neither throws here nor is retried;
             // the entry is then lost.
-            await servicioWebRegistroLog.EnviarRegistroLog(registroLog).SafeFireAndForget();
+            await servicioWebRegistroLog.EnviarRegistroLog(registroLog).SafeFireAndForget(false);
         }
     }
     
@@ -54,7 +54,7 @@ public class ServicioRegistroLog
         }
         else if (Ajustes.EnviarLog== true)
         {
-            await servicioWebRegistroLog.EnviarRegistroLog(registroLog).SafeFireAndForget();
+            await servicioWebRegistroLog.EnviarRegistroLog(registroLog).SafeFireAndForget(false);
         }
     }
 

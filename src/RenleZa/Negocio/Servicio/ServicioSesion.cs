@@ -265,6 +265,24 @@ namespace RenleZa.Negocio.Servicio
         }
 
         /// <summary>
+        /// Checks with the server that the saved session still holds. When the server answers that
+        /// the session no longer exists or the password was changed, the login screen is shown over
+        /// the current one and this waits for it to close.
+        /// </summary>
+        public async Task ValidarInformacionServidor()
+        {
+            try
+            {
+                await new ServicioUsuario().ValidarParametrosConexionUsuario();
+            }
+            catch (WebServiceException e) when (ConstantesServicioWeb.CODIGO_WS_ERROR_SESION_NO_EXISTE.Equals(e.Codigo)
+                || ConstantesServicioWeb.CODIGO_WS_ERROR_PASSWORD_CAMBIADA.Equals(e.Codigo))
+            {
+                await MostrarPantallaLoginYEsperar();
+            }
+        }
+
+        /// <summary>
         /// Shows a password-changed notice, then the login screen, and waits for it to close.
         /// </summary>
         private async Task MostrarPantallaLoginYEsperar()

@@ -117,7 +117,7 @@ namespace RenleZa.Nucleo.Componentes {
         private async Task OnScanResult(BarcodeResult result) {
             await ClosePage();
             // Enviamos el codigo leido sin esperar.
-            await CodigoLeido(result.Value).SafeFireAndForget();
+            await CodigoLeido(result.Value).SafeFireAndForget(false);
         }
 
         public async Task ClosePage() {

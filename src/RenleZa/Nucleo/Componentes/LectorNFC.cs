@@ -234,7 +234,7 @@ public class LectorNFC
 			{
 				// The success message stays on screen while the callback runs; Page is cleared at
 				// once so a second tag event does not close it again.
-				_ = Page.CerrarPopUpTagLeido().SafeFireAndForget();
+				_ = Page.CerrarPopUpTagLeido().SafeFireAndForget(false);
 				Page = null;
 			}
 		}
@@ -370,7 +370,7 @@ public class LectorNFC
 		{
 			if (!_ClosingView)
 			{
-				_ = CerrarPopUp().SafeFireAndForget();
+				_ = CerrarPopUp().SafeFireAndForget(false);
 			}
 		}
 
@@ -378,7 +378,7 @@ public class LectorNFC
 		{
 			if (!_ClosingView)
 			{
-				_ = CerrarPopUp().SafeFireAndForget();
+				_ = CerrarPopUp().SafeFireAndForget(false);
 			}
 
 			// Always returns true so the back button goes through the closing animation instead of

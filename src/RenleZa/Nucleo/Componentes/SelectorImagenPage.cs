@@ -7,7 +7,6 @@ using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls.Shapes;
 using RenleZa.Recursos.Diccionario;
 using RenleZa.Nucleo.Elementos;
-using RenleZa.Recursos.Estilos;
 
 namespace RenleZa.Nucleo.Componentes
 {
@@ -212,7 +211,7 @@ namespace RenleZa.Nucleo.Componentes
             {
                 // Fire-and-forget because event handlers cannot await; the flag check avoids
                 // overlapping close animations.
-                CerrarPopUp().SafeFireAndForget();
+                CerrarPopUp().SafeFireAndForget(false);
             }
         }
 
@@ -220,7 +219,7 @@ namespace RenleZa.Nucleo.Componentes
         {
             if (!_ClosingView)
             {
-                CerrarPopUp().SafeFireAndForget();
+                CerrarPopUp().SafeFireAndForget(false);
             }
         }
         /// <summary>

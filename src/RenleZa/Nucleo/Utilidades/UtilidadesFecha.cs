@@ -6,6 +6,7 @@ namespace RenleZa.Nucleo.Utilidades
         public const string FormatoHora = "HH:mm:ss";
         public const string FormatoFechaRenrotix = "dd/MM/yyyy";
         public const string FormatoFechaHoraRenrotix = "dd/MM/yyyy HH:mm:ss";
+        public const string FORMATO_FECHA_HORA_BBDD = "yyyy-MM-dd HH:mm:ss";
 
         public static DateTime ObtenerFechaActual()
         {

@@ -39,7 +39,7 @@ namespace RenleZa.Nucleo.Utilidades
                     urlAplicacion = identificador;
                 }
                 else if (!identificador.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
-                         && !identificador.StartsWith("https://", StringComparison.OrdinalIgnoreCase) && identificador.ContainsIgnoreCase(".com"))
+                         && !identificador.StartsWith("https://", StringComparison.OrdinalIgnoreCase) && UtilidadesTexto.ContainsIgnoreCase(identificador, ".com"))
                 {
                     urlAplicacion = "https://" + identificador;
                 }

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using static RenleZa.Nucleo.Constantes.Sesion;
 
 namespace RenleZa.Nucleo.Utilidades
 {

@@ -1,8 +1,6 @@
 using System.Text;
-using DataBase;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Utilidades;
-using RenleZa.Nucleo.Utilidades.ToObject;
 using RenleZa.Persistencia.ModeloDAO;
 
 namespace RenleZa.Persistencia.BaseDatos;

@@ -1,4 +1,3 @@
-using DataBase;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Persistencia.ModeloDAO;

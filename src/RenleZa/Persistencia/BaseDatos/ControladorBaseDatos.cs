@@ -1,5 +1,3 @@
-using DataBase;
-using DataBase.Migracion;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Utilidades;

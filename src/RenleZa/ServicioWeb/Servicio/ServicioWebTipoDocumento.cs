@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using RenleZa.Nucleo.Ajustes;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.ServicioWeb.ModeloJson;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
-using RenleZa.Nucleo.Ajustes;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.ServicioWeb.Modelo;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using RenleZa.Nucleo.Ajustes;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.ServicioWeb.ModeloJson;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RenleZa.Nucleo.Ajustes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.ServicioWeb.ModeloJson;

@@ -1,4 +1,3 @@
-using DataBase;
 using RenleZa.Nucleo.Modelo.AtributosLibres;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Persistencia.ModeloDAO.AtributosLibres;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using System.Web;
-using RenleZa.Nucleo.Ajustes;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Recursos.Diccionario;
 using RenleZa.ServicioWeb.ModeloJson;

@@ -1,7 +1,6 @@
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Utilidades;
-using RenleZa.ServicioWeb.Extensiones;
 using RenleZa.ServicioWeb.Modelo;
 using Newtonsoft.Json;
 using RestSharp;
