@@ -65,7 +65,9 @@ public sealed class Dispositivo
         MauiApp = RenleZa.MauiProgram.CreateMauiApp();
         var contexto = new MauiContext(MauiApp.Services);
         App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
+        App.Handler = new Manejador(contexto);
         Ventana = (Window)((IApplication)App).CreateWindow(new ActivationState(contexto));
+        Ventana.Handler = new Manejador(contexto);
         Dialogos.InterceptarAlertas(Ventana);
         ((IWindow)Ventana).Created();
         ((IWindow)Ventana).Activated();
@@ -289,5 +291,18 @@ public sealed class Dispositivo
         }
         Dormir();
         return null;
+    }
+
+    /// <summary>The platform side of the application and its window: gives them the MauiContext (services) and draws nothing.</summary>
+    sealed class Manejador(IMauiContext contexto) : IElementHandler
+    {
+        public object PlatformView => this;
+        public IElement VirtualView { get; private set; }
+        public IMauiContext MauiContext { get; private set; } = contexto;
+        public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
+        public void SetVirtualView(IElement view) => VirtualView = view;
+        public void UpdateValue(string property) { }
+        public void Invoke(string command, object args = null) { }
+        public void DisconnectHandler() => VirtualView = null;
     }
 }
