@@ -49,10 +49,12 @@ public static class MauiProgram
 			})
 			.ConfigureMauiHandlers(handlers =>
 			{	
+#if ANDROID
 				handlers.AddHandler(typeof(EntryWithoutBorders), typeof(EntryWithoutBordersRender));
 				handlers.AddHandler(typeof(CustomEntry), typeof(CustomEntryRender));
 				handlers.AddHandler(typeof(EditorWithoutBorders), typeof(EditorWithoutBordersRender));
 				handlers.AddHandler(typeof(PickerWithoutBorders), typeof(PickerWithoutBordersRenderer));
+#endif
 			});
 
 		return builder.Build();

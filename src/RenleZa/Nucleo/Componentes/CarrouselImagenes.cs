@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Storage;
 
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Storage;
