@@ -21,6 +21,10 @@ namespace RenleZa.Presentacion.Controles {
             BindingMode.TwoWay)
         ;
         /// <summary>
+        /// The same property as DateProperty (the time held), under the name time views bind.
+        /// </summary>
+        public static BindableProperty TimeProperty = DateProperty;
+        /// <summary>
         /// Stays null until the user confirms a time; the button then shows PlaceholderText instead
         /// of a time.
         /// </summary>

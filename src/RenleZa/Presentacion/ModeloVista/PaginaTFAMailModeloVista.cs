@@ -1,7 +1,6 @@
 using RenleZa.Negocio.Servicio;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
-using RenleZa.Nucleo.Modelo.Respuestas;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.Vista;
 using RenleZa.Recursos.Diccionario;
@@ -10,7 +9,6 @@ using Microsoft.Maui.Controls;
 using RestSharp;
 using System;
 using System.Threading.Tasks;
-using static RenleZa.Negocio.Servicio.InterceptorAutenticacion;
 
 namespace RenleZa.Presentacion.ModeloVista
 {

@@ -2,7 +2,6 @@ using RenleZa.Negocio.Servicio;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Modelo;
-using RenleZa.Nucleo.Modelo.Respuestas;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.Vista;
 using RenleZa.Presentacion.Vista.Elemento;

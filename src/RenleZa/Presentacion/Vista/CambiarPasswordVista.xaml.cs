@@ -1,4 +1,3 @@
-using RenleZa.Aplicacion.Utilidades;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.Controles;
 using RenleZa.Presentacion.ModeloVista;

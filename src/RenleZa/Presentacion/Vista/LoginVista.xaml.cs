@@ -6,7 +6,6 @@ using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.ModeloVista;
-using RenleZa.Presentacion.Vista.Principal.Tabs;
 
 namespace RenleZa.Presentacion.Vista;
 

@@ -6,11 +6,6 @@ using System.Linq;
 using RenleZa.Recursos;
 using Microsoft.Maui.Graphics.Text;
 using RenleZa.Recursos.Diccionario;
-using static RenleZa.Recursos.Constantes;
-using RenleZa.Controles;
-using RenleZa.Presentacion.Vista.Tarea;
-using RenleZa.Utilidades;
-using RenleZa.Presentacion.Vista.Academico.ClaseRenrotix;
 using Microsoft.Maui.Platform;
 using Colors = Microsoft.Maui.Graphics.Colors;
 

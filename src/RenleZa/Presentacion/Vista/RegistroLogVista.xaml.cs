@@ -1,7 +1,6 @@
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.ModeloVista;
-using RenleZa.Presentacion.ModeloVista.Base;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 
 namespace RenleZa.Presentacion.Vista

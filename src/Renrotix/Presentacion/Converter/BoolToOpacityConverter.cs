@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Converter
+namespace RenleZa.Presentacion.Converter
 {
     public class BoolToOpacityConverter : IValueConverter
     {

@@ -1,9 +1,11 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
+#if ANDROID
 using AndroidX.RecyclerView.Widget;
 using Android.Views;
 using Object = Java.Lang.Object;
+#endif
 
 namespace RenleZa.Presentacion.Vista.Elemento;
 
@@ -15,6 +17,7 @@ public partial class CarrouselBotones : CarouselView
     /// </summary>
     public static readonly BindableProperty IsScrollEnabledProperty = BindableProperty.Create(nameof(IsScrollEnabled), typeof(bool), typeof(CarrouselBotones), false, BindingMode.OneWay, propertyChanged: OnIsScrollEnabledChanged);
 
+#if ANDROID
     private class NoScrollTouchListener : Object, Android.Views.View.IOnTouchListener
     {
         public bool OnTouch(Android.Views.View? v, MotionEvent? e)
@@ -24,6 +27,7 @@ public partial class CarrouselBotones : CarouselView
             return e!.Action == MotionEventActions.Move;
         }
     }
+#endif
 
     public CarrouselBotones()
     {
@@ -74,10 +78,12 @@ public partial class CarrouselBotones : CarouselView
             return;
         }
 
+#if ANDROID
         if (Handler.PlatformView is RecyclerView recyclerView)
         {
             // A null listener restores normal swiping; a new listener is made on each change.
             recyclerView.SetOnTouchListener(IsScrollEnabled ? null : new NoScrollTouchListener());
         }
+#endif
     }
 }

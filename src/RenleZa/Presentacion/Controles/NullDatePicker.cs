@@ -1,0 +1,48 @@
+namespace RenleZa.Presentacion.Controles;
+
+/// <summary>
+/// Date picker that may hold no date (Date null) until the user picks one, and then shows
+/// PlaceholderText in PlaceholderColor instead of a date.
+/// </summary>
+public class NullDatePicker : DatePicker
+{
+    /// <summary>
+    /// Texto que se muestra cuando no se tiene una fecha escogida
+    /// </summary>
+    public static readonly BindableProperty PlaceholderTextProperty = BindableProperty.Create(
+        nameof(PlaceholderText),
+        typeof(string),
+        typeof(NullDatePicker),
+        null,
+        BindingMode.OneWay);
+
+    public string PlaceholderText
+    {
+        get => (string)GetValue(PlaceholderTextProperty);
+        set => SetValue(PlaceholderTextProperty, value);
+    }
+
+    /// <summary>
+    /// Color del texto del placeholder
+    /// </summary>
+    public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(
+        nameof(PlaceholderColor),
+        typeof(Color),
+        typeof(NullDatePicker),
+        Colors.Gray,
+        BindingMode.OneWay);
+
+    public Color PlaceholderColor
+    {
+        get => (Color)GetValue(PlaceholderColorProperty);
+        set => SetValue(PlaceholderColorProperty, value);
+    }
+
+    /// <summary>
+    /// Starts with no date, rather than today's, so an untouched field reads as empty.
+    /// </summary>
+    public NullDatePicker()
+    {
+        Date = null;
+    }
+}
