@@ -58,6 +58,23 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         }
     }
 
+    /// <summary>
+    /// The service (Alta) or the request (Consulta) is loaded when the page first appears.
+    /// </summary>
+    public override async Task LoadDataAsync()
+    {
+        await base.LoadDataAsync();
+        MostrarCargando = true;
+        try
+        {
+            await CargarDatosFicha();
+        }
+        finally
+        {
+            MostrarCargando = false;
+        }
+    }
+
     #endregion INICIO
 
 
@@ -1068,7 +1085,7 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         ServicioQR servicioQR = new();
         try
         {
-            using UserDialogsLoadingScope upload = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
+            using var upload = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
             (Espacio inmueble, Zona zona, Objeto elemento) = await servicioQR.LeerQR(codigoQR);
 
             // Each scan replaces all three values. A scan that resolves only a building clears any
@@ -1093,7 +1110,7 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         if (imagenCarrousel is not null && imagenCarrousel.Imagen is not null)
         {
             // The viewer allows editing only in Alta or Modificacion.
-            await CarrouselImagenes.AbrirVisualizador(imagenCarrousel, Operacion == OperacionFicha.Alta || Operacion == OperacionFicha.Modificacion).SafeFireAndForget();
+            await CarrouselImagenes.AbrirVisualizador(imagenCarrousel, Operacion == OperacionFicha.Alta || Operacion == OperacionFicha.Modificacion).SafeFireAndForget(false);
         }
     }
 

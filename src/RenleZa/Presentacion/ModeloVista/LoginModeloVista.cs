@@ -163,7 +163,7 @@ namespace RenleZa.Presentacion.ModeloVista
                 Ajustes.IdentificadorServidorPantalla = Servidor;
                 Ajustes.IdentificadorServidor = "taldelio";
                 Ajustes.UrlServidor = "https://servidor.example/taldelio";
-                _ = CargarDatosServidor().SafeFireAndForget();
+                _ = CargarDatosServidor().SafeFireAndForget(false);
             }
             // In test mode, the last server shown on screen is restored when a sign-in method was
             // already known.
@@ -182,7 +182,7 @@ namespace RenleZa.Presentacion.ModeloVista
                 Ajustes.IdentificadorServidorPantalla = Servidor;
                 Ajustes.IdentificadorServidor = "taldelio";
                 Ajustes.UrlServidor = "https://servidor.example/taldelio";
-                _ = CargarDatosServidor().SafeFireAndForget();
+                _ = CargarDatosServidor().SafeFireAndForget(false);
             }
         }
 
@@ -194,14 +194,14 @@ namespace RenleZa.Presentacion.ModeloVista
             {
                 if (!ActualizarSesion)
                 {
-                    await Application.Current.MainPage.Navigation.PushAsync(new AcercaDeVista()).SafeFireAndForget();
+                    await Application.Current.MainPage.Navigation.PushAsync(new AcercaDeVista()).SafeFireAndForget(false);
                 }
                 else
                 {
                     // When the login is shown modally, the about page is pushed onto the modal
                     // navigation page on top, if there is one.
                     if (UtilidadesPresentacion.PaginaModalEstaEnTop<NavigationPage>(out NavigationPage paginaActiva))
-                        await paginaActiva.PushAsync(new AcercaDeVista()).SafeFireAndForget();
+                        await paginaActiva.PushAsync(new AcercaDeVista()).SafeFireAndForget(false);
                 }
                 EnableClick();
             }
@@ -416,7 +416,7 @@ namespace RenleZa.Presentacion.ModeloVista
             // without a second press.
             if (GestorLogin == 8)
             {
-                _ = LoginKeycloak().SafeFireAndForget();
+                _ = LoginKeycloak().SafeFireAndForget(false);
             }
         }
 

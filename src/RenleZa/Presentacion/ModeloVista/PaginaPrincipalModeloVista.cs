@@ -59,7 +59,7 @@ namespace RenleZa.Presentacion.ModeloVista
                 // The setter does not assign directly: it queues the update behind a semaphore and
                 // returns at once, so the getter may still return the old text right after an
                 // assignment.
-                ActualizarTextoCargando(value).SafeFireAndForget();
+                ActualizarTextoCargando(value).SafeFireAndForget(false);
             }
         }
 
@@ -232,13 +232,13 @@ namespace RenleZa.Presentacion.ModeloVista
             base.OnStart();
             // Unread count is refreshed on start and on every resume without blocking the
             // lifecycle call; failures are swallowed by SafeFireAndForget.
-            ContarNotificacionesNoLeidas().SafeFireAndForget().CheckFire(VistaCancellationToken);
+            ContarNotificacionesNoLeidas().SafeFireAndForget(false).CheckFire(VistaCancellationToken);
         }
 
         public override void OnResume()
         {
             base.OnResume();
-            ContarNotificacionesNoLeidas().SafeFireAndForget().CheckFire(VistaCancellationToken);
+            ContarNotificacionesNoLeidas().SafeFireAndForget(false).CheckFire(VistaCancellationToken);
         }
 
         public override async Task LoadDataAsync()
@@ -290,7 +290,7 @@ namespace RenleZa.Presentacion.ModeloVista
             finally
             {
                 // The side menu reload runs on every outcome, online, offline or failed.
-                UtilidadesPresentacion.RecargarMenuLateral().SafeFireAndForget().CheckFire(VistaCancellationToken);
+                UtilidadesPresentacion.RecargarMenuLateral().SafeFireAndForget(false).CheckFire(VistaCancellationToken);
             }
         }
 

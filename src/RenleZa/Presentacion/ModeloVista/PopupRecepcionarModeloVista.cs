@@ -113,11 +113,11 @@ public class PopupRecepcionarModeloVista : BaseModeloVista
 						BasePopup.PopPopup();
 						if (RecepcionAceptada)
 						{
-							await UtilidadesDialogos.AlertaAsync(Traductor.Traducir("popupRecepcionar.solicitudRecepcionadaConforme", Traductor.Traducir("popupRecepcionar.tituloSolicitudRecepcionada")));
+							await UtilidadesDialogos.AlertaAsync(Traductor.Traducir("popupRecepcionar.solicitudRecepcionadaConforme"), Traductor.Traducir("popupRecepcionar.tituloSolicitudRecepcionada"));
 						}
 						else
 						{
-							await UtilidadesDialogos.AlertaAsync(Traductor.Traducir("popupRecepcionar.solicitudRecepcionadaDisconforme", Traductor.Traducir("popupRecepcionar.tituloSolicitudRecepcionada")));
+							await UtilidadesDialogos.AlertaAsync(Traductor.Traducir("popupRecepcionar.solicitudRecepcionadaDisconforme"), Traductor.Traducir("popupRecepcionar.tituloSolicitudRecepcionada"));
 						}
 					}
 				}
@@ -135,7 +135,7 @@ public class PopupRecepcionarModeloVista : BaseModeloVista
 				FuncRecargarFichaSolicitud?.Invoke(solicitudRecepcionada);
 				// The list reload is not awaited, so the popup command finishes without waiting
 				// for the refresh.
-				FuncRecargarListaMisSolicitudes?.Invoke().SafeFireAndForget();
+				FuncRecargarListaMisSolicitudes?.Invoke().SafeFireAndForget(false);
 			}
 		}
 		return solicitudRecepcionada;

@@ -4,12 +4,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Controls.Shapes;
-using RenleZa.Nucleo.Browsers;
-using RenleZa.Nucleo.Controles.Barra;
 using Microsoft.Win32;
-using RenleZa.Workers;
-using RenleZa.Workers.Modelo.Servicios;
-using RenleZa.Aplicacion;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 

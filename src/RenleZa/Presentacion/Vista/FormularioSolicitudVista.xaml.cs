@@ -71,6 +71,8 @@ public partial class FormularioSolicitudVista : BaseContentPage<FormularioSolici
 
         UtilidadesPresentacion.AddFocusAtributoAVistaAtributo(VistaEntradaUbicacion, EntradaUbicacion);
 
+        CarrouselFotos.ItemTemplate = CrearPlantillaImagenCarrousel();
+
         // These bindings resolve against BindingContext, so they only take values once the
         // constructors assign the view model.
         this.SetBinding(ListaAtributosLibresProperty, nameof(FormularioSolicitudModeloVista.ListaAtributosLibres));

@@ -172,7 +172,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento
             if (DisableClick())
             {
                 UltimoElementoSeleccionado = item.Id;
-                LanzarAccionElementoMenu(item).SafeFireAndForget();
+                LanzarAccionElementoMenu(item).SafeFireAndForget(false);
                 EnableClick();
             }
         }
@@ -235,7 +235,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento
                     // The login page is inserted under the top page, then everything above the
                     // root is popped, so the current page is not left visible during the change.
                     PaginaRaiz.Navigation.InsertPageBefore(new LoginVista(false), PaginaRaiz.Navigation.NavigationStack.LastOrDefault());
-                    PaginaRaiz.Navigation.PopToRootAsync().SafeFireAndForget();
+                    PaginaRaiz.Navigation.PopToRootAsync().SafeFireAndForget(false);
                 }
             }
         }

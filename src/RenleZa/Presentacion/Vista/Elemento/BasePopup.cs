@@ -96,6 +96,11 @@ namespace RenleZa.Presentacion.Vista.Elemento
 
     public abstract class BasePopup<T> : BasePopup where T : BaseModeloVista
     {
+        /// <summary>
+        /// Null if BindingContext is later replaced by an object that is not a T.
+        /// </summary>
+        public T ModeloVista => BindingContext as T;
+
         public BasePopup()
         {
             try
@@ -103,6 +108,7 @@ namespace RenleZa.Presentacion.Vista.Elemento
                 var constructor = typeof(T).GetConstructor(Type.EmptyTypes);
                 var instance = (T)constructor.Invoke(new object[] { });
                 this.BindingContext = instance;
+                UnirCicloVidaModeloVista();
             }
             catch (Exception ex)
             {
@@ -121,12 +127,27 @@ namespace RenleZa.Presentacion.Vista.Elemento
                 var constructor = typeof(T).GetConstructor(types);
                 var instance = (T)constructor.Invoke(parametros);
                 this.BindingContext = instance;
+                UnirCicloVidaModeloVista();
             }
             catch (Exception ex)
             {
                 Log.e(ex.Message, ex);
                 throw ex;
             }
+        }
+
+        /// <summary>
+        /// As BaseContentPage does for pages: opening the popup is the view model's appearing (its
+        /// first one starts LoadDataAsync), and closing it is its disappearing and popping.
+        /// </summary>
+        private void UnirCicloVidaModeloVista()
+        {
+            Opened += (sender, e) => ModeloVista?.OnAppearing();
+            Closed += (sender, e) =>
+            {
+                ModeloVista?.OnDisappearing();
+                ModeloVista?.OnPopped();
+            };
         }
     }
 }

@@ -213,7 +213,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector
                 }
 
                 await UtilidadesDialogos.AlertaAsync(
-                    Traductor.Traducir(clave:"general.errorInterno")
+                    Traductor.Traducir(key:"general.errorInterno")
                 )!;
 
                 // After an unexpected load error the alert is shown first and then the popup is
@@ -248,7 +248,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector
                 catch (System.Exception e)
                 {
                     Log.e("Error al cerrar el Popup.", e);
-                    _ = UtilidadesDialogos.Toast(Traductor.Traducir(clave:"general.errorInterno"));
+                    _ = UtilidadesDialogos.Toast(Traductor.Traducir(key:"general.errorInterno"));
                 }
                 finally
                 {
