@@ -104,7 +104,7 @@ public class Galeria : Grid
                 if (plantilla.CreateContent() is View vista)
                 {
                     vista.BindingContext = item;
-                    Add(vista, indice % columnas, fila);
+                    this.Add(vista, indice % columnas, fila);
                 }
 
                 indice++;

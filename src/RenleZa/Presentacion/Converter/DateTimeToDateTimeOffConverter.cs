@@ -28,7 +28,7 @@ public class DateTimeToDateTimeOffConverter : IValueConverter {
             if (parameter != null) {
 
                 if (parameter is TimePicker timePicker)
-                    timeSpan = timePicker.Time;
+                    timeSpan = timePicker.Time ?? timeSpan;
             }
 
             return dv.Date.Add(timeSpan);

@@ -1,4 +1,5 @@
 using RenleZa.Presentacion.Vista;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Modelo.Atributos.Enumerado;

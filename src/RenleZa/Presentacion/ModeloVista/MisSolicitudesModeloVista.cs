@@ -102,7 +102,7 @@ public class MisSolicitudesModeloVista : BaseModeloVista
 		set => SetValue(ref _TituloPagina, value);
 	}
 
-	public ICommand CommandRefreshListaSolicitudes => new Command(delegate
+	public ICommand CommandRefreshListaSolicitudes => new Command(delegate ()
 	{
 		// Runs on a thread-pool thread and is not awaited, so the pull-to-refresh command returns
 		// at once.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommunityToolkit.Maui.Core.Extensions;
 using Controls.UserDialogs.Maui;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Componentes;

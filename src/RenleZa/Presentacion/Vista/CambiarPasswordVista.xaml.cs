@@ -24,7 +24,7 @@ namespace RenleZa.Presentacion.Vista
             // The source is the page's BindingContext, presumably the view model, so this property
             // follows the view model's PasswordNuevoCambiado; it stays at its default until that
             // value is set.
-            SetBinding(PasswordNuevoCambiadoProperty, nameof(PasswordNuevoCambiado));
+            this.SetBinding(PasswordNuevoCambiadoProperty, nameof(PasswordNuevoCambiado));
         }
 
         protected override void OnAppearing()

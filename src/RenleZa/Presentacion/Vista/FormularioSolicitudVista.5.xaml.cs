@@ -80,7 +80,7 @@ public partial class FormularioSolicitudVista : BaseContentPage<ModeloVista.Form
                     {
                         new Setter
                         {
-                            Property = Frame.IsVisibleProperty,
+                            Property = VisualElement.IsVisibleProperty,
                             Value = false
                         }
                     },
@@ -141,7 +141,7 @@ public partial class FormularioSolicitudVista : BaseContentPage<ModeloVista.Form
                     {
                         new Setter
                         {
-                            Property = Frame.IsVisibleProperty,
+                            Property = VisualElement.IsVisibleProperty,
                             Value = false
                         }
                     },
@@ -177,7 +177,7 @@ public partial class FormularioSolicitudVista : BaseContentPage<ModeloVista.Form
                     {
                         new Setter
                         {
-                            Property = Frame.IsVisibleProperty,
+                            Property = VisualElement.IsVisibleProperty,
                             Value = false
                         }
                     },

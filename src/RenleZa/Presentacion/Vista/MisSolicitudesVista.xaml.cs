@@ -46,8 +46,8 @@ public partial class MisSolicitudesVista : ContentPage
         // Binding with no Source resolves against BindingContext, so the page's own properties
         // mirror the view model properties of the same name; TwoWay lets the page push values
         // back.
-        SetBinding(FiltradoRequiereRecepcionarProperty, nameof(FiltradoRequiereRecepcionar));
-        SetBinding(MostrarToolbarItemFiltroRequiereRecepcionarProperty, nameof(MostrarToolbarItemFiltroRequiereRecepcionar));
+        this.SetBinding(FiltradoRequiereRecepcionarProperty, nameof(FiltradoRequiereRecepcionar));
+        this.SetBinding(MostrarToolbarItemFiltroRequiereRecepcionarProperty, nameof(MostrarToolbarItemFiltroRequiereRecepcionar));
         // Set after the bindings so both properties pick up the view model values as soon as the
         // context exists.
         BindingContext = ModeloVista;

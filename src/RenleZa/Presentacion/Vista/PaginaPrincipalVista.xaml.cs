@@ -32,7 +32,7 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
 
         ToolbarItems.Clear();
         // Binds to the view model property of the same name so the badge follows its unread count.
-        SetBinding(NumeroNotificacionesProperty, nameof(NumeroNotificaciones));
+        this.SetBinding(NumeroNotificacionesProperty, nameof(NumeroNotificaciones));
     }
     
     static void OnNumeroNotificacionesPropertyChanged(BindableObject bindable, object oldValue, object newValue)

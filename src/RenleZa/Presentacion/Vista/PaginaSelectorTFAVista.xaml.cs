@@ -36,8 +36,8 @@ public partial class PaginaSelectorTFAVista : BaseContentPage<PaginaSelectorTFAM
         // Binding the page's own properties to the view model keeps the chosen method and code in
         // sync, so callers read them here without touching the view model; the bindings resolve
         // against the page's binding context.
-        SetBinding(MetodoTFAProperty, nameof(PaginaSelectorTFAModeloVista.MetodoTFA));
-        SetBinding(CodigoTFAProperty, nameof(PaginaSelectorTFAModeloVista.CodigoTFA));
+        this.SetBinding(MetodoTFAProperty, nameof(PaginaSelectorTFAModeloVista.MetodoTFA));
+        this.SetBinding(CodigoTFAProperty, nameof(PaginaSelectorTFAModeloVista.CodigoTFA));
     }
 
     /// <summary>

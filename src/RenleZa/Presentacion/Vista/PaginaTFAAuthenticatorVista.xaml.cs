@@ -19,7 +19,7 @@ public partial class PaginaTFAAuthenticatorVista: BaseContentPage<PaginaTFAAuthe
         // The page-level property mirrors the view model's CodigoTFA two-way, so ObtenerCodigoTFA
         // returns what the entry holds; this binding needs the page's BindingContext set to that
         // view model.
-        SetBinding(CodigoTFAProperty, nameof(ModeloVista.CodigoTFA));
+        this.SetBinding(CodigoTFAProperty, nameof(ModeloVista.CodigoTFA));
     }
     
     protected override void OnAppearing()

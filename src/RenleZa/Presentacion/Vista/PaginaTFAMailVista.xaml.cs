@@ -30,7 +30,7 @@ public partial class PaginaTFAMailVista : BaseContentPage<PaginaTFAMailModeloVis
 
         // Binds the page's own CodigoTFA to the view model's CodigoTFA through the binding
         // context, so ObtenerCodigoTFA reads what the user typed.
-        SetBinding(CodigoTFAProperty, nameof(CodigoTFA));
+        this.SetBinding(CodigoTFAProperty, nameof(CodigoTFA));
     }
 
 

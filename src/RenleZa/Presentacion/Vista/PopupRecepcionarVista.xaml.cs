@@ -47,7 +47,7 @@ public partial class PopupRecepcionarVista : BasePopup<PopupRecepcionarModeloVis
         InitializeComponent();
         // Binds this property two-way to the model's RecepcionAceptada, so each toggle reaches the
         // model.
-        SetBinding(RecepcionAceptadaProperty, nameof(RecepcionAceptada));
+        this.SetBinding(RecepcionAceptadaProperty, nameof(RecepcionAceptada));
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace RenleZa.Presentacion.Vista
         public static BindableProperty ListaRegistrosLogsVaciaProperty = BindableProperty.Create(nameof(ListaRegistrosLogsVacia),
                                                                                                   typeof(bool),
                                                                                                   typeof(RegistroLogVista),
-                                                                                                  mode: BindingMode.OneWay,
+                                                                                                  defaultBindingMode: BindingMode.OneWay,
                                                                                                   propertyChanging: OnListaRegistrosLogsVaciaPropertyChanged);
 
         public bool ListaRegistrosLogsVacia
@@ -26,7 +26,7 @@ namespace RenleZa.Presentacion.Vista
         public static BindableProperty CargandoListaRegistrosLogsProperty = BindableProperty.Create(nameof(CargandoListaRegistrosLogs),
                                                                                                      typeof(bool),
                                                                                                      typeof(RegistroLogVista),
-                                                                                                     mode: BindingMode.OneWay,
+                                                                                                     defaultBindingMode: BindingMode.OneWay,
                                                                                                      propertyChanging: OnCargandoListaRegistrosLogsPropertyChanged);
 
         public bool CargandoListaRegistrosLogs
@@ -44,8 +44,8 @@ namespace RenleZa.Presentacion.Vista
             ToolbarItems.Clear();
             // The path names a view model property, so this mirrors the view model's flag into the
             // page and triggers the toolbar handler whenever it changes.
-            SetBinding(ListaRegistrosLogsVaciaProperty, nameof(ListaRegistrosLogsVacia));
-            SetBinding(CargandoListaRegistrosLogsProperty, nameof(CargandoListaRegistrosLogs));
+            this.SetBinding(ListaRegistrosLogsVaciaProperty, nameof(ListaRegistrosLogsVacia));
+            this.SetBinding(CargandoListaRegistrosLogsProperty, nameof(CargandoListaRegistrosLogs));
             // At this point the value may still be the default false, so a user with the
             // permission can see the upload button before the first load finishes.
             AnadirToolbarItemEnviarRegistroLog(ListaRegistrosLogsVacia);

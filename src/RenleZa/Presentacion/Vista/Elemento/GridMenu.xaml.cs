@@ -143,7 +143,7 @@ namespace RenleZa.Presentacion.Vista.Elemento
                             GridBotones.ScaleX = 0.8;
                             GridBotones.ScaleY = 0.8;
                             var x = GridBotones.Measure(WidthPantalla, HeightPantalla);
-                            var i = (x.Request.Height * (1-GridBotones.ScaleY))/2;
+                            var i = (x.Height * (1-GridBotones.ScaleY))/2;
                             GridBotones.TranslationY = i;
                         }
                     }
@@ -160,7 +160,7 @@ namespace RenleZa.Presentacion.Vista.Elemento
         {
             // The requested height of the button area is compared with the height of the main
             // page; a ratio above 0.7 counts as a small screen.
-            if (GridBotones.Measure(WidthPantalla, HeightPantalla).Request.Height / HeightPantalla > 0.7)
+            if (GridBotones.Measure(WidthPantalla, HeightPantalla).Height / HeightPantalla > 0.7)
             {
                 return true;
             }

@@ -248,7 +248,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector
                 catch (System.Exception e)
                 {
                     Log.e("Error al cerrar el Popup.", e);
-                    _ = UtilidadesDialogos.Toast(Traductor.Traducir(key:"general.errorInterno"));
+                    UtilidadesDialogos.Toast(Traductor.Traducir(key:"general.errorInterno"));
                 }
                 finally
                 {

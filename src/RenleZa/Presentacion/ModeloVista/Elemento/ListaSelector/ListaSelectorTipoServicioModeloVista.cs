@@ -243,7 +243,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector
                 catch (System.Exception e)
                 {
                     Log.e("Error al cerrar el Popup.", e);
-                    _ = UtilidadesDialogos.Toast(Traductor.Traducir(key:"general.errorInterno"));
+                    UtilidadesDialogos.Toast(Traductor.Traducir(key:"general.errorInterno"));
                 }
                 finally
                 {
@@ -304,7 +304,7 @@ namespace RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector
             }
             else
             {
-                _ = UtilidadesDialogos.Toast(Traductor.Traducir(key:"listaSelectorTipoServicio.error.consultaSinConexion"));
+                UtilidadesDialogos.Toast(Traductor.Traducir(key:"listaSelectorTipoServicio.error.consultaSinConexion"));
             }
 
             // The flags are cleared on every path, including no connection and a handled

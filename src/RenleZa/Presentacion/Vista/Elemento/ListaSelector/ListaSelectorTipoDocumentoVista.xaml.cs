@@ -1,4 +1,5 @@
 using CommunityToolkit.Maui.Views;
+using RenleZa.Presentacion.ModeloVista.Elemento.ListaSelector;
 
 namespace RenleZa.Presentacion.Vista.Elemento.ListaSelector;
 
