@@ -1,4 +1,5 @@
 using RenleZa.Presentacion.Vista;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Modelo.Atributos.Enumerado;
@@ -6,14 +7,12 @@ using RenleZa.Nucleo.Modelo.AtributosLibres;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Recursos;
 using RenleZa.Recursos.Diccionario;
-using RenleZa.Negocio.Dal;
 using RenleZa.Negocio.Servicio;
 using RenleZa.Negocio.Servicio.solciitudes2;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
 using RenleZa.Nucleo.Componentes;
-using RenleZa.Presentacion.Componente.Campos;
 using RenleZa.Presentacion.Vista.Elemento;
 using Constantes = RenleZa.Nucleo.Constantes;
 namespace RenleZa.Presentacion.ModeloVista;
@@ -57,6 +56,23 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         if (Operacion == OperacionFicha.Alta)
         {
             _ = UtilidadesPermisos.SolicitarPermisoLocalizacion();
+        }
+    }
+
+    /// <summary>
+    /// The service (Alta) or the request (Consulta) is loaded when the page first appears.
+    /// </summary>
+    public override async Task LoadDataAsync()
+    {
+        await base.LoadDataAsync();
+        MostrarCargando = true;
+        try
+        {
+            await CargarDatosFicha();
+        }
+        finally
+        {
+            MostrarCargando = false;
         }
     }
 
@@ -1070,7 +1086,7 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         ServicioQR servicioQR = new();
         try
         {
-            using UserDialogsLoadingScope upload = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
+            using var upload = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
             (Espacio inmueble, Zona zona, Objeto elemento) = await servicioQR.LeerQR(codigoQR);
 
             // Each scan replaces all three values. A scan that resolves only a building clears any
@@ -1095,7 +1111,7 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         if (imagenCarrousel is not null && imagenCarrousel.Imagen is not null)
         {
             // The viewer allows editing only in Alta or Modificacion.
-            await CarrouselImagenes.AbrirVisualizador(imagenCarrousel, Operacion == OperacionFicha.Alta || Operacion == OperacionFicha.Modificacion).SafeFireAndForget();
+            await CarrouselImagenes.AbrirVisualizador(imagenCarrousel, Operacion == OperacionFicha.Alta || Operacion == OperacionFicha.Modificacion).SafeFireAndForget(false);
         }
     }
 
