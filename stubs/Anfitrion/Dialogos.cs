@@ -2,7 +2,6 @@
 // or a dialog library opens, kept until the user answers them on the console.
 using System.Globalization;
 using System.Reflection;
-using System.Text;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
 
@@ -18,14 +17,8 @@ public sealed class Dialogo
     /// <summary>Takes the user's answer; false when it does not fit the dialog (the dialog stays open).</summary>
     public Func<string, bool> Responder { get; init; }
 
-    public override string ToString()
-    {
-        var texto = new StringBuilder($"{Tipo}: ");
-        texto.Append(string.Join(" - ", new[] { Titulo, Mensaje }.Where(t => !string.IsNullOrWhiteSpace(t))));
-        foreach (var boton in Botones)
-            texto.Append($"  [{boton}]");
-        return texto.ToString();
-    }
+    public override string ToString() =>
+        $"{Tipo}: {string.Join(" - ", new[] { Titulo, Mensaje }.Where(t => !string.IsNullOrWhiteSpace(t)))}{string.Concat(Botones.Select(b => $"  [{b}]"))}";
 }
 
 public static class Dialogos

@@ -153,44 +153,27 @@ public sealed class Dispositivo
         switch (verbo)
         {
             case "pulsar" or "tocar":
-                return Pulsar(resto);
+                return Usar(Leer().Buscar(resto, o => o.Pulsar != null), $"No hay nada que pulsar con el texto «{resto}» en pantalla.", o => o.Pulsar());
             case "escribir":
                 var (campo, texto) = Partir(resto, '=');
-                var destino = Leer().Buscar(campo, o => o.Escribir != null);
-                if (destino == null)
-                    return $"No hay ningún campo «{campo}» en pantalla.";
-                if (!destino.Activo || destino.Elemento is InputView { IsReadOnly: true })
-                    return $"El campo «{campo}» no admite escritura.";
-                destino.Escribir(texto);
-                return null;
+                return Usar(Leer().Buscar(campo, o => o.Escribir != null), $"No hay ningún campo «{campo}» en pantalla.", o => o.Escribir(texto));
             case "intro":
-                var entrada = Leer().Buscar(resto, o => o.Elemento is Entry or SearchBar or Editor);
-                if (entrada == null)
-                    return $"No hay ningún campo «{resto}» en pantalla.";
-                switch (entrada.Elemento)
-                {
-                    case Entry e: e.SendCompleted(); break;
-                    case SearchBar b: b.OnSearchButtonPressed(); break;
-                    case Editor e: e.SendCompleted(); break;
-                }
-                return null;
+                return Usar(Leer().Buscar(resto, o => o.Elemento is Entry or Editor), $"No hay ningún campo «{resto}» en pantalla.",
+                    o => { if (o.Elemento is Entry e) e.SendCompleted(); else ((Editor)o.Elemento).SendCompleted(); });
             case "elegir":
                 var (nombre, opcion) = resto.Contains('=') ? Partir(resto, '=') : ("", resto);
                 var lector = Leer();
-                var selector = nombre.Length > 0 ? lector.Buscar(nombre, o => o.Elegir != null) : lector.Objetivos.FirstOrDefault(o => o.Elegir != null);
-                if (selector == null)
-                    return $"No hay ningún selector «{nombre}» en pantalla.";
-                if (!selector.Activo)
-                    return "El selector está desactivado.";
-                return selector.Elegir(opcion) ? null : $"El selector no tiene la opción «{opcion}».";
+                string falta = null;
+                return Usar(nombre.Length > 0 ? lector.Buscar(nombre, o => o.Elegir != null) : lector.Objetivos.FirstOrDefault(o => o.Elegir != null),
+                    $"No hay ningún selector «{nombre}» en pantalla.", o => falta = o.Elegir(opcion) ? null : $"El selector no tiene la opción «{opcion}».") ?? falta;
             case "interruptor" or "marcar":
-                var interruptor = Leer().Buscar(resto, o => o.Tipo == "interruptor");
-                if (interruptor == null)
-                    return $"No hay ningún interruptor «{resto}» en pantalla.";
-                if (!interruptor.Activo)
-                    return $"«{resto}» está desactivado.";
-                interruptor.Pulsar();
-                return null;
+                return Usar(Leer().Buscar(resto, o => o.Tipo == "interruptor"), $"No hay ningún interruptor «{resto}» en pantalla.", o => o.Pulsar());
+            case "qr":
+                string leido = null;
+                return Usar(Leer().Objetivos.FirstOrDefault(o => o.Tipo == "cámara"), "No hay ninguna cámara leyendo códigos en pantalla.",
+                    o => leido = Complementos.EntregarQr(o.Elemento, resto) ? null : "La cámara no está leyendo ahora.") ?? leido;
+            case "refrescar":
+                return Usar(Leer().Objetivos.FirstOrDefault(o => o.Tipo == "refrescar"), "No hay ninguna lista que se pueda refrescar.", o => o.Pulsar());
             case "atras":
                 return Atras();
             case "menu":
@@ -210,17 +193,6 @@ public sealed class Dispositivo
                 return null;
             case "push":
                 return Complementos.EntregarPush(resto);
-            case "qr":
-                var camara = Leer().Objetivos.FirstOrDefault(o => o.Tipo == "cámara");
-                if (camara == null)
-                    return "No hay ninguna cámara leyendo códigos en pantalla.";
-                return Complementos.EntregarQr(camara.Elemento, resto) ? null : "La cámara no está leyendo ahora.";
-            case "refrescar":
-                var lista = Leer().Objetivos.FirstOrDefault(o => o.Tipo == "refrescar");
-                if (lista == null)
-                    return "No hay ninguna lista que se pueda refrescar.";
-                lista.Pulsar();
-                return null;
             case "dormir":
                 if (Dormido)
                     return "La aplicación ya está en segundo plano.";
@@ -255,14 +227,14 @@ public sealed class Dispositivo
         Dormido = true;
     }
 
-    string Pulsar(string nombre)
+    /// <summary>Acts on what was found: the message when nothing was, or it is disabled; else null.</summary>
+    static string Usar(Objetivo objetivo, string falta, Action<Objetivo> accion)
     {
-        var objetivo = Leer().Buscar(nombre, o => o.Pulsar != null);
         if (objetivo == null)
-            return $"No hay nada que pulsar con el texto «{nombre}» en pantalla.";
+            return falta;
         if (!objetivo.Activo)
-            return $"«{nombre}» está desactivado.";
-        objetivo.Pulsar();
+            return $"«{objetivo.Nombres.FirstOrDefault()}» está desactivado.";
+        accion(objetivo);
         return null;
     }
 

@@ -23,7 +23,7 @@ public sealed class Objetivo
     public Action Pulsar { get; init; }
     public Action<string> Escribir { get; init; }
     public Func<string, bool> Elegir { get; init; }
-    public bool Activo => Elemento is not VisualElement v || v.IsEnabled;
+    public bool Activo => Elemento is not VisualElement v || (v.IsEnabled && v is not InputView { IsReadOnly: true });
 }
 
 public sealed class LectorPantalla
@@ -152,86 +152,49 @@ public sealed class LectorPantalla
                     Linea(texto);
                 return;
             case Button boton:
-                string nombreBoton = Primero(boton.Text, Fuente(boton.ImageSource), boton.StyleId, boton.AutomationId) ?? "botón";
                 Texto(boton.Text);
-                Anadir("botón", boton, [boton.Text, Fuente(boton.ImageSource), boton.StyleId, boton.AutomationId], () =>
-                {
-                    var control = (IButtonController)boton;
-                    control.SendPressed();
-                    control.SendReleased();
-                    control.SendClicked();
-                });
-                Linea($"[{Una(nombreBoton)}]{desactivado}");
+                Boton(boton, "", boton.Text, Fuente(boton.ImageSource), boton.StyleId, boton.AutomationId);
                 return;
             case ImageButton botonImagen:
-                string nombreImagen = Primero(Fuente(botonImagen.Source), botonImagen.StyleId, botonImagen.AutomationId) ?? "imagen";
-                Anadir("botón", botonImagen, [Fuente(botonImagen.Source), botonImagen.StyleId, botonImagen.AutomationId], () =>
-                {
-                    var control = (IButtonController)botonImagen;
-                    control.SendPressed();
-                    control.SendReleased();
-                    control.SendClicked();
-                });
-                Linea($"[imagen: {nombreImagen}]{desactivado}");
+                Boton(botonImagen, "imagen: ", Fuente(botonImagen.Source), botonImagen.StyleId, botonImagen.AutomationId);
                 return;
             case Image imagen:
+                string[] nombresImagen = [Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId];
                 if (Tocable(imagen))
                 {
-                    string nombre = Primero(Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId) ?? "imagen";
-                    Anadir("imagen", imagen, [Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId], () => Tocar(imagen));
-                    Linea($"[imagen: {nombre}]{desactivado}");
+                    Anadir("imagen", imagen, nombresImagen, () => Tocar(imagen));
+                    Linea($"[imagen: {Primero(nombresImagen) ?? "imagen"}]{desactivado}");
                 }
                 return;
             case InputView campo:
-                var nombresCampo = Nombres(campo, campo.Placeholder);
-                string valor = campo is Entry { IsPassword: true } ? new string('*', campo.Text?.Length ?? 0) : Una(campo.Text);
-                Anadir("campo", campo, nombresCampo, escribir: t => Enfocado(campo, () => campo.Text = t));
-                Linea($"campo {Etiqueta(nombresCampo, "campo")} = \"{valor}\"{(campo.IsReadOnly ? " (solo lectura)" : desactivado)}");
+                Control("campo", campo, campo.Placeholder, $"\"{(campo is Entry { IsPassword: true } ? new string('*', campo.Text?.Length ?? 0) : Una(campo.Text))}\"",
+                    escribir: t => Enfocado(campo, () => campo.Text = t));
                 return;
             case Picker selector:
-                var nombresSelector = Nombres(selector, selector.Title);
                 var opciones = selector.Items.ToList();
-                Anadir("selector", selector, nombresSelector, elegir: opcion =>
-                {
-                    int indice = Coincidencia(opciones, opcion);
-                    if (indice < 0)
-                        return false;
-                    Enfocado(selector, () => selector.SelectedIndex = indice);
-                    return true;
-                });
                 string elegido = selector.SelectedIndex >= 0 && selector.SelectedIndex < opciones.Count ? opciones[selector.SelectedIndex] : "";
                 Texto(elegido);
-                Linea($"selector {Etiqueta(nombresSelector, "selector")} = \"{elegido}\"  (opciones: {string.Join(" | ", opciones.Take(12))}{(opciones.Count > 12 ? " ..." : "")}){desactivado}");
+                Control("selector", selector, selector.Title, $"\"{elegido}\"  (opciones: {string.Join(" | ", opciones.Take(12))}{(opciones.Count > 12 ? " ..." : "")})",
+                    elegir: opcion =>
+                    {
+                        int indice = Coincidencia(opciones, opcion);
+                        if (indice >= 0)
+                            Enfocado(selector, () => selector.SelectedIndex = indice);
+                        return indice >= 0;
+                    });
                 return;
             case DatePicker fecha:
-                var nombresFecha = Nombres(fecha, null);
-                Anadir("campo", fecha, nombresFecha, escribir: t => Enfocado(fecha, () => fecha.Date = DateTime.Parse(t, CultureInfo.GetCultureInfo("es-ES"))));
-                Linea($"fecha {Etiqueta(nombresFecha, "fecha")} = {fecha.Date:dd/MM/yyyy}{desactivado}");
+                Control("fecha", fecha, null, $"{fecha.Date:dd/MM/yyyy}",
+                    escribir: t => Enfocado(fecha, () => fecha.Date = DateTime.Parse(t, CultureInfo.GetCultureInfo("es-ES"))));
                 return;
             case TimePicker hora:
-                var nombresHora = Nombres(hora, null);
-                Anadir("campo", hora, nombresHora, escribir: t => Enfocado(hora, () => hora.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture)));
-                Linea($"hora {Etiqueta(nombresHora, "hora")} = {hora.Time:hh\\:mm}{desactivado}");
+                Control("hora", hora, null, $"{hora.Time:hh\\:mm}", escribir: t => Enfocado(hora, () => hora.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture)));
                 return;
             case Switch interruptor:
-                var nombresInterruptor = Nombres(interruptor, null, true);
-                Anadir("interruptor", interruptor, nombresInterruptor, () => interruptor.IsToggled = !interruptor.IsToggled);
-                Linea($"interruptor {Etiqueta(nombresInterruptor, "interruptor")} = {(interruptor.IsToggled ? "sí" : "no")}{desactivado}");
+                Control("interruptor", interruptor, null, interruptor.IsToggled ? "sí" : "no", () => interruptor.IsToggled = !interruptor.IsToggled);
                 return;
             case CheckBox casilla:
-                var nombresCasilla = Nombres(casilla, null, true);
-                Anadir("interruptor", casilla, nombresCasilla, () => casilla.IsChecked = !casilla.IsChecked);
-                Linea($"casilla {Etiqueta(nombresCasilla, "casilla")} = {(casilla.IsChecked ? "sí" : "no")}{desactivado}");
-                return;
-            case RadioButton radio:
-                string textoRadio = radio.Content?.ToString();
-                Anadir("interruptor", radio, [textoRadio, radio.StyleId, radio.AutomationId], () => radio.IsChecked = true);
-                Linea($"({(radio.IsChecked ? "x" : " ")}) {textoRadio}{desactivado}");
-                return;
-            case Slider deslizador:
-                var nombresDeslizador = Nombres(deslizador, null);
-                Anadir("campo", deslizador, nombresDeslizador, escribir: t => deslizador.Value = double.Parse(t, CultureInfo.InvariantCulture));
-                Linea($"valor {Etiqueta(nombresDeslizador, "valor")} = {deslizador.Value.ToString(CultureInfo.InvariantCulture)}");
+                Control("casilla", casilla, null, casilla.IsChecked ? "sí" : "no", () => casilla.IsChecked = !casilla.IsChecked);
                 return;
             case ActivityIndicator indicador:
                 if (indicador.IsRunning)
@@ -393,11 +356,6 @@ public sealed class LectorPantalla
                     Linea(texto.Detail);
                 Texto(texto.Detail);
                 break;
-            case SwitchCell interruptor:
-                Anadir("interruptor", interruptor, [interruptor.Text], () => interruptor.On = !interruptor.On);
-                Linea($"{interruptor.Text} = {(interruptor.On ? "sí" : "no")}");
-                Texto(interruptor.Text);
-                break;
             case View vista:
                 Vista(vista);
                 break;
@@ -415,12 +373,28 @@ public sealed class LectorPantalla
         textos = previos;
     }
 
-    List<string> Nombres(View vista, string propio, bool etiquetaDespues = false) =>
-        new[] { propio, string.IsNullOrWhiteSpace(propio) ? EtiquetaVecina(vista, etiquetaDespues) : null, vista.StyleId, vista.AutomationId }
-            .Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()).Distinct().ToList();
+    void Boton(VisualElement boton, string prefijo, params string[] nombres)
+    {
+        var control = (IButtonController)boton;
+        Anadir("botón", boton, nombres, () =>
+        {
+            control.SendPressed();
+            control.SendReleased();
+            control.SendClicked();
+        });
+        Linea($"[{prefijo}{Una(Primero(nombres) ?? "botón")}]{(boton.IsEnabled ? "" : " (desactivado)")}");
+    }
 
-    static string Etiqueta(List<string> nombres, string tipo) =>
-        nombres.Count == 0 ? "(sin nombre)" : nombres.Count == 1 ? $"«{nombres[0]}»" : $"«{nombres[0]}» ({string.Join(", ", nombres.Skip(1))})";
+    /// <summary>A field, selector or switch: named by its own text (placeholder, title) or the label beside it, x:Name, AutomationId.</summary>
+    void Control(string clase, View vista, string propio, string valor, Action pulsar = null, Action<string> escribir = null, Func<string, bool> elegir = null)
+    {
+        var nombres = new[] { propio, string.IsNullOrWhiteSpace(propio) ? EtiquetaVecina(vista, pulsar != null) : null, vista.StyleId, vista.AutomationId }
+            .Where(n => !string.IsNullOrWhiteSpace(n)).Select(n => n.Trim()).Distinct().ToList();
+        Anadir(pulsar != null ? "interruptor" : escribir != null ? "campo" : "selector", vista, nombres, pulsar, escribir, elegir);
+        string etiqueta = nombres.Count == 0 ? "(sin nombre)" : $"«{nombres[0]}»" + (nombres.Count > 1 ? $" ({string.Join(", ", nombres.Skip(1))})" : "");
+        string estado = vista is InputView { IsReadOnly: true } ? " (solo lectura)" : vista.IsEnabled ? "" : " (desactivado)";
+        Linea($"{clase} {etiqueta} = {valor}{estado}");
+    }
 
     /// <summary>The text of the label just before (or after, for switches) the element in its layout.</summary>
     static string EtiquetaVecina(View vista, bool despues)

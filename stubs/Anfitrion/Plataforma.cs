@@ -49,7 +49,6 @@ public static class Plataforma
         Fijar(typeof(Email), "SetDefault", externos);
         Fijar(typeof(PhoneDialer), "SetDefault", externos);
         Fijar(typeof(Clipboard), "SetDefault", externos);
-        Fijar(typeof(Browser), "SetDefault", externos);
         Fijar(typeof(MediaPicker), "SetDefault", new SelectorArchivos());
         Fijar(typeof(FilePicker), "SetDefault", new SelectorArchivos());
         Fijar(typeof(Geolocation), "SetDefault", new Geolocalizacion());
@@ -101,45 +100,37 @@ public static class Plataforma
             File.Move(ruta + ".tmp", ruta, true);
         }
 
-        public bool ContainsKey(string key, string sharedName = null)
-        {
-            lock (grupos) return Grupo(sharedName).ContainsKey(key);
-        }
-
-        public void Remove(string key, string sharedName = null)
-        {
-            lock (grupos) { Grupo(sharedName).Remove(key); Guardar(); }
-        }
-
-        public void Clear(string sharedName = null)
-        {
-            lock (grupos) { Grupo(sharedName).Clear(); Guardar(); }
-        }
-
-        public void Set<T>(string key, T value, string sharedName = null)
+        T Con<T>(Func<Dictionary<string, string>, T> accion, string sharedName, bool guardar = true)
         {
             lock (grupos)
             {
-                if (value == null)
-                    Grupo(sharedName).Remove(key);
-                else
-                    Grupo(sharedName)[key] = value switch
-                    {
-                        DateTime fecha => fecha.ToBinary().ToString(CultureInfo.InvariantCulture),
-                        DateTimeOffset fecha => fecha.ToString("O", CultureInfo.InvariantCulture),
-                        IFormattable valor => valor.ToString(null, CultureInfo.InvariantCulture),
-                        _ => value.ToString()
-                    };
-                Guardar();
+                T resultado = accion(Grupo(sharedName));
+                if (guardar)
+                    Guardar();
+                return resultado;
             }
         }
 
+        public bool ContainsKey(string key, string sharedName = null) => Con(g => g.ContainsKey(key), sharedName, false);
+        public void Remove(string key, string sharedName = null) => Con(g => g.Remove(key), sharedName);
+        public void Clear(string sharedName = null) => Con(g => { g.Clear(); return 0; }, sharedName);
+
+        public void Set<T>(string key, T value, string sharedName = null) =>
+            Con(g => value == null ? g.Remove(key) : (g[key] = Texto(value)) != null, sharedName);
+
+        static string Texto(object valor) => valor switch
+        {
+            DateTime fecha => fecha.ToBinary().ToString(CultureInfo.InvariantCulture),
+            DateTimeOffset fecha => fecha.ToString("O", CultureInfo.InvariantCulture),
+            IFormattable formato => formato.ToString(null, CultureInfo.InvariantCulture),
+            _ => valor.ToString()
+        };
+
         public T Get<T>(string key, T defaultValue, string sharedName = null)
         {
-            string texto;
-            lock (grupos)
-                if (!Grupo(sharedName).TryGetValue(key, out texto))
-                    return defaultValue;
+            string texto = Con(g => g.GetValueOrDefault(key), sharedName, false);
+            if (texto == null)
+                return defaultValue;
             object valor = typeof(T) == typeof(DateTime) ? DateTime.FromBinary(long.Parse(texto, CultureInfo.InvariantCulture))
                 : typeof(T) == typeof(DateTimeOffset) ? DateTimeOffset.Parse(texto, CultureInfo.InvariantCulture)
                 : typeof(T) == typeof(string) ? texto
@@ -202,7 +193,7 @@ public static class Plataforma
     }
 
     /// <summary>What leaves the app for another one: printed instead.</summary>
-    sealed class Externos : ILauncher, IEmail, IPhoneDialer, IClipboard, IBrowser
+    sealed class Externos : ILauncher, IEmail, IPhoneDialer, IClipboard
     {
         string portapapeles;
 
@@ -210,7 +201,6 @@ public static class Plataforma
         public Task<bool> OpenAsync(Uri uri) { Avisar($"[abrir] {uri}"); return Task.FromResult(true); }
         public Task<bool> OpenAsync(OpenFileRequest request) { Avisar($"[abrir archivo] {request.File?.FullPath}"); return Task.FromResult(true); }
         public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
-        public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options) => OpenAsync(uri);
 
         public bool IsComposeSupported => true;
         public Task ComposeAsync(EmailMessage message)
