@@ -73,7 +73,7 @@ public sealed class BucleUI : SynchronizationContext, IDispatcher, IDispatcherPr
 
     /// <summary>
     /// Waits until the app has settled: nothing queued, no async void method and no HTTP request still running
-    /// (unless something waits for the user), for a short quiet spell. False when the maximum passed first.
+    /// (unless something waits for the user), no thread pool work, for a short quiet spell. False when the maximum passed first.
     /// </summary>
     public bool Esperar(TimeSpan maximo, Func<bool> esperaAlUsuario)
     {
@@ -81,14 +81,17 @@ public sealed class BucleUI : SynchronizationContext, IDispatcher, IDispatcherPr
             throw new InvalidOperationException("Esperar no puede llamarse desde el hilo de la interfaz.");
         var reloj = Stopwatch.StartNew();
         int quietos = 0;
+        long hechos = -1;
         while (reloj.Elapsed < maximo)
         {
-            bool quieto = Volatile.Read(ref pendientes) == 0
+            // Work on the thread pool (continuations that do not come back to this thread) counts too.
+            bool quieto = Volatile.Read(ref pendientes) == 0 && ThreadPool.PendingWorkItemCount == 0 && hechos == ThreadPool.CompletedWorkItemCount
                 && ((Volatile.Read(ref operaciones) <= 0 && Volatile.Read(ref peticiones) <= 0) || Invocar(esperaAlUsuario));
+            hechos = ThreadPool.CompletedWorkItemCount;
             quietos = quieto ? quietos + 1 : 0;
             if (quietos >= 4)
                 return true;
-            Thread.Sleep(15);
+            Thread.Sleep(20);
         }
         return false;
     }
