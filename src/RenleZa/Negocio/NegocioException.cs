@@ -10,15 +10,15 @@ namespace RenleZa.Negocio
     /// </summary>
     public class NegocioException : ElneTia
     {
-        public NegocioException() : base(ruta: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
+        public NegocioException() : base(null, sourceFilePath: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
         {
         }
 
-        public NegocioException(string message) : base(message, ruta: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
+        public NegocioException(string message) : base(message, sourceFilePath: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
         {
         }
 
-        public NegocioException(string message, Exception inner) : base(message, inner, ruta: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
+        public NegocioException(string message, Exception inner) : base(message, inner, sourceFilePath: "C:\\proyectos\\OT\\RenleZa\\Negocio\\NegocioException.cs")
         {
         }
     }

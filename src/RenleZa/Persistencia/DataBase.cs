@@ -119,7 +119,7 @@ namespace RenleZa.Persistencia
                 // Checked on every access, so a disabled database raises BaseDatosException
                 // instead of reaching the null Lazy field.
                 if (!Ajustes.BDActivada)
-                    throw new BaseDatosException(Diccionario.Traductor.Traducir("baseDatos.error.baseDatosNoActivada"));
+                    throw new BaseDatosException(Traductor.Traducir("baseDatos.error.baseDatosNoActivada"));
 
                 lock (ConexionAsyncLock)
                 {
@@ -138,7 +138,7 @@ namespace RenleZa.Persistencia
             get
             {
                 if (!Ajustes.BDActivada)
-                    throw new BaseDatosException(Diccionario.Traductor.Traducir("baseDatos.error.baseDatosNoActivada"));
+                    throw new BaseDatosException(Traductor.Traducir("baseDatos.error.baseDatosNoActivada"));
 
                 // lock is thread safe
                 lock (ConexionLock)

@@ -287,11 +287,11 @@ namespace RenleZa.Negocio.Servicio
             if (string.IsNullOrWhiteSpace(pathArchivo))
             {
                 documento.Path = null;
-                await basDatosDocumento.ActualizarPathYReferencia(idDocumento: documento.Id, idApp: documento.IdApp, path: null, referencia: null);
+                await basDatosDocumento.ActualizarPathYReferencia(id: documento.Id, idApp: documento.IdApp, path: null, referencia: null);
             }
             else
             {
-                string referenciaImagen = UtilidadesArchivos.ObtenerNombreSinExtension(path: pathArchivo);
+                string referenciaImagen = UtilidadesArchivos.ObtenerNombreSinExtension(nombre: pathArchivo);
 
                 //Si la app está activada se elimina todas las referencias del path del documento.
                 if (Ajustes.BDActivada)
@@ -302,7 +302,7 @@ namespace RenleZa.Negocio.Servicio
                 }
 
                 documento.Path = pathArchivo;
-                await basDatosDocumento.ActualizarPathYReferencia(idDocumento: documento.Id, idApp: documento.IdApp, path: pathArchivo, referencia: referenciaImagen);
+                await basDatosDocumento.ActualizarPathYReferencia(id: documento.Id, idApp: documento.IdApp, path: pathArchivo, referencia: referenciaImagen);
             }
         }
         

@@ -11,6 +11,10 @@ public class ElneTia : Exception
     public string SourceFilePath;
     public string MemberName;
 
+    public ElneTia() : base()
+    {
+    }
+
     /// <summary>
     /// The compiler fills in the caller attributes at the construction site, so they record the
     /// file and member that created the exception unless passed explicitly.

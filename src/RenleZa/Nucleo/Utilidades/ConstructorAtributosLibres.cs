@@ -145,7 +145,7 @@ namespace RenleZa.Nucleo.Utilidades
                 vistaAtributoLibre.SetColumn(atributo, 1);
                 vistaAtributoLibre.SetRow(atributo, 0);
             }
-            vistaAtributoLibre.AddFocusAtributoAVistaAtributo(atributo);
+            UtilidadesPresentacion.AddFocusAtributoAVistaAtributo(vistaAtributoLibre, atributo);
             if (!string.IsNullOrEmpty(nombreAtributoValor))
             {
                 // The value-changed listener is hooked only when a property name is given. It
@@ -216,7 +216,7 @@ namespace RenleZa.Nucleo.Utilidades
                 // asterisk marks them.
                 if (atributo is not CheckBox)
                 {
-                    atributo.SubscribirNotificacionCampoObligatorio<T>();
+                    UtilidadesPresentacion.SubscribirNotificacionCampoObligatorio<T>(atributo);
                 }
             }
             else
@@ -224,7 +224,7 @@ namespace RenleZa.Nucleo.Utilidades
                 tag.Text = atributoLibre.Etiqueta;
                 if (atributo is not CheckBox)
                 {
-                    atributo.UnSubscribirNotificacionCampoObligatorio<T>();
+                    UtilidadesPresentacion.UnSubscribirNotificacionCampoObligatorio<T>(atributo);
                 }
             }
 

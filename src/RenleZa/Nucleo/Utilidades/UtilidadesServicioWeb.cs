@@ -120,7 +120,7 @@ namespace RenleZa.Nucleo.Utilidades
 
             try
             {
-                var clienteRestClient = new RestClient(new RestClientOptions(urlDominio) { ThrowOnAnyError = false, MaxTimeout = 5000 });
+                var clienteRestClient = new RestClient(new RestClientOptions(urlDominio) { ThrowOnAnyError = false, Timeout = TimeSpan.FromMilliseconds(5000) });
 
                 RestRequest request = null;
                 request = new RestRequest()

@@ -108,7 +108,7 @@ namespace RenleZa.Persistencia.BaseDatos
             // This version only inserts and opens no transaction of its own, unlike GuardarTodo,
             // which inserts or updates.
             var listaDaos = listaTipoHoras?.Select(TipoHora => TipoHoraDAO.Parse(TipoHora)).ToList();
-            await ConexionAsync.InsertAllAsync(listaDaos);
+            await DataBase.ConexionAsync.InsertAllAsync(listaDaos);
         }
 
         public async Task EliminarAsync(TipoHora tipoHora)

@@ -176,7 +176,7 @@ public partial class FormularioSolicitudVista : BaseContentPage<FormularioSolici
                 // A new request only shows a subset: on newer Renrotix versions just the attributes of
                 // the tab referenced as SOLICITUD_SOLAPA1, otherwise only attributes that belong
                 // to a named group.
-                if (Operacion == OperacionFicha.Nuevo)
+                if (Operacion == OperacionFicha.Alta)
                 {
                     if (UtilidadesSeguridad.ComprobarVersionRenrotixMayorIgual(Ajustes.VersionRenrotix, Constantes.VERSION_RENROTIX_12_6))
                     {

@@ -1,3 +1,5 @@
+using RestSharp;
+
 namespace RenleZa.ServicioWeb.Servicio
 {
     /// <summary>
@@ -130,7 +132,7 @@ namespace RenleZa.ServicioWeb.Servicio
 
             // A new client is built for each call, so options such as the authenticator and
             // timeout never leak between calls.
-            RestSharp.RestClient client = new(options, configureHeaders: null, configureSerialization: null);
+            RestSharp.RestClient client = new(options, configureDefaultHeaders: null, configureSerialization: null);
 
             //añadimos parámetros a la cabecera
             request.AddHeader(HEADER_PARAM_MODULO, Nucleo.Ajustes.NombreModulo);

@@ -90,13 +90,13 @@ namespace RenleZa.ServicioWeb.Servicio
                 {
                     // The encrypted LocalPath of the server URL becomes Token, so it must be set
                     // before the request below is sent.
-                    Componentes.Encriptador.Encriptar(new Uri(urlServidor).LocalPath, out string encriptado);
+                    Nucleo.Componentes.Encriptador.Encriptar(new Uri(urlServidor).LocalPath, out string encriptado);
                     Token = encriptado;
                 }
             }
             else
             {
-                Componentes.Encriptador.Encriptar(new Uri(urlServidor).LocalPath, out string encriptado);
+                Nucleo.Componentes.Encriptador.Encriptar(new Uri(urlServidor).LocalPath, out string encriptado);
                 Token = encriptado;
             }
 

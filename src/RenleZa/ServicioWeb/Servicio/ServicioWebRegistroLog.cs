@@ -51,7 +51,7 @@ namespace RenleZa.ServicioWeb.Servicio
 
             // Date and TimeSpan converters are passed so the "fecha" value is written in the
             // format the server expects rather than the serializer default.
-            JsonConverter[] jsonConverters = new[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
+            JsonConverter[] jsonConverters = new JsonConverter[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
 
             await EjecutarLlamadaAsync(url, RestSharp.Method.Post, listaRegistrosUpload, jsonConverters);
         }
@@ -81,7 +81,7 @@ namespace RenleZa.ServicioWeb.Servicio
                 };
             listaRegistrosUpload.Add(dictRegistro);
 
-            JsonConverter[] jsonConverters = new[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
+            JsonConverter[] jsonConverters = new JsonConverter[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
 
             await EjecutarLlamadaAsync(url, RestSharp.Method.Post, listaRegistrosUpload, jsonConverters);
         }

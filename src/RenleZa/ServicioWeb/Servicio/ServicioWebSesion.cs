@@ -226,7 +226,7 @@ namespace RenleZa.ServicioWeb.Servicio
                         jsonParametros.Add("validacion_tfa", jsonValidacionTFA);
                     }
 
-                    JsonConverter[] jsonConverters = new[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
+                    JsonConverter[] jsonConverters = new JsonConverter[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
 
                     // The response body is deserialised with the same converters used for the
                     // request so that session dates round-trip in the same format.
@@ -278,7 +278,7 @@ namespace RenleZa.ServicioWeb.Servicio
                         { "actualizarSesiones", actualizarSesion }
                     };
 
-                    JsonConverter[] jsonConverters = new[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
+                    JsonConverter[] jsonConverters = new JsonConverter[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
 
                     RestResponse respuesta = await EjecutarLlamadaAsync(url, Method.Post, jsonParametros, jsonConverters);
                     return new ConversorJson(jsonConverters).FromJson<SesionJson>(respuesta.Content).ToObject();

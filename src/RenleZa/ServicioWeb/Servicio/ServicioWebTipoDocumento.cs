@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.ServicioWeb.ModeloJson;

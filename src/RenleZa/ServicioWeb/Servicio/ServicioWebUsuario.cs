@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.ServicioWeb.ModeloJson;

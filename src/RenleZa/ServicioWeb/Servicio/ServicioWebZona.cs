@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.ServicioWeb.ModeloJson;

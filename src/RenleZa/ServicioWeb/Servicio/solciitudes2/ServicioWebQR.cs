@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using System.Web;
+using RenleZa.Nucleo;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Recursos.Diccionario;
 using RenleZa.ServicioWeb.ModeloJson;
