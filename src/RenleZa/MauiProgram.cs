@@ -57,6 +57,15 @@ public static class MauiProgram
 #endif
 			});
 
+#if ANDROID
+		builder.Services.AddSingleton<IToolbarItemBadgeService, ToolbarItemBadgeServiceAndroid>();
+		builder.Services.AddSingleton<IAlertaDialog, AlertaDialogAndroid>();
+		builder.Services.AddSingleton<IUtilidadesPlataformas, UtilidadesPlataformasAndroid>();
+#else
+		builder.Services.AddSingleton<IToolbarItemBadgeService, ToolbarItemBadgeServiceComun>();
+		builder.Services.AddSingleton<IUtilidadesPlataformas, UtilidadesPlataformasComun>();
+#endif
+
 		return builder.Build();
 	}
 }
