@@ -8,12 +8,12 @@ public static class RutasSso
 {
     public static void Mapear(Rutas r)
     {
-        r.Map("GET", "/sso/auth", p => Formulario(p, null), sesion: false);
-        r.Map("POST", "/sso/auth", Autorizar, sesion: false);
-        r.Map("GET,POST", "/sso/userinfo", p =>
+        r.Map("GET", "/sso/protocol/openid-connect/auth", p => Formulario(p, null), sesion: false);
+        r.Map("POST", "/sso/protocol/openid-connect/auth", Autorizar, sesion: false);
+        r.Map("GET,POST", "/sso/protocol/openid-connect/userinfo", p =>
             Seguridad.LeerJwt(p.Ctx.Request.Headers.Authorization.ToString().Split(' ')[^1], p.Estado.ClaveSso) is { } claims
                 ? Json(claims) : Fallo(401, null, "Token de acceso no válido"), sesion: false);
-        r.Map("GET,POST", "/sso/logout", Salir, sesion: false);
+        r.Map("GET,POST", "/sso/protocol/openid-connect/logout", Salir, sesion: false);
     }
 
     static string? Campo(Peticion p, string clave) =>
