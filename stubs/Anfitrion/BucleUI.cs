@@ -50,20 +50,22 @@ public sealed class BucleUI : SynchronizationContext, IDispatcher, IDispatcherPr
     public override void OperationCompleted() => Interlocked.Decrement(ref operaciones);
 
     /// <summary>Runs the function on the UI thread and returns its result (inline when already there).</summary>
-    public T Invocar<T>(Func<T> funcion)
+    /// <exception cref="TimeoutException">The UI thread stayed busy longer than the limit.</exception>
+    public T Invocar<T>(Func<T> funcion, TimeSpan? limite = null)
     {
         if (EsHiloUI)
             return funcion();
         T resultado = default;
         Exception error = null;
-        using var hecho = new ManualResetEventSlim();
+        var hecho = new ManualResetEventSlim();
         Post(_ =>
         {
             try { resultado = funcion(); }
             catch (Exception e) { error = e; }
             finally { hecho.Set(); }
         }, null);
-        hecho.Wait();
+        if (!hecho.Wait(limite ?? Timeout.InfiniteTimeSpan))
+            throw new TimeoutException("La aplicación no responde: su hilo de interfaz sigue ocupado.");
         if (error != null)
             System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
         return resultado;

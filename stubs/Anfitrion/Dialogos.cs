@@ -47,6 +47,12 @@ public static class Dialogos
         return true;
     }
 
+    public static void Limpiar()
+    {
+        lock (abiertos) abiertos.Clear();
+        OcultarCargando();
+    }
+
     public static IDisposable MostrarCargando(string texto)
     {
         texto = string.IsNullOrWhiteSpace(texto) ? "..." : texto;

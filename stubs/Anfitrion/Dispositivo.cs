@@ -53,6 +53,11 @@ public sealed class Dispositivo
     public static Dispositivo Iniciar(string carpetaDatos = null, Location posicion = null)
     {
         Plataforma.Instalar(carpetaDatos ?? Path.Combine(AppContext.BaseDirectory, "datos"), posicion);
+        // Nothing of an app started before in this process stays on screen.
+        Plataforma.Avisos.Clear();
+        Dialogos.Limpiar();
+        while (Complementos.Popups().Count > 0)
+            Complementos.Popups()[^1].Close(null);
         var dispositivo = new Dispositivo();
         dispositivo.bucle.Invocar(dispositivo.Arrancar);
         dispositivo.Esperar();
@@ -102,7 +107,8 @@ public sealed class Dispositivo
         if (LectorPantalla.Normal(verbo) == "esperar")
             Thread.Sleep(TimeSpan.FromSeconds(double.TryParse(resto, out double segundos) ? segundos : 1));
         string mensaje;
-        try { mensaje = bucle.Invocar(() => Orden(LectorPantalla.Normal(verbo), resto)); }
+        try { mensaje = bucle.Invocar(() => Orden(LectorPantalla.Normal(verbo), resto), EsperaMaxima); }
+        catch (TimeoutException e) { return e.Message; }
         catch (Exception e)
         {
             Registrar(e);
