@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
-using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui;
@@ -133,7 +132,7 @@ public sealed class LectorPantalla
 
     void Vista(Element elemento)
     {
-        if (elemento is VisualElement visual && !visual.IsVisible)
+        if (elemento is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0))
             return;
         string desactivado = elemento is VisualElement { IsEnabled: false } ? " (desactivado)" : "";
         switch (elemento)
@@ -419,29 +418,13 @@ public sealed class LectorPantalla
         finally { ((IView)elemento).IsFocused = false; }
     }
 
-    static ICommand Comando(Behavior comportamiento)
-    {
-        var tipo = comportamiento.GetType();
-        var evento = tipo.GetProperty("EventName")?.GetValue(comportamiento) as string;
-        if (evento != null && !evento.Contains("Tap", StringComparison.OrdinalIgnoreCase))
-            return null;
-        return tipo.GetProperty("Command")?.GetValue(comportamiento) as ICommand;
-    }
-
-    public static bool Tocable(View vista) =>
-        vista.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || vista.Behaviors.Any(b => Comando(b) != null);
+    /// <summary>A view reacts to a touch through its tap gesture recognizers (behaviours that make views tappable add one).</summary>
+    public static bool Tocable(View vista) => vista.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
     public static void Tocar(View vista)
     {
         foreach (var toque in vista.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
             enviarToque.Invoke(toque, [vista, null]);
-        foreach (var comportamiento in vista.Behaviors.ToList())
-        {
-            var comando = Comando(comportamiento);
-            var parametro = comportamiento.GetType().GetProperty("CommandParameter")?.GetValue(comportamiento);
-            if (comando?.CanExecute(parametro) == true)
-                comando.Execute(parametro);
-        }
     }
 
     static string Fuente(ImageSource fuente) => fuente switch

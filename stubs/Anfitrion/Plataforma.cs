@@ -42,7 +42,14 @@ public static class Plataforma
         Fijar(typeof(AppInfo), "SetCurrent", new InfoApp());
         Fijar(typeof(DeviceInfo), "SetCurrent", new InfoDispositivo());
         Fijar(typeof(DeviceDisplay), "SetCurrent", new Pantalla());
-        Fijar(typeof(FileSystem), "SetCurrent", new SistemaArchivos(CarpetaDatos));
+        var sistemaArchivos = new SistemaArchivos(CarpetaDatos);
+        Fijar(typeof(FileSystem), "SetCurrent", sistemaArchivos);
+        // As .NET on Android: HOME and the documents folder are the app's files folder, TMPDIR its cache.
+        Environment.SetEnvironmentVariable("HOME", sistemaArchivos.AppDataDirectory);
+        Environment.SetEnvironmentVariable("TMPDIR", sistemaArchivos.CacheDirectory);
+        string configuracion = Directory.CreateDirectory(Path.Combine(CarpetaDatos, "config")).FullName;
+        File.WriteAllText(Path.Combine(configuracion, "user-dirs.dirs"), $"XDG_DOCUMENTS_DIR=\"{sistemaArchivos.AppDataDirectory}\"\n");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configuracion);
         Fijar(typeof(Connectivity), "SetCurrent", new Conectividad());
         var externos = new Externos();
         Fijar(typeof(Launcher), "SetDefault", externos);
