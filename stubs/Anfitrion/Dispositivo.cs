@@ -105,7 +105,7 @@ public sealed class Dispositivo
             return "La aplicación está cerrada.";
         var (verbo, resto) = Partir(orden, ' ');
         if (LectorPantalla.Normal(verbo) == "esperar")
-            Thread.Sleep(TimeSpan.FromSeconds(double.TryParse(resto, out double segundos) ? segundos : 1));
+            Thread.Sleep(TimeSpan.FromSeconds(double.TryParse(resto, System.Globalization.CultureInfo.InvariantCulture, out double segundos) ? segundos : 1));
         string mensaje;
         try { mensaje = bucle.Invocar(() => Orden(LectorPantalla.Normal(verbo), resto), EsperaMaxima); }
         catch (TimeoutException e) { return e.Message; }
