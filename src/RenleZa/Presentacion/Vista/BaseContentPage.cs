@@ -61,11 +61,7 @@ public abstract class BaseContentPage : BaseContentPageBase
 
         try
         {
-            // Runtime types are used, so a derived argument matches only a constructor declared
-            // with that exact type or a wider one. A null argument leaves a null type in the
-            // array, and GetConstructor then throws ArgumentNullException.
-            Type[] tiposParametros = parametros.Select(p => p?.GetType()).ToArray(); // Obtiene los tipos de los parámetros
-            object modeloVista = TipoModeloVista.GetConstructor(tiposParametros).Invoke(parametros);
+            object modeloVista = BuscadorConstructor.Buscar(TipoModeloVista, parametros).Invoke(parametros);
             BindingContext = modeloVista;
         }
         catch (Exception e)
@@ -141,12 +137,10 @@ public abstract class BaseContentPage<T> : BaseContentPageBase where T : ModeloV
         try
         {
             Type[] tiposParametros = parametros.Select(p => p?.GetType()).ToArray();
-            var constructor = typeof(T).GetConstructor(tiposParametros);
+            var constructor = BuscadorConstructor.Buscar(typeof(T), parametros);
             if (constructor == null)
             {
-                // A null argument never reaches this message, because GetConstructor has already
-                // thrown on the null type.
-                throw new Exception($"No se ha encontrado el constructor para la clase {typeof(T)} para los tipos siguientes {{{string.Join(",", tiposParametros.Select(t => t.FullName))}}}");
+                throw new Exception($"No se ha encontrado el constructor para la clase {typeof(T)} para los tipos siguientes {{{string.Join(",", tiposParametros.Select(t => t?.FullName))}}}");
             }
             T modeloVista = (T)constructor.Invoke(parametros);
             BindingContext = modeloVista;

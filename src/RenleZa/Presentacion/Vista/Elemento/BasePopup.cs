@@ -121,10 +121,7 @@ namespace RenleZa.Presentacion.Vista.Elemento
         {
             try
             {
-                // A null argument yields a null type, which GetConstructor rejects, so every
-                // parameter must be non-null.
-                var types = parametros.Select(p => p?.GetType()).ToArray();
-                var constructor = typeof(T).GetConstructor(types);
+                var constructor = BuscadorConstructor.Buscar(typeof(T), parametros);
                 var instance = (T)constructor.Invoke(parametros);
                 this.BindingContext = instance;
                 UnirCicloVidaModeloVista();
