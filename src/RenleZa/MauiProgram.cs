@@ -49,11 +49,22 @@ public static class MauiProgram
 			})
 			.ConfigureMauiHandlers(handlers =>
 			{	
+#if ANDROID
 				handlers.AddHandler(typeof(EntryWithoutBorders), typeof(EntryWithoutBordersRender));
 				handlers.AddHandler(typeof(CustomEntry), typeof(CustomEntryRender));
 				handlers.AddHandler(typeof(EditorWithoutBorders), typeof(EditorWithoutBordersRender));
 				handlers.AddHandler(typeof(PickerWithoutBorders), typeof(PickerWithoutBordersRenderer));
+#endif
 			});
+
+#if ANDROID
+		builder.Services.AddSingleton<IToolbarItemBadgeService, ToolbarItemBadgeServiceAndroid>();
+		builder.Services.AddSingleton<IAlertaDialog, AlertaDialogAndroid>();
+		builder.Services.AddSingleton<IUtilidadesPlataformas, UtilidadesPlataformasAndroid>();
+#else
+		builder.Services.AddSingleton<IToolbarItemBadgeService, ToolbarItemBadgeServiceComun>();
+		builder.Services.AddSingleton<IUtilidadesPlataformas, UtilidadesPlataformasComun>();
+#endif
 
 		return builder.Build();
 	}
