@@ -224,6 +224,13 @@ public sealed class LectorPantalla
             textos = [];
             int inicio = lineas.Count;
             Hijos(elemento);
+            // A zone that shows only a picture is named by it.
+            if (lineas.Count == inicio && PrimeraImagen(zona) is Image imagen)
+            {
+                string nombreImagen = Primero(Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId) ?? "imagen";
+                Texto(nombreImagen);
+                Linea(nombreImagen == "imagen" ? "imagen" : $"imagen: {nombreImagen}");
+            }
             if (lineas.Count > inicio)
                 lineas[inicio] = $"{new string(' ', sangria * 2)}[» {lineas[inicio].TrimStart()}]";
             Anadir("zona", zona, textos.Prepend(zona.AutomationId).Prepend(zona.StyleId), () => Tocar(zona));
@@ -233,6 +240,14 @@ public sealed class LectorPantalla
         }
         Hijos(elemento);
     }
+
+    /// <summary>The first visible image inside the element (itself included).</summary>
+    static Image PrimeraImagen(Element elemento) => elemento switch
+    {
+        VisualElement { IsVisible: false } or VisualElement { Opacity: <= 0 } => null,
+        Image imagen => imagen,
+        _ => ((IVisualTreeElement)elemento).GetVisualChildren().OfType<Element>().Select(PrimeraImagen).FirstOrDefault(i => i != null)
+    };
 
     void Hijos(Element elemento)
     {

@@ -108,8 +108,7 @@ public class ControlMultimedia{
     /// <param name="compressionQuality">Calidad a configurar para la compresión.</param>
     public void ResizeImage(string sourcePath, string destinationPath, int maxWidth, int compressionQuality)
     {
-        using var inputStream = File.OpenRead(sourcePath);
-        using var original = SKBitmap.Decode(inputStream);
+        using var original = SKBitmap.Decode(sourcePath);
 
         // Calcular nuevas dimensiones, respetando la proporción
         var proporcional = (int)(original.Height * (float)maxWidth / original.Width);
@@ -117,7 +116,7 @@ public class ControlMultimedia{
         using var resized = original.Resize(new SKImageInfo(maxWidth, proporcional), SKFilterQuality.Medium);
         using var image = SKImage.FromBitmap(resized);
         using var data = image.Encode(SKEncodedImageFormat.Jpeg, compressionQuality);
-        using var outputStream = File.OpenWrite(destinationPath);
+        using var outputStream = File.Create(destinationPath);
         data.SaveTo(outputStream);
     }
 

@@ -456,7 +456,7 @@ namespace RenleZa.Nucleo.Utilidades
                 HorizontalOptions = LayoutOptions.EndAndExpand
             };
             atributoHora.BindingContext = atributoLibre;
-            atributoHora.SetBinding(TimePicker.TimeProperty, new Binding("Valor", BindingMode.TwoWay, new DateTimeToTimeSpanConverter(), atributoHora));
+            atributoHora.SetBinding(NullTimePicker.TimeProperty, new Binding("Valor", BindingMode.TwoWay, new DateTimeToTimeSpanConverter(), atributoHora));
             StackLayout atributo = new()
             {
                 Orientation = StackOrientation.Horizontal,

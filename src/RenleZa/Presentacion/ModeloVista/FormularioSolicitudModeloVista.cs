@@ -844,9 +844,8 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         if (Solicitud.Documentos is not null && Solicitud.Documentos.Count > 0)
         {
             ServicioDocumento servicioDocumento = new();
-            // The Select is lazy. Each document's download task starts only when AnadirImagenes
-            // enumerates the sequence.
-            IEnumerable<Task<Documento<ImageSource>>> imagenes = Solicitud.Documentos.Select(documento => servicioDocumento.ObtenerDocumentoImagen(documento));
+            // One download task per document: AnadirImagenes enumerates the sequence several times.
+            IEnumerable<Task<Documento<ImageSource>>> imagenes = Solicitud.Documentos.Select(documento => servicioDocumento.ObtenerDocumentoImagen(documento)).ToList();
             await CarrouselImagenes.AnadirImagenes(imagenes);
         }
     }

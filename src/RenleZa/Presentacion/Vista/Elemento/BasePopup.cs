@@ -27,6 +27,8 @@ namespace RenleZa.Presentacion.Vista.Elemento
             // exactly once.
             EventWaitHandle waitHandle = new(false, EventResetMode.AutoReset);
             CurrentPopup = popup;
+            // A popup shown again (the image selector keeps its instance) may be popped again.
+            popup._CanPopup = true;
             popup.Closed += (sender, e) =>
             {
                 waitHandle.Set();
@@ -57,7 +59,7 @@ namespace RenleZa.Presentacion.Vista.Elemento
             if (popup != null && popup._CanPopup)
             {
                 // Cleared before the slide-out so a second PopPopup during the animation does
-                // nothing; it is never set back.
+                // nothing; showing the popup again sets it back.
                 popup._CanPopup = false;
                 await popup.AnimacionCerrarPopUp();
                 // Closes CurrentPopup as it is at this moment, which may no longer be the popup
