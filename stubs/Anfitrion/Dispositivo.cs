@@ -170,7 +170,9 @@ public sealed class Dispositivo
                 var (nombre, opcion) = resto.Contains('=') ? Partir(resto, '=') : ("", resto);
                 var lector = Leer();
                 string falta = null;
-                return Usar(nombre.Length > 0 ? lector.Buscar(nombre, o => o.Elegir != null) : lector.Objetivos.FirstOrDefault(o => o.Elegir != null),
+                // Of selectors with the same name, the one that offers the option.
+                Func<Objetivo, bool> ofrece = o => o.Elemento is not Picker p || LectorPantalla.Coincidencia(p.Items, opcion) >= 0;
+                return Usar(nombre.Length > 0 ? lector.Buscar(nombre, o => o.Elegir != null && ofrece(o)) ?? lector.Buscar(nombre, o => o.Elegir != null) : lector.Objetivos.FirstOrDefault(o => o.Elegir != null),
                     $"No hay ningún selector «{nombre}» en pantalla.", o => falta = o.Elegir(opcion) ? null : $"El selector no tiene la opción «{opcion}».") ?? falta;
             case "interruptor" or "marcar":
                 return Usar(Leer().Buscar(resto, o => o.Tipo == "interruptor"), $"No hay ningún interruptor «{resto}» en pantalla.", o => o.Pulsar());

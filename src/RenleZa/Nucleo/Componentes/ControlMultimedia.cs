@@ -108,7 +108,8 @@ public class ControlMultimedia{
     /// <param name="compressionQuality">Calidad a configurar para la compresión.</param>
     public void ResizeImage(string sourcePath, string destinationPath, int maxWidth, int compressionQuality)
     {
-        using var original = SKBitmap.Decode(sourcePath);
+        using var inputStream = File.OpenRead(sourcePath);
+        using var original = SKBitmap.Decode(inputStream);
 
         // Calcular nuevas dimensiones, respetando la proporción
         var proporcional = (int)(original.Height * (float)maxWidth / original.Width);
