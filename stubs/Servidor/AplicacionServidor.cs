@@ -13,11 +13,13 @@ public static class AplicacionServidor
 
     /// <summary>
     /// Builds the server on the address given with --urls (127.0.0.1:5000 without it), with its state loaded from
-    /// rutaDatos (datos.json beside the assembly by default). Optional settings: --GestorLogin n, --VersionMinimaApp x.y.
+    /// rutaDatos (datos.json beside the assembly by default). Optional settings: --GestorLogin n, --VersionMinimaApp x.y,
+    /// --SinLoginV2 (the server data leave out LOGINV2, so the app signs in with the old login).
     /// </summary>
     public static WebApplication Crear(string[] args, string? rutaDatos = null)
     {
-        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+        bool sinLoginV2 = args.Contains("--SinLoginV2");
+        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args.Where(a => a != "--SinLoginV2").ToArray(), ContentRootPath = AppContext.BaseDirectory });
         if (string.IsNullOrWhiteSpace(builder.Configuration["urls"]))
             builder.WebHost.UseUrls("http://127.0.0.1:5000");
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
@@ -25,6 +27,7 @@ public static class AplicacionServidor
         var estado = new Estado(rutaDatos ?? Path.Combine(AppContext.BaseDirectory, "datos.json"));
         if (int.TryParse(builder.Configuration["GestorLogin"], out int gestor)) estado.GestorLogin = gestor;
         if (!string.IsNullOrWhiteSpace(builder.Configuration["VersionMinimaApp"])) estado.VersionMinimaApp = builder.Configuration["VersionMinimaApp"]!;
+        estado.SinLoginV2 = sinLoginV2;
         builder.Services.AddSingleton(estado);
 
         var app = builder.Build();

@@ -79,6 +79,8 @@ public class Estado
     public DateTime Arranque { get; } = DateTime.Now;
     public int GestorLogin { get; set; }
     public string VersionMinimaApp { get; set; }
+    /// <summary>Server data without the LOGINV2 functionality: the app uses the old login.</summary>
+    public bool SinLoginV2 { get; set; }
     /// <summary>Key that signs the single sign-on tokens of this instance.</summary>
     public byte[] ClaveSso { get; } = System.Security.Cryptography.RandomNumberGenerator.GetBytes(32);
     private long contador = 100000;

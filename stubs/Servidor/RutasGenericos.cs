@@ -63,6 +63,8 @@ public static class RutasGenericos
     {
         var d = p.Estado.Datos["datosServidor"]!.AsObject().Copia();
         d["gestorLogin"] = p.Estado.GestorLogin;
+        if (p.Estado.SinLoginV2 && d["listaTokenFuncionalidad"] is JsonArray tokens)
+            foreach (var t in tokens.Where(t => t?.ToString() == "LOGINV2").ToList()) tokens.Remove(t);
         if (p.Estado.GestorLogin == 8)
         {
             var req = p.Ctx.Request;

@@ -278,16 +278,16 @@ namespace RenleZa.Negocio.Servicio
             catch (WebServiceException e) when (ConstantesServicioWeb.CODIGO_WS_ERROR_SESION_NO_EXISTE.Equals(e.Codigo)
                 || ConstantesServicioWeb.CODIGO_WS_ERROR_PASSWORD_CAMBIADA.Equals(e.Codigo))
             {
-                await MostrarPantallaLoginYEsperar();
+                await MostrarPantallaLoginYEsperar(e.Message);
             }
         }
 
         /// <summary>
-        /// Shows a password-changed notice, then the login screen, and waits for it to close.
+        /// Shows the server's message, then the login screen, and waits for it to close.
         /// </summary>
-        private async Task MostrarPantallaLoginYEsperar()
+        private async Task MostrarPantallaLoginYEsperar(string mensaje)
         {
-            await UtilidadesDialogos.AlertaAsync(Traductor.Traducir("cambiarPassword.mensajeContrasenaCambiada"), null);
+            await UtilidadesDialogos.AlertaAsync(mensaje, null);
             await UtilidadesPresentacion.PushModaAndWaitAsync(new NavigationPage(new LoginVista(true)));
         }
 
