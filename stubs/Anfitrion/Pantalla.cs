@@ -472,7 +472,7 @@ public sealed class LectorPantalla
             return null;
         int capaAlta = objetivos.Count == 0 ? 0 : objetivos.Max(o => o.Capa);
         var candidatos = objetivos.Where(filtro).Where(o => capaAlta < 2 || o.Capa == 2)
-            .OrderByDescending(o => o.Capa).ThenBy(o => o.Tipo is "fila" or "zona" ? 1 : 0).ToList();
+            .OrderByDescending(o => o.Capa).ThenBy(o => o.Tipo is "fila" or "zona" ? 1 : 0).ThenBy(o => o.Tipo == "interruptor" ? 1 : 0).ToList();
         foreach (Func<string, bool> regla in new Func<string, bool>[] { t => t == b, t => t.StartsWith(b), t => t.Contains(b) })
         {
             var hallado = candidatos.FirstOrDefault(o => o.Nombres.Select(Normal).Any(regla));
