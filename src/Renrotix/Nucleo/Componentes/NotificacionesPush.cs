@@ -1,19 +1,19 @@
-using Renrotix.Negocio;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Presentacion.ModeloVista;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.Vista.ot2;
+using RenleZa.Negocio;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Presentacion.ModeloVista;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.ot2;
 using OneSignalSDK.DotNet;
 using OneSignalSDK.DotNet.Core;
 using OneSignalSDK.DotNet.Core.Notifications;
 
-namespace Renrotix.Nucleo.Componentes;
+namespace RenleZa.Nucleo.Componentes;
 
 
 /// <summary>

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo
+namespace RenleZa.Nucleo.Modelo
 {
     /// <summary>
     /// Custom data type. IdTipoDatoSencillo points to its basic type.

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo
+namespace RenleZa.Nucleo.Modelo
 {
     /// <summary>
     /// Basic data types. The Id constants 1 to 5 must match the server ids.

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo
+namespace RenleZa.Nucleo.Modelo
 {
     /// <summary>
     /// Allowed value of a TipoDato, linked through IdTipoDato.

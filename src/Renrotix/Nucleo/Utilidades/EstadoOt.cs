@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Utilidades;
+namespace RenleZa.Nucleo.Utilidades;
 
 /// <summary>
 /// Numeric values are fixed explicitly and should match stored or server states.

@@ -1,13 +1,13 @@
-namespace Renrotix.Persistencia.BaseDatos
+namespace RenleZa.Persistencia.BaseDatos
 {
-    using Renrotix.Nucleo.Modelo;
-    using Renrotix.Persistencia.ModeloDAO;
+    using RenleZa.Nucleo.Modelo;
+    using RenleZa.Persistencia.ModeloDAO;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
     using System.Threading.Tasks;
-    using Renrotix.Nucleo.Utilidades;
+    using RenleZa.Nucleo.Utilidades;
 
     /// <summary>
     /// Storage for the tipo_dato_sencillo table, mirroring BaseDatosTipoDato method for method.

@@ -1,13 +1,13 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Renrotix.Persistencia.BaseDatos
+namespace RenleZa.Persistencia.BaseDatos
 {
     /// <summary>
     /// Stores data-type values in the valor_tipo_dato table; it has no paged search, only lookups

@@ -1,8 +1,8 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Persistencia.BaseDatos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Persistencia.BaseDatos;
 using SQLite;
 
-namespace Renrotix.Persistencia.ModeloDAO
+namespace RenleZa.Persistencia.ModeloDAO
 {
     /// <summary>
     /// Clase que registra objetos del tipo TipoDatoSencillo.cs en la tabla tipo_dato_sencillo de 

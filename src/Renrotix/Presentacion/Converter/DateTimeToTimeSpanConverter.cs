@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 using Microsoft.Maui.Controls;
 using System;
 using System.Globalization;
 
-namespace Renrotix.Presentacion.Converter
+namespace RenleZa.Presentacion.Converter
 {
     public class DateTimeToTimeSpanConverter : IValueConverter
     {

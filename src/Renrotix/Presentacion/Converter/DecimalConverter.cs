@@ -2,7 +2,7 @@ using Microsoft.Maui.Controls;
 using System;
 using System.Globalization;
 
-namespace Renrotix.Presentacion.Converter
+namespace RenleZa.Presentacion.Converter
 {
     public class DecimalConverter : IValueConverter
     {

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson
+namespace RenleZa.ServicioWeb.ModeloJson
 {
     /// <summary>
     /// Transfer shape of a data type, linked to its simple type by IdTipoDatoSencillo.

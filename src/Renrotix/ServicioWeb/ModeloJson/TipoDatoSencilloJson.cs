@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson
+namespace RenleZa.ServicioWeb.ModeloJson
 {
     /// <summary>
     /// Transfer shape of a simple data type, holding only an id and a name.

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson
+namespace RenleZa.ServicioWeb.ModeloJson
 {
     /// <summary>
     /// These are public fields rather than properties. Newtonsoft.Json fills them by their

@@ -1,10 +1,10 @@
-using static Renrotix.Nucleo.Ajustes;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.Nucleo.Modelo;
+using static RenleZa.Nucleo.Ajustes;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.ServicioWeb.Servicio
+namespace RenleZa.ServicioWeb.Servicio
 {
 	/// <summary>
 	/// Client for downloading the full list of simple data types from the server, with no paging or

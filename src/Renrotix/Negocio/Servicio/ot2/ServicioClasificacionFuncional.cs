@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.ServicioWeb.Servicio.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.ServicioWeb.Servicio.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     /// <summary>
     /// Unlike the other paged lookups, classifications take no filter dictionary, only page, size

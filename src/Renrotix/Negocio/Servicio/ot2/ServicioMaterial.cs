@@ -1,7 +1,7 @@
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.ServicioWeb.Servicio.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.ServicioWeb.Servicio.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     /// <summary>
     /// Material pages come from the server as presentation-layer interface objects, not model

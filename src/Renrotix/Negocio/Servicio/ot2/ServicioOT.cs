@@ -1,24 +1,17 @@
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Recursos.Efectos;
-using Renrotix.Recursos.Navegacion;
-using Renrotix.Negocio.Servicio.Administracion;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Recursos.Elementos;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Maui.Tabs;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 using System.Net.Http;
-using Renrotix.Recursos.Menus;
-using Renrotix.ServicioWeb.Servicio.ot2;
-using Renrotix.Nucleo.Enums;
+using RenleZa.ServicioWeb.Servicio.ot2;
 using Newtonsoft.Json.Linq;
-using Renrotix.ServicioWeb.Servicio;
-using Renrotix.Nucleo;
+using RenleZa.ServicioWeb.Servicio;
+using RenleZa.Nucleo;
 using System.Diagnostics;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     public class ServicioOT
     {

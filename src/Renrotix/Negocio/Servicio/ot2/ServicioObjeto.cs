@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.ServicioWeb.Servicio.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.ServicioWeb.Servicio.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     public class ServicioObjeto
     {

@@ -1,10 +1,10 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.ServicioWeb.Servicio.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.ServicioWeb.Servicio.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     public class ServicioOperario
     {

@@ -1,6 +1,6 @@
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2;
+namespace RenleZa.Negocio.Servicio.ot2;
 
 public class ServicioTarea
 {

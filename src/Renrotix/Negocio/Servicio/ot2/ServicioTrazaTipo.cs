@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
-namespace Renrotix.Negocio.Servicio.ot2;
+namespace RenleZa.Negocio.Servicio.ot2;
 
 public class ServicioTrazaTipo
 {

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2
+namespace RenleZa.Nucleo.Modelo.ot2
 {
 	/// <summary>
 	/// Warehouse movement subtypes. The numbers must match the server ids. Values 8 and 9 are not

@@ -1,6 +1,6 @@
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Nucleo.Modelo.ot2
+namespace RenleZa.Nucleo.Modelo.ot2
 {
 	/// <summary>
 	/// Fixed work-order categories. The ids must match the server.

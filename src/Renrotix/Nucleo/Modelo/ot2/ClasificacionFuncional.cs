@@ -1,7 +1,7 @@
 using System;
 
 
-namespace Renrotix.Nucleo.Modelo.ot2
+namespace RenleZa.Nucleo.Modelo.ot2
 {
 	/// <summary>
 	/// Functional classification of assets.

@@ -1,6 +1,6 @@
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 /// <summary>
 /// Catalogue entry for how a work order was finished. A row counts as stored on the device whenever

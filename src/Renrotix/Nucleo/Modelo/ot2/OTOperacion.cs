@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 public class OTOperacion
 {

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 /// <summary>
 /// Sub-state of a work order, built from a server id and a name.

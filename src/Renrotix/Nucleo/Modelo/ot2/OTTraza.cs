@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 /// <summary>
 /// History entry of a work order. TrazaTipo says what kind of movement it was, and EstadoOT holds

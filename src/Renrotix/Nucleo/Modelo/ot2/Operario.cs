@@ -1,7 +1,6 @@
-using Renrotix.Nucleo.Constructor;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 public class Operario
 {

@@ -1,9 +1,8 @@
 using System.Windows.Input;
-using Renrotix.Nucleo.Constructor;
-using Renrotix.Presentacion.Interfaz;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Presentacion.Interfaz;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 public class OrdenListaOT : InterfazBase
 {

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 /// <summary>
 /// Order ids from an assignment, split into orders to add, update and delete locally.

@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 /// <summary>
 /// Result of assigning a responsible technician, with the server timestamp of the change.

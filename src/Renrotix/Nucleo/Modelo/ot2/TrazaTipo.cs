@@ -1,4 +1,4 @@
-namespace Renrotix.Nucleo.Modelo.ot2;
+namespace RenleZa.Nucleo.Modelo.ot2;
 
 public class TrazaTipo
 {

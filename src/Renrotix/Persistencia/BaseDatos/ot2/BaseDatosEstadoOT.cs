@@ -1,11 +1,11 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2{
+namespace RenleZa.Persistencia.BaseDatos.ot2{
     /// <summary>
     /// Access to the estado_ot table. It has the same read and save rules as the closing-state
     /// class, but only these members are defined here.

@@ -1,16 +1,16 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos.AtributosLibres;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Persistencia.ModeloDAO;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.AtributosLibres;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Persistencia.ModeloDAO;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using SQLite;
 using System.Globalization;
 using System.Text;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2
+namespace RenleZa.Persistencia.BaseDatos.ot2
 {
     public class BaseDatosOT : BaseDatosModeloBase
     {

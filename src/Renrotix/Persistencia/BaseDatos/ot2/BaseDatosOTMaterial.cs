@@ -1,9 +1,9 @@
 using System.Text;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2
+namespace RenleZa.Persistencia.BaseDatos.ot2
 {
     /// <summary>
     /// Local store for the materials used on each work order, kept in table ot_material and keyed

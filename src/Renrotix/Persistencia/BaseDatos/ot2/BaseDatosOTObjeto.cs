@@ -1,13 +1,13 @@
 using System.Text;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.ModeloDAO.ot2;
-using static Renrotix.Nucleo.Utilidades.UtilidadesPersistencia;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.ModeloDAO.ot2;
+using static RenleZa.Nucleo.Utilidades.UtilidadesPersistencia;
 using SQLite;
 using System.Linq;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2;
+namespace RenleZa.Persistencia.BaseDatos.ot2;
 
 /// <summary>
 /// Stores the link between a work order and an object, plus copies of the object's names, family

@@ -1,13 +1,13 @@
 using Akavache;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using SQLite;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2
+namespace RenleZa.Persistencia.BaseDatos.ot2
 {
 	/// <summary>
 	/// Acceso a base de datos local de la tabla ot_operacion.

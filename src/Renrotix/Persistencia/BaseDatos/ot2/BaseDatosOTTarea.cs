@@ -1,14 +1,13 @@
-using DataBase;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2
+namespace RenleZa.Persistencia.BaseDatos.ot2
 {
     public class BaseDatosOTTarea : BaseDatosModeloBase
     {

@@ -1,11 +1,11 @@
 using System.Linq;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using SQLite;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2;
+namespace RenleZa.Persistencia.BaseDatos.ot2;
 
 /// <summary>
 /// Local storage for task completions; each row carries the server id and a local IdApp key.

@@ -1,10 +1,10 @@
 using System.Linq;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.ModeloDAO.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.ModeloDAO.ot2;
 using SQLite;
 
-namespace Renrotix.Persistencia.BaseDatos.ot2;
+namespace RenleZa.Persistencia.BaseDatos.ot2;
 
 /// <summary>
 /// Local storage for trace types, kept in step with the server id through IdApp.

@@ -1,9 +1,9 @@
 using SQLite;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Clase que registra objetos del tipo EstadoOT.cs en la tabla estado_ot de 

@@ -1,16 +1,15 @@
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Nucleo.Modelo.ot2;
 using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Persistencia.BaseDatos.AtributosLibres;
-using Renrotix.Nucleo.Modelo.Params;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Persistencia.BaseDatos.AtributosLibres;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Local SQLite row for one work order. Related entities such as request type, priority, status

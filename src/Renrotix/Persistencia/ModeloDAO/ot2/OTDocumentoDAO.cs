@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
 	/// <summary>
 	/// Link between a work order and a document. The document is referenced by its server id, its

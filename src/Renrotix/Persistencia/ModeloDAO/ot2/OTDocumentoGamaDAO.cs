@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
 	/// <summary>
 	/// Link between a work order and a document of its gama, with the same layout as the general

@@ -1,9 +1,8 @@
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using SQLite;
 using System;
-using Renrotix.Persistencia.ModeloDAO.Interfaces;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Local SQLite row for one material line of a work order. Rows are keyed by the unique pair

@@ -1,10 +1,9 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
 using SQLite;
 using System;
-using Renrotix.Persistencia.ModeloDAO.Interfaces;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Link row between a work order and an asset. A snapshot of the asset's descriptive fields is

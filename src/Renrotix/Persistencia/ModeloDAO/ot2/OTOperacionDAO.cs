@@ -1,8 +1,7 @@
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using SQLite;
-using Renrotix.Persistencia.ModeloDAO.Interfaces;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Local row for one operation within a work order. Unlike materials and assets, this table has

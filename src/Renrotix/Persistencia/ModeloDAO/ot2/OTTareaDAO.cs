@@ -1,10 +1,10 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.BaseDatos.ot2;
 using SQLite;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
 	/// <summary>
 	/// Row for one task of a work order, including its reading value, limits and unit, and whether

@@ -1,10 +1,10 @@
 using System;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 using SQLite;
 
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Clase que registra objetos del tipo Operario.cs en la tabla operario de 

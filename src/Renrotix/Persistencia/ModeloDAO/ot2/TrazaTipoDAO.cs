@@ -1,9 +1,8 @@
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using SQLite;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Persistencia.ModeloDAO.Interfaces;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
-namespace Renrotix.Persistencia.ModeloDAO.ot2
+namespace RenleZa.Persistencia.ModeloDAO.ot2
 {
     /// <summary>
     /// Catalogue of trace types, unique by server Id. IdApp holds the local key inherited from the

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using Renrotix.Nucleo.Elementos;
+using RenleZa.Nucleo.Elementos;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Document group that keeps its items in the base collection when expanded and in

@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Elementos;
+using RenleZa.Nucleo.Elementos;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Work-order group using the same two-collection scheme as the document group, but starting

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Bindable wrapper over a Documento; each property reads and writes the wrapped model

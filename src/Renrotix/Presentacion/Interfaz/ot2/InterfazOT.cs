@@ -1,17 +1,17 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Wraps one work order for binding. Property setters write straight into the wrapped model

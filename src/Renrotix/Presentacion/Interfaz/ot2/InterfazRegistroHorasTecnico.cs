@@ -1,8 +1,8 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
 using System;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Binding wrapper over one technician time record. Setters write through to the record.

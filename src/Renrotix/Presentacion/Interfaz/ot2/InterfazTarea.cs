@@ -1,12 +1,12 @@
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Nucleo.Modelo.ot2;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Binding wrapper over one task. The required-field flags are fixed at construction and passed

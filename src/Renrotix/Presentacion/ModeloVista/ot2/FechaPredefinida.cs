@@ -1,6 +1,6 @@
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 /// <summary>
 /// A predefined date range option; Id holds one of the constants below and Nombre is its display

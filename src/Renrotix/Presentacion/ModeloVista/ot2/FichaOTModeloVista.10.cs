@@ -3,15 +3,15 @@ using System.Threading.Tasks;
 
 using Controls.UserDialogs.Maui;
 
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 public partial class FichaOTModeloVista : BaseModeloVista
 {
@@ -67,33 +67,33 @@ public partial class FichaOTModeloVista : BaseModeloVista
         var ot = await ObtenerOTDeFicha();
         // A lock held by another app session is only dropped after the user confirms. Cancelling
         // the dialog leaves the order untouched.
-        if (ot.IdAppSesionBloq != null && ot.IdAppSesionBloq != Renrotix.Nucleo.Ajustes.IdSesion && await UtilidadesDialogos.Pregunta(Renrotix.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignarTecnicoOT.tituloPerderCambiosRealizados"), Renrotix.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignarTecnicoOT.perderCambiosRealizados"), Renrotix.Recursos.Diccionario.Traductor.Traducir("general.continuar"), Renrotix.Recursos.Diccionario.Traductor.Traducir("general.cancelar")) == false)
+        if (ot.IdAppSesionBloq != null && ot.IdAppSesionBloq != RenleZa.Nucleo.Ajustes.IdSesion && await UtilidadesDialogos.Pregunta(RenleZa.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignarTecnicoOT.tituloPerderCambiosRealizados"), RenleZa.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignarTecnicoOT.perderCambiosRealizados"), RenleZa.Recursos.Diccionario.Traductor.Traducir("general.continuar"), RenleZa.Recursos.Diccionario.Traductor.Traducir("general.cancelar")) == false)
         {
             return;
         }
         
         // Assigning to the current user takes the local AsignarOT path, with no confirmation or
         // connection check.
-        if (tecnico?.IdUsuario != null && Renrotix.Nucleo.Ajustes.IdUsuario == tecnico?.IdUsuario)
+        if (tecnico?.IdUsuario != null && RenleZa.Nucleo.Ajustes.IdUsuario == tecnico?.IdUsuario)
         {
              await AsignarOT();
         }
         else
         {
-            if (await UtilidadesDialogos.Pregunta(Renrotix.Recursos.Diccionario.Traductor.Traducir("mensajes.ot.asignarTecnico")) == false)
+            if (await UtilidadesDialogos.Pregunta(RenleZa.Recursos.Diccionario.Traductor.Traducir("mensajes.ot.asignarTecnico")) == false)
             {
                 return;
             }
             // Assigning to another technician needs the server, so it stops here when offline.
             if (!await UtilidadesServicioWeb.HayConexionServidor())
             {
-                await Renrotix.Nucleo.Utilidades.UtilidadesDialogos.AlertaAsync(Renrotix.Recursos.Diccionario.Traductor.Traducir("fichaOT.error.asignarSinConexion"));
+                await RenleZa.Nucleo.Utilidades.UtilidadesDialogos.AlertaAsync(RenleZa.Recursos.Diccionario.Traductor.Traducir("fichaOT.error.asignarSinConexion"));
                 return;
             }
             
-            Renrotix.Nucleo.Utilidades.Log.v("Asignar OT al Técnico " + tecnico.Id + ".");
+            RenleZa.Nucleo.Utilidades.Log.v("Asignar OT al Técnico " + tecnico.Id + ".");
 
-            using (var alertaAsignacion = UserDialogs.Instance.Loading(Renrotix.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignando")))
+            using (var alertaAsignacion = UserDialogs.Instance.Loading(RenleZa.Recursos.Diccionario.Traductor.Traducir("fichaOT.asignando")))
             {
                 try
                 {

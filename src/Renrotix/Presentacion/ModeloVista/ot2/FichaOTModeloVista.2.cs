@@ -1,53 +1,16 @@
-using Renrotix.Nucleo.AccesoDatos.Utilidades;
-using Renrotix.Nucleo.App;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.DependencyInjection;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Elementos.AtributosLibres;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.Acopio;
-using Renrotix.Nucleo.Modelo.Avisos;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.Compras;
-using Renrotix.Nucleo.Modelo.Compras.FichaCompras;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Modelo.PlanDeMantenimiento;
-using Renrotix.Nucleo.Modelo.PlanDeMantenimiento.Dia;
-using Renrotix.Nucleo.Modelo.Rutas;
-using Renrotix.Nucleo.Modelo.Sat;
-using Renrotix.Nucleo.Notificaciones;
-using Renrotix.Nucleo.Servicios;
-using Renrotix.Nucleo.Servicios.Camara;
-using Renrotix.Nucleo.Servicios.Escaner;
-using Renrotix.Nucleo.Servicios.Opciones;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Utilidades.Fechas;
-using Renrotix.Presentacion.Elementos.AtributosLibres;
-using Renrotix.Nucleo.Servicios.NFC;
-using Renrotix.Presentacion.Helper;
-using Renrotix.Presentacion.Interfaz.AtributosLibres;
-using Renrotix.Presentacion.Interfaz.Avisos;
-using Renrotix.Presentacion.Interfaz.Compras;
-using Renrotix.Presentacion.Interfaz.Compras.FichaCompras;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Interfaz.PlanDeMantenimiento;
-using Renrotix.Presentacion.Servicios;
-using Renrotix.Presentacion.Servicios.Historial;
-using Renrotix.Presentacion.Servicios.ot2;
-using Renrotix.Presentacion.VistaComun.AtributosLibres.Popup;
-using Renrotix.Presentacion.VistaComun.Historial;
-using Renrotix.Presentacion.VistaComun.ot2;
-using Renrotix.Presentacion.VistaModelo.AtributosLibres;
-using Renrotix.Presentacion.VistaModelo.favorito;
-using Renrotix.Presentacion.VistaModelo.Hardware.Modelo;
-using Poseidon.Especificacion.Tabla;
-using Poseidon.Especificacion.TipoDato;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
 using System.Windows.Input;
 #if ANDROID
 using RestSharp;
 #endif
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {
@@ -218,8 +181,8 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
         }
 
 
-        private Renrotix.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> _ListaAplicaA;
-        public Renrotix.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> ListaAplicaA
+        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> _ListaAplicaA;
+        public RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> ListaAplicaA
         {
             get => _ListaAplicaA;
             set => SetValue(ref _ListaAplicaA, value);
@@ -279,8 +242,8 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             }
         }
 
-        private Renrotix.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosClasificados;
-        public Renrotix.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosClasificados
+        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosClasificados;
+        public RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosClasificados
         {
             get => _DocumentosClasificados;
             set => SetValue(ref _DocumentosClasificados, value);
@@ -312,8 +275,8 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             }
         }
 
-        private Renrotix.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosGamaClasificados;
-        public Renrotix.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosGamaClasificados
+        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosGamaClasificados;
+        public RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosGamaClasificados
         {
             get => _DocumentosGamaClasificados;
             set => SetValue(ref _DocumentosGamaClasificados, value);
@@ -475,15 +438,15 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             }
         }
 
-        private System.Collections.Generic.List<Renrotix.Nucleo.Modelo.AtributosLibres.AtributoLibre> _AtributosLibres;
-        public System.Collections.Generic.List<Renrotix.Nucleo.Modelo.AtributosLibres.AtributoLibre> AtributosLibres
+        private System.Collections.Generic.List<RenleZa.Nucleo.Modelo.AtributosLibres.AtributoLibre> _AtributosLibres;
+        public System.Collections.Generic.List<RenleZa.Nucleo.Modelo.AtributosLibres.AtributoLibre> AtributosLibres
         {
             get => _AtributosLibres;
             set => SetValue(ref _AtributosLibres, value);
         }
 
-        private Renrotix.Nucleo.Elementos.ObservableCollectionFast<OTTraza> _ListaTrazas;
-        public Renrotix.Nucleo.Elementos.ObservableCollectionFast<OTTraza> ListaTrazas
+        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTTraza> _ListaTrazas;
+        public RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTTraza> ListaTrazas
         {
             get => _ListaTrazas;
             set => SetValue(ref _ListaTrazas, value);
@@ -496,19 +459,19 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             set => SetValue(ref _TrazasVacia, value);
         }
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAsignarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(AsignarOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAsignarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(AsignarOT);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandIniciarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(IniciarOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandIniciarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(IniciarOT);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandPararOT => new Renrotix.Nucleo.Elementos.AsyncCommand(PararOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandPararOT => new RenleZa.Nucleo.Elementos.AsyncCommand(PararOT);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandFinalizarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(FinalizarOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandFinalizarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(FinalizarOT);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandCerrarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(CerrarOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandCerrarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(CerrarOT);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandCrearOtNoProgramada => new Renrotix.Nucleo.Elementos.AsyncCommand(CrearOtNoProgramada);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandCrearOtNoProgramada => new RenleZa.Nucleo.Elementos.AsyncCommand(CrearOtNoProgramada);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandCerrarOtOnline => new Renrotix.Nucleo.Elementos.AsyncCommand(CerrarOtOnline);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandCerrarOtOnline => new RenleZa.Nucleo.Elementos.AsyncCommand(CerrarOtOnline);
 
         public ICommand CommandEliminarFechaInicioPrevista => new Microsoft.Maui.Controls.Command(() =>
             {
@@ -530,28 +493,28 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             FechaFinReal = null;
         });
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAbrirVistaOtTrazas => new Renrotix.Nucleo.Elementos.AsyncCommand(AbrirVistaOtTrazas, () => !MostrarCargando);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAbrirVistaOtTrazas => new RenleZa.Nucleo.Elementos.AsyncCommand(AbrirVistaOtTrazas, () => !MostrarCargando);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandSubirOT => new Renrotix.Nucleo.Elementos.AsyncCommand(SubirOT, () => PendienteSincronizar);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandGuardarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(GuardarOT, () => OTModificada);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandDesasignarOT => new Renrotix.Nucleo.Elementos.AsyncCommand(DesasignarOT);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand<InterfazTarea> CommandSeleccionarTarea => new Renrotix.Nucleo.Elementos.AsyncCommand<InterfazTarea>(SeleccionarTarea);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAnadirTarea => new Renrotix.Nucleo.Elementos.AsyncCommand(AnadirTarea);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandSubirOT => new RenleZa.Nucleo.Elementos.AsyncCommand(SubirOT, () => PendienteSincronizar);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandGuardarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(GuardarOT, () => OTModificada);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandDesasignarOT => new RenleZa.Nucleo.Elementos.AsyncCommand(DesasignarOT);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand<InterfazTarea> CommandSeleccionarTarea => new RenleZa.Nucleo.Elementos.AsyncCommand<InterfazTarea>(SeleccionarTarea);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAnadirTarea => new RenleZa.Nucleo.Elementos.AsyncCommand(AnadirTarea);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand<InterfazDocumento> CommandSeleccionarDocumento => new Renrotix.Nucleo.Elementos.AsyncCommand<InterfazDocumento>(iDocumento => AbrirPopupDocumento(iDocumento));
-        public Renrotix.Nucleo.Elementos.IAsyncCommand<InterfazDocumento> CommandAbrirDocumento => new Renrotix.Nucleo.Elementos.AsyncCommand<InterfazDocumento>(AbrirDocumento);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand<InterfazDocumento> CommandSeleccionarDocumento => new RenleZa.Nucleo.Elementos.AsyncCommand<InterfazDocumento>(iDocumento => AbrirPopupDocumento(iDocumento));
+        public RenleZa.Nucleo.Elementos.IAsyncCommand<InterfazDocumento> CommandAbrirDocumento => new RenleZa.Nucleo.Elementos.AsyncCommand<InterfazDocumento>(AbrirDocumento);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAdjuntarDocumentoCarpeta => new Renrotix.Nucleo.Elementos.AsyncCommand(AdjuntarDocumentoCarpeta);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAdjuntarImagenCamara => new Renrotix.Nucleo.Elementos.AsyncCommand(AdjuntarImagenCamara);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAdjuntarDocumentoCarpeta => new RenleZa.Nucleo.Elementos.AsyncCommand(AdjuntarDocumentoCarpeta);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAdjuntarImagenCamara => new RenleZa.Nucleo.Elementos.AsyncCommand(AdjuntarImagenCamara);
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand<InterfazRegistroHorasTecnico> CommandSeleccionarRegistroHorasTecnico => new Renrotix.Nucleo.Elementos.AsyncCommand<InterfazRegistroHorasTecnico>(AbrirPopupFichaHorasTecnico);
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAnadirRegistroHorasTecnico => new Renrotix.Nucleo.Elementos.AsyncCommand(() => AbrirPopupFichaHorasTecnico());
+        public RenleZa.Nucleo.Elementos.IAsyncCommand<InterfazRegistroHorasTecnico> CommandSeleccionarRegistroHorasTecnico => new RenleZa.Nucleo.Elementos.AsyncCommand<InterfazRegistroHorasTecnico>(AbrirPopupFichaHorasTecnico);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAnadirRegistroHorasTecnico => new RenleZa.Nucleo.Elementos.AsyncCommand(() => AbrirPopupFichaHorasTecnico());
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupBuscarObjeto => new Renrotix.Nucleo.Elementos.AsyncCommand(() => AbrirPopupBuscarObjeto(ObjetoSeleccionadoAsync));
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupBuscarObjetoFichaOT => new Renrotix.Nucleo.Elementos.AsyncCommand(() => AbrirPopupBuscarObjeto(ObjetoSeleccionadoFichaOTAsync));
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupBuscarObjeto => new RenleZa.Nucleo.Elementos.AsyncCommand(() => AbrirPopupBuscarObjeto(ObjetoSeleccionadoAsync));
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupBuscarObjetoFichaOT => new RenleZa.Nucleo.Elementos.AsyncCommand(() => AbrirPopupBuscarObjeto(ObjetoSeleccionadoFichaOTAsync));
         public ICommand CommandBorrarObjeto => new Microsoft.Maui.Controls.Command(() => EliminarObjeto(Objeto));
 
-        public Renrotix.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupAnadirObjeto => new Renrotix.Nucleo.Elementos.AsyncCommand(() => AbrirPopupFichaObjeto());
-        public Renrotix.Nucleo.Elementos.IAsyncCommand<Renrotix.Nucleo.Modelo.Objeto> CommandAbrirPopupObjetoVisualizacion => new Renrotix.Nucleo.Elementos.AsyncCommand<Renrotix.Nucleo.Modelo.Objeto>(AbrirPopupFichaObjeto);
+        public RenleZa.Nucleo.Elementos.IAsyncCommand CommandAbrirPopupAnadirObjeto => new RenleZa.Nucleo.Elementos.AsyncCommand(() => AbrirPopupFichaObjeto());
+        public RenleZa.Nucleo.Elementos.IAsyncCommand<RenleZa.Nucleo.Modelo.Objeto> CommandAbrirPopupObjetoVisualizacion => new RenleZa.Nucleo.Elementos.AsyncCommand<RenleZa.Nucleo.Modelo.Objeto>(AbrirPopupFichaObjeto);
     }
 }

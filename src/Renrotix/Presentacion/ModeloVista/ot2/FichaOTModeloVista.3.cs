@@ -1,40 +1,31 @@
-using Renrotix.Negocio.Servicio;
-using Renrotix.Negocio.Servicio.AtributoLibre;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Excepciones;
-using Renrotix.Nucleo.Interfaz;
-using Modelo = Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Encapsuladores;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.GenericVista;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using Modelo = RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Recursos.Diccionario;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Renrotix.Presentacion.Interfaz;
+using RenleZa.Presentacion.Interfaz;
 using System.Net.WebSockets;
 using Controls.UserDialogs.Maui;
 using System.IO;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Presentacion.Controles.Elementos;
-using Renrotix.ServicioWeb;
-using Renrotix.Presentacion.Vista.ot2;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.ServicioWeb;
+using RenleZa.Presentacion.Vista.ot2;
 using System.Reactive.Disposables;
 using System.Web;
 using System.Net.NetworkInformation;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using Microsoft.Maui.Controls.Shapes;
-using Renrotix.Negocio.Repositorio.ot2;
 using SkiaSharp;
-using Renrotix.Presentacion.Utilidades;
-using Renrotix.Nucleo.Utilidades.ot2;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {

@@ -1,33 +1,17 @@
 using Controls.UserDialogs.Maui;
-using Renrotix.Negocio;
-using Renrotix.Negocio.Elemento;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Elementos.Elemento;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.bpm;
-using Renrotix.Nucleo.Modelo.bpm.evento;
-using Renrotix.Nucleo.Modelo.comun;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Modelo.ot2.elementotipo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Utilidades.ExpressionTrees;
-using Renrotix.Nucleo.XamarinControlsExtensions;
-using Renrotix.Presentacion.Componentes;
-using Renrotix.Presentacion.Componentes.Diccionario;
-using Renrotix.Presentacion.Componentes.Modelo;
-using Renrotix.Presentacion.Eventos;
-using Renrotix.Presentacion.Interfaz;
-using Renrotix.Presentacion.Interfaz.bpm;
-using Renrotix.Presentacion.Interfaz.comun;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.comun;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using Maui.Tabs;
+using RenleZa.Negocio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices.Sensors;
 using Newtonsoft.Json;
@@ -35,9 +19,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static Renrotix.Presentacion.Vista.comun.BuscadorVista;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2 {
+namespace RenleZa.Presentacion.ModeloVista.ot2 {
     public partial class FichaOTModeloVista : BaseModeloVista {
 
         private async Task PararOT() {

@@ -1,41 +1,33 @@
 #region
 
 using System.ComponentModel.Design;
-using Android.OS;
 using CommunityToolkit.Maui.Storage;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Nucleo.Excepciones.Mensaje;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.comun;
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Logica;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Presentacion.Configuracion;
-using Renrotix.Presentacion.Controles;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Presentacion.Controles;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Storage;
-using Renrotix.Recursos.Diccionario;
-using static Renrotix.Nucleo.Excepciones.Mensaje.MensajeExcepcion;
-using static Renrotix.Presentacion.Configuracion.InyeccionDependencias;
-using static Renrotix.Presentacion.Vista.Elemento.BasePopup;
-using static Renrotix.Presentacion.Vista.Elemento.BasePopupViewModel;
+using RenleZa.Recursos.Diccionario;
+using static RenleZa.Presentacion.Vista.Elemento.BasePopup;
 using OpenFileRequest = Microsoft.Maui.ApplicationModel.OpenFileRequest;
 
 
 
 #endregion
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 public partial class FichaOTModeloVista : BaseModeloVista
 {

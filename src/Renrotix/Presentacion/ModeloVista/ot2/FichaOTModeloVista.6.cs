@@ -1,28 +1,22 @@
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Nucleo.Constantes;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Interfaz.Shared;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2.Elemento.Solapas.FichaOTSolapaCuerpo;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Servicio.ServicioWeb.ot2;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
-using Renrotix.ServicioWeb.ServicioWeb;
-using Renrotix.ServicioWeb.ServicioWeb.ot2;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento.ListaSelector;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using Microsoft.Maui.Controls;
 using MoreLinq;
 using Newtonsoft.Json;
 using Plugin.NFC;
 using NFCNDEF = Plugin.NFC.NFCNDEF;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
 using Plugin.NFC;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {

@@ -5,20 +5,18 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using Akavache;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.Vista.ot2.Selectores;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Presentacion.Comunicacion;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls;
 using MoreLinq;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {
@@ -350,13 +348,13 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
 
                 return ot;
             }
-            catch (Exception e) when (e is Renrotix.ServicioWeb.WebServiceException || e is Renrotix.ServicioWeb.ServerException)
+            catch (Exception e) when (e is RenleZa.ServicioWeb.WebServiceException || e is RenleZa.ServicioWeb.ServerException)
             {
                 // When the server refuses to start the order, its hour records are removed and it
                 // goes back to pending. Orders in state 4 or 6 are instead returned to their
                 // previous state.
-                if (e is Renrotix.ServicioWeb.WebServiceException &&
-                    ServicioWeb.ConstantesServicioWeb.CODIGO_WS_ERROR_OT_NO_PERMITE_INICIAR.Equals(((Renrotix.ServicioWeb.WebServiceException)e).Codigo))
+                if (e is RenleZa.ServicioWeb.WebServiceException &&
+                    ServicioWeb.ConstantesServicioWeb.CODIGO_WS_ERROR_OT_NO_PERMITE_INICIAR.Equals(((RenleZa.ServicioWeb.WebServiceException)e).Codigo))
                 {
                     await servicio.EliminarRegistrosHorasYVolverEstadoPendiente(ot);
                 }

@@ -1,25 +1,16 @@
 using CommunityToolkit.Maui.Core.Extensions;
 using Controls.UserDialogs.Maui;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Enumerados;
-using Renrotix.Nucleo.Excepciones;
-using Renrotix.Nucleo.RenrotixApiArchivos;
-using Renrotix.Nucleo.RenrotixApiPlantillas;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Recurso;
-using Renrotix.Presentacion.Utilidades;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.robag;
-using Renrotix.Recursos.Configuracion;
-using Renrotix.Recursos.Utilidades;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices.Sensors;
@@ -28,9 +19,9 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public class FichaOTModeloVista : BaseModeloVista
     {

@@ -1,10 +1,10 @@
-using Renrotix.Negocio.Servicio;
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 /// <summary>
 /// Modelo vista de la ficha de la OT de trabajo.

@@ -1,47 +1,28 @@
-using Renrotix.Nucleo;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Nucleo.Repositorios.Sync;
-using Renrotix.Nucleo.Repositorios.Sql;
-using Renrotix.Nucleo.Servicios;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Gestores;
-using Renrotix.Presentacion.Estaticos;
+using RenleZa.Nucleo;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Nucleo.Utilidades;
 using Microsoft.Maui.Controls;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
 using System.Collections.ObjectModel;
-using Renrotix.Presentacion.Mapa;
 using MoreLinq;
-using Renrotix.Nucleo.Repositorios.Akavache;
 using Newtonsoft.Json;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.MensajeriaModels;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
 using Microsoft.Maui.Devices.Sensors;
 using CommunityToolkit.Maui.Views;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
-using Renrotix.Nucleo.Modelo.Notificacion;
-using Renrotix.DesignSystem.Componentes.Forms;
-using Renrotix.DesignSystem.Componentes.CeldaLista;
-using Renrotix.DesignSystem.Componentes;
-using Renrotix.Nucleo.BD;
-using Renrotix.Nucleo.Repositorios.Sync.Solicitudes;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.Secciones.ot2;
-using Renrotix.Presentacion.Interfaz.organizacion;
-using Renrotix.Nucleo.Modelo.helpers;
+using RenleZa.Nucleo.Elementos;
 using Microsoft.Maui.Graphics.Text;
 using ZXing.Net.Maui.Controls;
-using Renrotix.Presentacion.Secciones.general;
 using Font = Microsoft.Maui.Graphics.Font;
 using Rect = Microsoft.Maui.Graphics.Rect;
-using Renrotix.Presentacion.Interfaz;
-using static Renrotix.Nucleo.Constantes;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Interfaz;
+using static RenleZa.Nucleo.Constantes;
+using RenleZa.Presentacion.Interfaz.ot2;
 using Microsoft.Maui.Controls.Shapes;
 using System.Reactive;
-using Renrotix.Nucleo.Utilidades.log;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {

@@ -1,20 +1,20 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
 using System.Diagnostics;
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
 using Microsoft.Maui.Controls;
 using MoreLinq;
 using Application = Microsoft.Maui.Controls.Application;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 public class ListaOTsModeloVista : BaseModeloVista
 {
@@ -504,7 +504,7 @@ public class ListaOTsModeloVista : BaseModeloVista
 
         Utilidades.Log.i("Número de OTs para asignar = " + listaOTsSeleccionadas.Count() + ".");
 
-        int concurrencia = Renrotix.Nucleo.Ajustes.NumeroConcurrenciaOTs;
+        int concurrencia = RenleZa.Nucleo.Ajustes.NumeroConcurrenciaOTs;
 
         // asignarOTsTasks keeps every task in selection order so that index jot below matches
         // listaOTsSeleccionadas[jot]; tasks only holds those still pending.

@@ -1,23 +1,21 @@
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Generico.Popup.Ordenacion;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
-using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using static Renrotix.Nucleo.Elementos.TaskExtensions;
+using static RenleZa.Nucleo.Elementos.TaskExtensions;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public class MisOTsModeloVista : BaseModeloVista
     {

@@ -1,13 +1,12 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Tema;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Presentacion.Vista.Elemento;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 /// <summary>
 /// View model for the sort pop-up: it shows the current order list sort, lets the user pick

@@ -1,10 +1,9 @@
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
 using System.Windows.Input;
-using Renrotix.Presentacion.Tema;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 /// <summary>
 /// View model for the pop-up that shows a synchronisation error message.

@@ -1,13 +1,13 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 public class PopupOrdenModeloVista : BaseModeloVista
 {

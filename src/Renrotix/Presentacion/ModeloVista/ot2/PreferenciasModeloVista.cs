@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Renrotix.Nucleo;
-using static Renrotix.Nucleo.Ajustes;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Recursos;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Nucleo;
+using static RenleZa.Nucleo.Ajustes;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Recursos;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento.ListaSelector;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
 using Microsoft.Maui.Controls;
 
 
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
 
     /// <summary>
@@ -358,7 +358,7 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             // Only Renrotix 12.6 or later uses the stored building, observation, document type and
             // column preferences. Older versions get fixed defaults, and those defaults are
             // written back.
-            if (UtilidadesSeguridad.ComprobarVersionRenrotixMayorIgual(Ajustes.VersionRenrotix, Renrotix.Nucleo.Constantes.VERSION_RENROTIX_12_6))
+            if (UtilidadesSeguridad.ComprobarVersionRenrotixMayorIgual(Ajustes.VersionRenrotix, RenleZa.Nucleo.Constantes.VERSION_RENROTIX_12_6))
             {
 
                 MostrarPreferenciasVersionRenrotix = true;
@@ -390,8 +390,8 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
 
             // Runs after the option is applied, so it reloads whatever the option just stored,
             // either the computed range or the saved custom dates.
-            DiaInicio = Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde ?? null;
-            DiaFin = Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta ?? null;
+            DiaInicio = RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde ?? null;
+            DiaFin = RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta ?? null;
 
             // The expander is told to resize because the visible fields may have changed.
             ForceUpdateSizeEventExpanderFiltros?.Invoke(this, EventArgs.Empty);
@@ -684,12 +684,12 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
                     {
                         filtrosMisOTs.Remove("fecha_prevista_desde");
                     }
-                    filtrosMisOTs.Add("fecha_prevista_desde", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
+                    filtrosMisOTs.Add("fecha_prevista_desde", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
                     if (filtrosListaOTs.TryGetValue("fecha_prevista_desde", out object fechaPrevistaHasta))
                     {
                         filtrosListaOTs.Remove("fecha_prevista_desde");
                     }
-                    filtrosListaOTs.Add("fecha_prevista_desde", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
+                    filtrosListaOTs.Add("fecha_prevista_desde", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
                 }
                 if (Preferencias.FechaVisualizacionHasta != null)
                 {
@@ -697,12 +697,12 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
                     {
                         filtrosMisOTs.Remove("fecha_prevista_hasta");
                     }
-                    filtrosMisOTs.Add("fecha_prevista_hasta", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
+                    filtrosMisOTs.Add("fecha_prevista_hasta", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
                     if (filtrosListaOTs.TryGetValue("fecha_prevista_hasta", out object fechaPrevistaDesde2))
                     {
                         filtrosListaOTs.Remove("fecha_prevista_hasta");
                     }
-                    filtrosListaOTs.Add("fecha_prevista_hasta", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
+                    filtrosListaOTs.Add("fecha_prevista_hasta", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
                 }
             }
             else
@@ -713,12 +713,12 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
                     {
                         filtrosMisOTs.Remove("fecha_prevista_desde");
                     }
-                    filtrosMisOTs.Add("fecha_prevista_desde", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
+                    filtrosMisOTs.Add("fecha_prevista_desde", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
                     if (filtrosListaOTs.TryGetValue("fecha_prevista_desde", out object fechaPrevistaHasta))
                     {
                         filtrosListaOTs.Remove("fecha_prevista_desde");
                     }
-                    filtrosListaOTs.Add("fecha_prevista_desde", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
+                    filtrosListaOTs.Add("fecha_prevista_desde", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionDesde);
                 }
                 if (Preferencias.FechaVisualizacionHasta != null)
                 {
@@ -726,12 +726,12 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
                     {
                         filtrosMisOTs.Remove("fecha_prevista_hasta");
                     }
-                    filtrosMisOTs.Add("fecha_prevista_hasta", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
+                    filtrosMisOTs.Add("fecha_prevista_hasta", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
                     if (filtrosListaOTs.TryGetValue("fecha_prevista_hasta", out object fechaPrevistaDesde2))
                     {
                         filtrosListaOTs.Remove("fecha_prevista_hasta");
                     }
-                    filtrosListaOTs.Add("fecha_prevista_hasta", Renrotix.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
+                    filtrosListaOTs.Add("fecha_prevista_hasta", RenleZa.Nucleo.Ajustes.Preferencias.FechaVisualizacionHasta);
                 }
             }
 

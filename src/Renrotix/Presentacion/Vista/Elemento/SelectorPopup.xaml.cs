@@ -6,7 +6,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
 
-namespace Renrotix.Presentacion.Vista.Elemento;
+namespace RenleZa.Presentacion.Vista.Elemento;
 
 public partial class SelectorPopup : Popup
 {

@@ -1,9 +1,9 @@
-namespace Renrotix.Presentacion.Vista.ot2
+namespace RenleZa.Presentacion.Vista.ot2
 {
     #region using
-    using Renrotix.Nucleo.Modelo.AtributosLibres;
-    using Renrotix.Nucleo.Utilidades;
-    using Renrotix.Presentacion.ModeloVista.ot2;
+    using RenleZa.Nucleo.Modelo.AtributosLibres;
+    using RenleZa.Nucleo.Utilidades;
+    using RenleZa.Presentacion.ModeloVista.ot2;
     using Microsoft.Maui.Controls.Xaml;
     #endregion
     [XamlFilePath("Presentacion\\Vista\\ot2\\FichaOTVista.xaml")]

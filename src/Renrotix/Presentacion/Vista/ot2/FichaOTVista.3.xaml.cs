@@ -1,7 +1,7 @@
 using Microsoft.Maui.Controls;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class FichaOTVista : BaseContentPage<FichaOTModeloVista>
 {

@@ -1,12 +1,11 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.Operario;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class FichaOTVista : BaseContentPage<FichaOTModeloVista>
 {

@@ -1,10 +1,10 @@
 using CommunityToolkit.Maui.Behaviors;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using MoreLinq;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class ListaOTsVista
 {

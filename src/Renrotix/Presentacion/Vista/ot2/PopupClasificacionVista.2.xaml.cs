@@ -1,7 +1,7 @@
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using Microsoft.Maui.Controls.Xaml;
 using System.Runtime.CompilerServices;
 

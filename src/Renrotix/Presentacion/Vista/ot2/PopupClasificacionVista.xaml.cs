@@ -1,14 +1,12 @@
 using CommunityToolkit.Maui.Views;
 
-using Renrotix.Nucleo.Datos;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.general;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
 
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class PopupClasificacionVista : BasePopup<PopupClasificacionModeloVista>
 {

@@ -1,9 +1,9 @@
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls.Xaml;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupErrorSincVista : BasePopup<PopupErrorSincModeloVista>

@@ -1,8 +1,8 @@
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class PopupFiltrosVista : BasePopup<PopupFiltrosModeloVista>
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

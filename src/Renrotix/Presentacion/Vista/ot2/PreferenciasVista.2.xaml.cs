@@ -1,10 +1,10 @@
 using CommunityToolkit.Maui.Converters;
-using Renrotix;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using Microsoft.Maui.Controls;
 
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class PreferenciasVista : BaseContentPage<PreferenciasModeloVista>
 {

@@ -1,7 +1,7 @@
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PreferenciasVista : BaseContentPage<PreferenciasModeloVista>

@@ -1,4 +1,4 @@
-namespace Renrotix.Recursos.Diccionario.ot2 {
+namespace RenleZa.Recursos.Diccionario.ot2 {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Renrotix.Recursos.Diccionario.ot2 {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Renrotix.Recursos.Diccionario.ot2.DiccionarioOT2", typeof(DiccionarioOT2).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("RenleZa.Recursos.Diccionario.ot2.DiccionarioOT2", typeof(DiccionarioOT2).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Receives a functional classification as public fields. NombreRecursivo is copied unchanged.

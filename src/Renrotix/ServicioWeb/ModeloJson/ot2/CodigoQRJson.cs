@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     public class CodigoQRJson
     {

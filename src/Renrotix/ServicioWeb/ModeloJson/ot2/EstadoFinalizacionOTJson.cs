@@ -1,8 +1,8 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Receives a work-order closing state from the web service.

@@ -2,15 +2,15 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.ServicioWeb.ModeloJson.AtributosLibres;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.ServicioWeb.ModeloJson.AtributosLibres;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Wire form of a work order. Public and private fields bound by JsonProperty are filled on

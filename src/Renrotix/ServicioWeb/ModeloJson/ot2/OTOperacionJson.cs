@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2 {
+namespace RenleZa.ServicioWeb.ModeloJson.ot2 {
   /// <summary>
   /// One operation of a work order. The space, zone, object, family and functional dependency it
   /// refers to each come as an id plus display names.

@@ -1,10 +1,10 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.BaseDatos.ot2;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Wire shape of one work-order task, with its reading limits and references to data types and

@@ -1,13 +1,13 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.ServicioWeb.ModeloJson;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.ServicioWeb.ModeloJson;
 using Newtonsoft.Json;
 using System;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Wire shape of one history record of a work order; it has no pending-sync flag.

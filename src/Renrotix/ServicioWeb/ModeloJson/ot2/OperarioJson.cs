@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
 using Newtonsoft.Json;
 using System;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     /// <summary>
     /// Receives a technician, with its linked user and technicians' group, from the web service.

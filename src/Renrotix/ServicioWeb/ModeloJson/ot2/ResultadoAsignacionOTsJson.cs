@@ -1,7 +1,7 @@
-namespace Renrotix.ServicioWeb.ModeloJson.ot2
+namespace RenleZa.ServicioWeb.ModeloJson.ot2
 {
     using System.Collections.Generic;
-    using Renrotix.Nucleo.Modelo.ot2;
+    using RenleZa.Nucleo.Modelo.ot2;
     using Newtonsoft.Json;
 
     /// <summary>

@@ -1,10 +1,10 @@
 using System;
 
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2 {
+namespace RenleZa.ServicioWeb.ModeloJson.ot2 {
   /// <summary>
   /// Result of assigning a responsible technician. Each field maps one-to-one onto
   /// ResultadoAsignar, with no local database lookup.

@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2 {
+namespace RenleZa.ServicioWeb.ModeloJson.ot2 {
   /// <summary>
   /// Request type as sent by the web service, together with the category it belongs to.
   /// </summary>

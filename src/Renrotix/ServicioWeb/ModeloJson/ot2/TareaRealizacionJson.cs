@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
 
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.ModeloJson.ot2 {
+namespace RenleZa.ServicioWeb.ModeloJson.ot2 {
   /// <summary>
   /// Task result reported by the service, with its reference, description and whether it was done
   /// correctly.

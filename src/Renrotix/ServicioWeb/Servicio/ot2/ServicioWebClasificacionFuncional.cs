@@ -1,13 +1,13 @@
 using System.Collections.Generic;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using RestSharp;
 using System.Linq;
 
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
 	/// <summary>
 	/// Fetches one page of functional classifications; unlike zones and materials, no filters are

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using RestSharp;
 using System.Linq;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
 	public class ServicioWebEstadoFinalizacionOT : ServicioWebBase
 	{

@@ -1,16 +1,15 @@
 using System.Collections.Generic;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Modelo.BaseDatos;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 using System.Linq;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
 #nullable enable
 	/// <summary>

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using Newtonsoft.Json;
 using RestSharp;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2;
+namespace RenleZa.ServicioWeb.Servicio.ot2;
 
 public class ServicioWebOT : ServicioWebBase
 {

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using System;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
     public class ServicioWebObjeto : ServicioWebBase
     {

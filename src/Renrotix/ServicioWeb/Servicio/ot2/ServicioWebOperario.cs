@@ -1,14 +1,14 @@
 using RestSharp;
 using System;
 using System.Threading.Tasks;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
 using System.Collections.Generic;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using System.Linq;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Nucleo;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
     public class ServicioWebOperario : ServicioWebBase
     {

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using Newtonsoft.Json;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2;
+namespace RenleZa.ServicioWeb.Servicio.ot2;
 
 public class ServicioWebOtSubestado : ServicioWebBase
 {

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     /// <summary>
     /// History entries of a work order, shown newest first. A popup opens for the selected entry.

@@ -1,17 +1,15 @@
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
-using Renrotix.Nucleo.Alertas;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 
 #if ANDROID
-using Android.Speech;
 using Microsoft.Maui.Controls.Compatibility;
 #endif
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     public class PopupCrearOtNoProgramadaModeloVista : BaseModeloVista
     {

@@ -1,26 +1,21 @@
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
 using CommunityToolkit.Maui.Views;
-using Renrotix.Nucleo.Alertas;
-using Renrotix.Nucleo.Ajustes;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Navegacion;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.Asunto;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento.ListaSelector;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Length = CommunityToolkit.Maui.Core.Primitives.Length;
 
 #if ANDROID
-using Android.Speech;
 using Microsoft.Maui.Controls.Compatibility;
 #endif
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     public class PopupDocumentoModeloVista : BaseModeloVista
     {

@@ -1,16 +1,15 @@
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 
 #if ANDROID
-using Android.Speech;
 using Microsoft.Maui.Controls.Compatibility;
 #endif
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     public class PopupEstadoFinalizacionOTModeloVista : BaseModeloVista
     {

@@ -1,16 +1,13 @@
 using System.Windows.Input;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Controles;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Servicios.ot;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Presentacion.Controles;
-using Renrotix.Presentacion.Control.Campos;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Presentacion.Controles;
+using RenleZa.Presentacion.Vista.Elemento;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     /// <summary>
     /// View model for the popup showing one zone's details; mirrors the space popup but filters by

@@ -1,26 +1,24 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Tareas;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Presentacion.Enumerado.General;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Recursos.Diccionario;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using Controls.UserDialogs.Maui;
-using Renrotix.Negocio.Servicio.ot2;
+using RenleZa.Negocio.Servicio.ot2;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using Task = System.Threading.Tasks.Task;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
     public class PopupMaterialModeloVista : BaseModeloVista
     {

@@ -1,22 +1,20 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Vista;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.ModeloVista.Elemento;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using static Renrotix.Nucleo.Vista.VistaModoLista;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.ModeloVista.Elemento;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio.ot2;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT {
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT {
     /// <summary>
     /// Popup model for creating, editing or deleting one technician hours record of a work order.
     /// It works on the order's own record lists, so every accepted change is applied to them

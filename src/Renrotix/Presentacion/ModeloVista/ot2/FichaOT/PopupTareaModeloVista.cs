@@ -1,29 +1,26 @@
 using Controls.UserDialogs.Maui;
-using Renrotix.Nucleo.Elementos;
+using RenleZa.Nucleo.Elementos;
 using System;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos;
+using RenleZa.Presentacion.Vista.Elemento;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
 using System.Collections.ObjectModel;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Nucleo.Elementos.ot2;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Negocio.Servicio;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Negocio.Servicio;
 using System.Linq.Expressions;
-using Renrotix.Persistencia.BaseDatos.Database;
 using System.Reactive.Linq;
 using SQLite;
-using Renrotix.Nucleo.Modelo.servicio;
 using Microsoft.Maui.Devices;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
 
 public class PopupTareaModeloVista : BaseModeloVista
 {

@@ -1,13 +1,11 @@
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Preferencia;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.Crear;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupCrearOtNoProgramadaVista : BasePopup<PopupCrearOtNoProgramadaModeloVista>

@@ -1,6 +1,6 @@
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 using Microsoft.Maui.Controls.Xaml;
 

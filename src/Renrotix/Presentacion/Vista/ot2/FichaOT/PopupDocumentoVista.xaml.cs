@@ -1,25 +1,14 @@
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
 using CommunityToolkit.Maui.Core;
 using System;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Recursos.Estilos;
-using Renrotix.Negocio.Entidades.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Negocio.TablasConfiguracion;
-using Renrotix.Servicios.Utilidades;
-using Renrotix.Infraestructura.Mantenimiento.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Entidades.Felicitaciones.Mantenimiento;
-using Renrotix.Presentacion;
-using Renrotix.Nucleo.Dependencias;
-using Renrotix.Presentacion.IoC;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion;
 using Microsoft.Maui.Platform;
-using Renrotix.Negocio.TablasConfiguracion.Documentos;
-using Renrotix.Presentacion.Vista.ot2.Mantenimiento.FichaOT;
-using Renrotix.Servicios.Utilidades.Sesiones;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupDocumentoVista : BasePopup<PopupDocumentoModeloVista>
 {

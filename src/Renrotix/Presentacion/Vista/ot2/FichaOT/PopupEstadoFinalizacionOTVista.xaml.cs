@@ -1,13 +1,13 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupEstadoFinalizacionOTVista : BasePopup<PopupEstadoFinalizacionOTModeloVista>
 {    

@@ -1,4 +1,4 @@
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupFichaEspacioVista : Elemento.BasePopup<ModeloVista.ot2.FichaOT.PopupFichaEspacioModeloVista>
 {

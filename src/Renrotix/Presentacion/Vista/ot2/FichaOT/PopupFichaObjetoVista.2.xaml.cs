@@ -1,11 +1,11 @@
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Presentacion.ModeloVista.Elemento;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Presentacion.ModeloVista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls.Shapes;
 using System.Collections.Generic;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT
 {
     /// <summary>
     /// Clase PopupFichaObjetoVista.

@@ -1,19 +1,15 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.Ajustes;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Negocio;
-using Renrotix.Nucleo.Negocio.Dominio;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.Listados;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.StyleSheets;
 using System.Collections.ObjectModel;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupFichaObjetoVista : BasePopup<PopupFichaObjetoModeloVista>
 {

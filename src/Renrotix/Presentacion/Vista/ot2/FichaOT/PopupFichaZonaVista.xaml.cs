@@ -1,9 +1,9 @@
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
 using CommunityToolkit.Maui.Views;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupFichaZonaVista : BasePopup<PopupFichaZonaModeloVista>
 {

@@ -1,8 +1,8 @@
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT
 {
     public partial class PopupMaterialVista : BasePopup<PopupMaterialModeloVista>
     {

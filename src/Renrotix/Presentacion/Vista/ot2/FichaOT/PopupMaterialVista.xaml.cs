@@ -1,14 +1,14 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Extensions;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Recursos.Diccionario;
 using System.Collections.ObjectModel;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT
 {
     public partial class PopupMaterialVista : BasePopup<PopupMaterialModeloVista> 
     {

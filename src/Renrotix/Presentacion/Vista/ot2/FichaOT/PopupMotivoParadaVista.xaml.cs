@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupMotivoParadaVista : BasePopup<PopupMotivoParadaModeloVista>
 {

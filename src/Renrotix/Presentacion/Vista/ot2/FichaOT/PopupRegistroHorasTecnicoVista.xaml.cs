@@ -1,15 +1,15 @@
 using CommunityToolkit.Maui.Core;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Controles;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Controles;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.VisualBasic;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHorasTecnicoModeloVista>
 {

@@ -1,9 +1,8 @@
-using Renrotix.Extension;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>

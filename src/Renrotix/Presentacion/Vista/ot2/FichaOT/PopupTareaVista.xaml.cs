@@ -1,16 +1,16 @@
 using CommunityToolkit.Maui.Views;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.ModeloVista.Elemento;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.ModeloVista.Elemento;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Interfaz.ot2;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>

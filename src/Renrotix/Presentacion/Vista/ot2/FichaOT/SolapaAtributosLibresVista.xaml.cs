@@ -1,7 +1,6 @@
-using Renrotix.Modelo.Dominio.Interfaz;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaAtributosLibresVista : ContentView
 {

@@ -1,8 +1,7 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Controles.SelectoresModelo;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaGeneralVista : ContentView
 {

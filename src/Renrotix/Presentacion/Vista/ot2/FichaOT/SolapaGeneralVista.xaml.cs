@@ -1,13 +1,13 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using ControlesRenrotix = Renrotix.Presentacion.Controles;
+using ControlesRenrotix = RenleZa.Presentacion.Controles;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaGeneralVista : ContentView
 {

@@ -1,6 +1,6 @@
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaMaterialesVista : ContentView
 {

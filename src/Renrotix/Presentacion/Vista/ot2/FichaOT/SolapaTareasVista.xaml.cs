@@ -1,6 +1,6 @@
-using Renrotix.Recursos;
+using RenleZa.Recursos;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaTareasVista : ContentView
 {

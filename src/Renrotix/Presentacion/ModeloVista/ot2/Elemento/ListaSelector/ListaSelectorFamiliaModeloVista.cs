@@ -1,19 +1,15 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo;
 using Microsoft.Maui.Controls;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Configuracion;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Navegacion;
-using Renrotix.Presentacion.Modal.ot2;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Presentacion.Navegacion.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.ApplicationModel;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
     /// <summary>
     /// View model for the pop-up that searches product families on the server, loads them 50 at a

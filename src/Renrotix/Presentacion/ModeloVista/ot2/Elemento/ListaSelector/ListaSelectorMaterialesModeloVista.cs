@@ -1,18 +1,15 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Configuracion;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Navegacion;
-using Renrotix.Presentacion.Modal.ot2;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.ApplicationModel;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Negocio.Servicio.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Negocio.Servicio.ot2;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
     /// <summary>
     /// View model for the pop-up that searches materials on the server, filtered by work order,

@@ -1,21 +1,21 @@
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo.Modelo;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
     public class ListaSelectorObjetosModeloVista : BaseModeloVista
     {

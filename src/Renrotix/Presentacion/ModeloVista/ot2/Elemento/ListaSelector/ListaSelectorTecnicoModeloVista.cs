@@ -1,10 +1,10 @@
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.ApplicationModel;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
     /// <summary>
     /// View model for the technician picker popup: loads pages of technicians, preselects the one

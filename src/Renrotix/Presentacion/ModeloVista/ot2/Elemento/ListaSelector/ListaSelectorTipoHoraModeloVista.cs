@@ -1,10 +1,10 @@
-using Renrotix.Negocio.Servicio;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui.ApplicationModel;
 using System;
 using System.Collections.ObjectModel;
@@ -12,7 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
     /// <summary>
     /// View model for the hour-type picker popup: choosing an item returns it through the callback

@@ -1,12 +1,12 @@
-using Renrotix.Nucleo.Componentes;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.Elemento.ListaSelector;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo.Componentes;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json;
 using System;
@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
+namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
 {
 	public class PopupFiltrosObjetosModeloVista : BaseModeloVista
 	{

@@ -4,33 +4,30 @@ using System.Windows.Input;
 using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Views;
 using Controls.UserDialogs.Maui;
-using Renrotix.Negocio.Comunicacion.Sincronizacion.ot2;
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2.FichaOT;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.ServicioWeb;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.ServicioWeb;
 using MoreLinq;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Negocio.Servicio;
-using Renrotix.Nucleo.Utilidades.Permisos;
-using Renrotix.Presentacion.Controles;
-using Renrotix.Presentacion.Controles.ot2;
-using Renrotix.Presentacion.Vista.ot2;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Negocio.Servicio;
+using RenleZa.Presentacion.Controles;
+using RenleZa.Presentacion.Vista.ot2;
 using System.Net;
 using RenleZa;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
+namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
 {
     public class PopupFichaObjetoModeloVista : BaseModeloVista
     {
@@ -418,14 +415,14 @@ namespace Renrotix.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             // Fire-and-forget, so the popup appears without waiting for file checks. The check
             // runs again on resume, because files may have changed while the app was in the
             // background.
-            Renrotix.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
+            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
         }
 
         public override void OnResume()
         {
             base.OnResume();
 
-            Renrotix.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
+            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
         }
 
         public override void OnDisappearing()

@@ -1,7 +1,7 @@
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 using Microsoft.Maui.Controls;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
 
 public partial class SolapaAtributosLibresFichaObjetoVista : ContentView
 {

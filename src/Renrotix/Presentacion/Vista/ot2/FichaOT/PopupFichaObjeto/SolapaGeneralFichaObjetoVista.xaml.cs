@@ -1,22 +1,6 @@
-using Renrotix.Comun.AD.FichaOT;
-using Renrotix.Comun.AD.Mantenimiento;
-using Renrotix.Comun.AD.Organicas;
-using Renrotix.Comun.AD.Preventivo;
-using Renrotix.Comun.AD.Vehiculo;
-using Renrotix.Comun.BD.Organizacion;
-using Renrotix.Comun.Servicio.Enum;
-using Renrotix.Comun.Servicio.FichaOT.UsuarioVencimientoOTService;
-using Renrotix.Comun.Utilidad;
-using Renrotix.Presentacion.Controlador.FichaOT;
-using Renrotix.Presentacion.Controlador.Mantenimiento;
-using Renrotix.Presentacion.Controlador.Preventivo;
-using Renrotix.Presentacion.RDO;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.ColaboradorSecundario;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.Reubicacion;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.Sistema;
 using System.Reflection.Emit;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
 
 public partial class SolapaGeneralFichaObjetoVista : ContentView
 {
