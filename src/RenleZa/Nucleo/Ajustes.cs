@@ -651,5 +651,192 @@ namespace RenleZa.Nucleo
         #endregion
 
         #endregion
+
+        #region OT 2
+
+        /// <summary>
+        /// Número de concurrencias a la hora de llamar a los métodos IndicarAccesoOT
+        /// </summary>
+        public static int NumeroConcurrenciaOTs
+        {
+            // This is a fixed limit on concurrent calls and is not stored in preferences.
+            get { return 10; }
+        }
+
+        /// <summary>
+        /// Filtro que se ha aplicado en la lista de mis ot's
+        /// </summary>
+        public static Modelo.ot2.ClasificacionesMisOTS? ClasificacionMisOTs
+        {
+            // An absent key or unparsable text reads as the enum's default value, so this property
+            // never returns null.
+            get { return (Modelo.ot2.ClasificacionesMisOTS?)ObtenerValorInteger("ClasificacionMisOTs") ?? default; }
+            // The enum is stored as its integer value. Renumbering ClasificacionesMisOTS members
+            // changes how values saved earlier are read.
+            set { GuardarValorInteger("ClasificacionMisOTs", (int?)value); }
+        }
+
+        /// <summary>
+        /// Filtros que hay que aplicar en la lista de ot's
+        /// </summary>
+        public static Dictionary<string, object> FiltrosListaOTs
+        {
+            // This is null when nothing is saved. JSON deserialises numbers and nested values in
+            // the dictionary as JSON types, so they may not have the types they were saved with.
+            get { return ObtenerValorObject<Dictionary<string, object>>("FiltrosListaOTs"); }
+            set { GuardarValorObject<Dictionary<string, object>>("FiltrosListaOTs", value); }
+        }
+
+        /// <summary>
+        /// Filtros que hay que aplicar en la lista de mis ot's
+        /// </summary>
+        public static Dictionary<string, object> FiltrosMisOTs
+        {
+            get { return ObtenerValorObject<Dictionary<string, object>>("FiltrosMisOTs"); }
+            set { GuardarValorObject<Dictionary<string, object>>("FiltrosMisOTs", value); }
+        }
+
+        /// <summary>
+        /// Orden que se ha aplicado en la lista de ot's
+        /// </summary>
+        public static List<Modelo.ot2.OrdenListaOT> OrdenListaOTs
+        {
+            get { return ObtenerValorObject<List<Modelo.ot2.OrdenListaOT>>("OrdenListaOTs"); }
+            set { GuardarValorObject<List<Modelo.ot2.OrdenListaOT>>("OrdenListaOTs", value); }
+        }
+
+        /// <summary>
+        /// Orden que se ha aplicado en la lista de mis ot's
+        /// </summary>
+        public static List<Modelo.ot2.OrdenListaOT> OrdenMisOTs
+        {
+            get { return ObtenerValorObject<List<Modelo.ot2.OrdenListaOT>>("OrdenMisOTs"); }
+            set { GuardarValorObject<List<Modelo.ot2.OrdenListaOT>>("OrdenMisOTs", value); }
+        }
+
+        /// <summary>
+        /// Identificador del tipo doc por defecto
+        /// </summary>
+        public static long? IdTipoDocumentoPorDefecto
+        {
+            get { return ObtenerValorLong("IdTipoDocumentoPorDefecto"); }
+            set { GuardarValorLong("IdTipoDocumentoPorDefecto", value); }
+        }
+
+        /// <summary>
+        /// Margen de error admitido entre la hora del servidor y la del móvil en milisegundos
+        /// </summary>
+        public static long? MargenErrorHoraServidor
+        {
+            // The default is 120000 milliseconds, which is two minutes. Storing null removes the
+            // key and brings the default back.
+            get { return ObtenerValorLong("MargenErrorHoraServidor") ?? 120000; }
+            set { GuardarValorLong("MargenErrorHoraServidor", value); }
+        }
+
+        /// <summary>
+        /// Id del servicio de tipo "Solicitud de OT" definido en la BBDD de Renrotix
+        /// </summary>
+        public static long? IdServicioTipoSolicitudDeOT
+        {
+            get { return ObtenerValorLong("IdServicioTipoSolicitudDeOT"); }
+            set { GuardarValorLong("IdServicioTipoSolicitudDeOT", value); }
+        }
+        #endregion         
+
+        #region FUNCIONALIDAD PREFERENCIAS
+
+        /// <summary>
+        /// Bindeos de las preferencias que se mostarán en la pantalla
+        /// </summary>
+        public static class Preferencias
+        {
+            /// <summary>
+            /// Espacio del inmueble con el que se filtraran las OTs por defecto
+            /// </summary>
+            public static Modelo.Espacio InmuebleFiltroPorDefecto
+            {
+                set { GuardarValorObject<Modelo.Espacio>("InmuebleFiltroPorDefecto", value); }
+                get { return ObtenerValorObject<Modelo.Espacio>("InmuebleFiltroPorDefecto"); }
+            }
+            /// <summary>
+            /// Rango de fecha que se mostrará en las OTs
+            /// </summary>
+            public static Presentacion.ModeloVista.ot2.FechaPredefinida FechaVisualizacion
+            {
+                set { GuardarValorObject<Presentacion.ModeloVista.ot2.FechaPredefinida>("FechaVisualizacion", value); }
+                get { return ObtenerValorObject<Presentacion.ModeloVista.ot2.FechaPredefinida>("FechaVisualizacion"); }
+            }
+            /// <summary>
+            /// Rango de fecha que se mostrará en las OTs cuando FechaVisualizacion = Manual desde
+            /// </summary>
+            public static DateTime? FechaVisualizacionDesde
+            {
+                // The value is stored as JSON, so the DateTimeKind and offset handling follow
+                // Newtonsoft.Json's date settings.
+                set { GuardarValorObject<DateTime?>("FechaVisualizacionDesde", value); }
+                get { return ObtenerValorObject<DateTime?>("FechaVisualizacionDesde"); }
+            }
+            /// <summary>
+            /// Rango de fecha que se mostrará en las OTs cuando FechaVisualizacion = Manual hasta
+            /// </summary>
+            public static DateTime? FechaVisualizacionHasta
+            {
+                set { GuardarValorObject<DateTime?>("FechaVisualizacionHasta", value); }
+                get { return ObtenerValorObject<DateTime?>("FechaVisualizacionHasta"); }
+            }
+            /// <summary>
+            /// Indica si se mostrarán las observaciones de las OTNoProgramadas
+            /// </summary>
+            public static bool? MostrarObservacionesOTNoProgramada
+            {
+                // This returns null when the preference was never set, so the screen can tell an
+                // unset value apart from an explicit false.
+                set { GuardarValorBool("MostrarObservacionesOTNoProgramada", value); }
+                get { return ObtenerValorBool("MostrarObservacionesOTNoProgramada"); }
+            }
+            /// <summary>
+            /// Indica si se aplicará el tipo de documento por defecto
+            /// </summary>
+            public static bool? ActivarTipoDocumentoPorDefecto
+            {
+                set { GuardarValorBool("ActivarTipoDocumentoPorDefecto", value); }
+                get { return ObtenerValorBool("ActivarTipoDocumentoPorDefecto"); }
+            }
+            /// <summary>
+            /// Tipo de documento por defecto
+            /// </summary>
+            public static Modelo.TipoDocumento TipoDocumento
+            {
+                set { GuardarValorObject<Modelo.TipoDocumento>("TipoDocumento", value); }
+                get { return ObtenerValorObject<Modelo.TipoDocumento>("TipoDocumento"); }
+            }
+            /// <summary>
+            /// Indica si se aplica el cambio de estado de manera online
+            /// </summary>
+            public static bool? CambiosEstadoOnline
+            {
+                set { GuardarValorBool("CambiosEstadoOnline", value); }
+                get { return ObtenerValorBool("CambiosEstadoOnline"); }
+            }
+            /// <summary>
+            /// Indica si se muestra el proveedor en el stack de detalle de las OTs
+            /// </summary>
+            public static bool? MostrarProveedor
+            {
+                set { GuardarValorBool("MostrarProveedor", value); }
+                get { return ObtenerValorBool("MostrarProveedor"); }
+            }
+            /// <summary>
+            /// Indica si se muestra la periodicidad en el stack de detalle de las OTs
+            /// </summary>
+            public static bool? MostrarPeriodicidad
+            {
+                set { GuardarValorBool("MostrarPeriodicidad", value); }
+                get { return ObtenerValorBool("MostrarPeriodicidad"); }
+            }
+        }
+
+        #endregion
     }
 }

@@ -65,5 +65,43 @@ namespace RenleZa.ServicioWeb
             CODIGO_WS_ERROR_PASSWORD_CAMBIADA = "WS_ERROR_PASSWORD_CAMBIADA",
             CODIGO_WS_ERROR_VERSION_DESACTUALIZADA = "WS_ERROR_VERSION_DESACTUALIZADA",
             CODIGO_WS_ERROR_TFA_NECESARIO = "WS_ERROR_TFA_NECESARIO";
+
+        /// <summary>
+        /// Paths of the work-order module and of the v2 data-type catalogues. Declared after the
+        /// paths above because they build on PATH_GENERAL, PATH_TRANSVERSALES and PATH_GINVENTARIO.
+        /// </summary>
+        public static string
+            PATH_NUCLEO_V2 = $"{PATH_TRANSVERSALES}/nucleo/v2",
+            PATH_TIPOS_DATO_SENCILLOS = $"{PATH_NUCLEO_V2}/tiposDatoSencillos",
+            PATH_TIPOS_DATO = $"{PATH_NUCLEO_V2}/tiposDato",
+            PATH_VALORES_TIPO_DATO = $"{PATH_NUCLEO_V2}/valoresTipoDato",
+            PATH_OBTENER_OBJETO = $"{PATH_GINVENTARIO}/objeto",
+
+            PATH_APP_OT = $"{PATH_GENERAL}/appOt2",
+            PATH_APP_OT_V2 = $"{PATH_APP_OT}/v2",
+            PATH_OT = $"{PATH_APP_OT}/ot",
+            PATH_OT_V2 = $"{PATH_APP_OT_V2}/ot",
+            PATH_PRIORIDAD = $"{PATH_APP_OT}/tipoPrioridadAns",
+            PATH_SOLICITUD_TIPO = $"{PATH_APP_OT}/solicitudTipo",
+            PATH_TAREA_REALIZACION = $"{PATH_APP_OT}/otTareaRealizacion",
+            PATH_OBJETO = $"{PATH_APP_OT}/objeto",
+            PATH_OPERARIO = $"{PATH_APP_OT}/operario",
+            PATH_ESTADO_FINALIZACION_OT = $"{PATH_APP_OT}/estadoFinalizacionOt",
+            PATH_OT_SUBESTADO = $"{PATH_APP_OT_V2}/obtenerOtSubestado";
+
+        public static string
+            CODIGO_WS_ERROR_OT_NO_PERMITE_INICIAR = "WS_ERROR_OT_NO_PERMITE_INICIAR";
+
+        /// <summary>
+        /// Table names sent to obtenerDatosTablas, the same names the local tables are known by.
+        /// </summary>
+        public const string
+            TIPO_PRIORIDAD_ANS = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_PRIORIDAD_ANS,
+            TIPO_SOLICITUD = Nucleo.Modelo.Entidad.NOMBRE_TABLA_SOLICITUD_TIPO,
+            TIPO_OT_AREA_REALIZACION = Nucleo.Modelo.Entidad.NOMBRE_TABLA_OT_TAREA_REALIZACION,
+            TIPO_DOCUMENTO = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_DOCUMENTO,
+            TIPO_HORA = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_HORA,
+            ESTADO_FINALIZACION_OT = Nucleo.Modelo.Entidad.NOMBRE_TABLA_ESTADO_FINALIZACION_OT,
+            OPERARIO = Nucleo.Modelo.Entidad.NOMBRE_TABLA_OPERARIO;
     }
 }

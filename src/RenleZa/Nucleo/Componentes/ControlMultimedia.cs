@@ -210,6 +210,60 @@ public class ControlMultimedia{
     }
 
     /// <summary>
+    /// Abre el explorador de archivos para elegir un documento y lo entrega mediante <see cref="DocumentoObtenido"/>.
+    /// Lanza las mismas excepciones que <see cref="AbrirGaleria"/>.
+    /// </summary>
+    public async Task AbrirExplorador()
+    {
+        try
+        {
+            if (!await UtilidadesPermisos.ComprobarYSolicitarPermisoPhotos())
+            {
+                throw new ControlMultimediaPermissionException(Traductor.Traducir("permisos.appNoTienePermisoAlmacenamiento"));
+            }
+
+            var fichero = await FilePicker.PickAsync();
+
+            if (fichero == null)
+            {
+                return; //Discard
+            }
+
+            ComprobarTamanoArchivo(Codificador.MemoryStreamFromPath(fichero.FullPath));
+
+            var doc = new DocumentoStream();
+            doc.Nombre = UtilidadesArchivos.ObtenerNombreSinExtension(UtilidadesArchivos.ObtenerNombre(fichero.FullPath));
+            doc.Path = fichero.FullPath;
+            doc.Stream = await fichero.OpenReadAsync();
+
+            DocumentoObtenido(doc);
+        }
+        catch (ControlMultimediaException cmex)
+        {
+            await Task.Delay(100);
+            throw;
+        }
+        catch (FeatureNotSupportedException fnsEx)
+        {
+            await Task.Delay(100);
+            Log.e("Picker fotos no soportado.", fnsEx);
+            throw new ControlMultimediaNotAvaiableException(Traductor.Traducir("general.exploradorNoDisponible"));
+        }
+        catch (PermissionException pEx)
+        {
+            await Task.Delay(100);
+            Log.e("No se han otorgado permisos correctamente.", pEx);
+            throw new ControlMultimediaNotSupportedException(Traductor.Traducir("permisos.appNoTienePermisoAlmacenamiento"));
+        }
+        catch (Exception e)
+        {
+            await Task.Delay(100);
+            Log.e("Error al obtener un documento de la galería.", e);
+            throw new ControlMultimediaException(Traductor.Traducir("general.exploradorNoDisponible"), e);
+        }
+    }
+
+    /// <summary>
     /// Comprueba si el tamaño de archivo supera el máximo configurado, si es así no dejamos seguir en caso de tener configurado el control de tamaño máximo.
     /// </summary>
     /// <param name="stream">Stream del archivo a comprobar.</param>

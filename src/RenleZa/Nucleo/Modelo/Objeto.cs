@@ -171,5 +171,28 @@ namespace RenleZa.Nucleo.Modelo
             Referencia = referencia;
         }
 
+        /// <summary>
+        /// Estado y datos de inventario del objeto, tal como los envía el servidor
+        /// </summary>
+        public long? IdEstado { get; set; }
+        public string NombreEstado { get; set; }
+
+        public DateTime? FechaAlta { get; set; }
+        public DateTime? FechaRecepcion { get; set; }
+        public DateTime? FechaInstalacion { get; set; }
+
+        public string CaracteristicasTecnicas { get; set; }
+        public string Ubicacion { get; set; }
+
+        public string Marca { get; set; }
+        public string Modelo { get; set; }
+        public string NumeroSerie { get; set; }
+        public string Observaciones { get; set; }
+        public long? Unidades { get; set; }
+        public double? CosteUnitario { get; set; }
+        public double? AmortizacionAcumulada { get; set; }
+        public double? ValorNetoContable { get; set; }
+        public string Moneda { get; set; }
+
     }
 }

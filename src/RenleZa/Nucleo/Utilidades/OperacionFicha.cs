@@ -7,6 +7,10 @@ namespace RenleZa.Nucleo.Utilidades
     {
         Alta,
         Modificacion,
-        Consulta
+        Consulta,
+        Insercion,
+        Modificar,
+        Crear,
+        ENTRADA
     }
 }

@@ -135,7 +135,7 @@ public class NotificacionesPush
                 await Task.Delay(1000);
                 // Each retry runs detached with iteracion + 1; the iteracion < 10 check above is
                 // what stops the chain.
-                EnviarIdentificadorPush(iteracion + 1).SafeFireAndForget();
+                EnviarIdentificadorPush(iteracion + 1).SafeFireAndForget(false);
             }
             else if (OneSignal.User.OneSignalId != null)
             {
@@ -180,7 +180,7 @@ public class NotificacionesPush
 
             //Añadimos la notificación a la BD generica
             Notificacion notificacion = servicioNotificacion.ParseOSNotification(notification);
-            servicioNotificacion.NotificacionAppRecibida(notificacion).SafeFireAndForget();
+            servicioNotificacion.NotificacionAppRecibida(notificacion).SafeFireAndForget(false);
             // With the local database on, a notice whose Id is already stored is dropped entirely,
             // so repeated deliveries run their action only once; without it, duplicates are acted
             // on every time.
@@ -191,7 +191,7 @@ public class NotificacionesPush
                 {
                     return;
                 }
-                await servicioNotificacion.AltaNotificacion(notificacion).SafeFireAndForget();
+                await servicioNotificacion.AltaNotificacion(notificacion).SafeFireAndForget(false);
             }
             if (notification.AdditionalData.TryGetValue("accion", out object? accionContenido) && accionContenido != null)
             {
@@ -378,10 +378,10 @@ public class NotificacionesPush
         {
             //ELIMINAMOS LA SEÑAL DE LA OT DE LA APP 
             BaseDatosOT baseDatosOT = new BaseDatosOT();
-            OT ot = baseDatosOT.Obtener(idOT);
+            OT ot = baseDatosOT.Obtener(idOT, false);
             // The deletion is fire-and-forget, so the screens may be refreshed before the local
             // order is gone.
-            await servicioOT.EliminarOTLocal(ot).SafeFireAndForget();
+            await servicioOT.EliminarOTLocal(ot, false).SafeFireAndForget(false);
 
         }
         AccionActualizarNotificacionesPushStack(data);
@@ -393,7 +393,7 @@ public class NotificacionesPush
         MostrarCargandoActualizarNotificacionesPushStack(data, true);
         if (data.TryGetValue("idOt", out object objectIdOT) && long.TryParse(objectIdOT.ToString(), out long idOT))
         {
-            OT ot = await servicioOT.ObtenerOTServidorYGuardarLocal(idOT);
+            OT ot = await servicioOT.ObtenerOTServidorYGuardarLocal(idOT, false);
             if (UtilidadesSeguridad.UsuarioTieneRegla(Constantes.REGLA_APP_OT_2_SOLO_UNA_OT_EN_EJECUCION))
             {
                 List<long> idOTs = await servicioOT.ObtenerIdsOTsEnEjecucion(new List<long> { idOT });

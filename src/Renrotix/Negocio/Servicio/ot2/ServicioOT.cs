@@ -266,7 +266,7 @@ namespace RenleZa.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot.Id.Value, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot.Id.Value, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -378,7 +378,7 @@ namespace RenleZa.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(idOT, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(idOT, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -509,7 +509,7 @@ namespace RenleZa.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -1033,7 +1033,7 @@ namespace RenleZa.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {

@@ -22,6 +22,28 @@ public class SubtipoMovimiento
     public const long id_recuento_inc = 16;
     public const long id_recuento_decr = 17;
 
+    /// <summary>
+    /// The same subtypes as an enum; each value is the id constant above.
+    /// </summary>
+    public enum Subtipo : long
+    {
+        EntradaCompra = id_subtipo_entrada_compra,
+        EntradaDevolucionOT = id_subtipo_entrada_devolucion,
+        Salida = id_subtipo_salida,
+        SalidaOT = id_subtipo_salida_ot,
+        TraspasoEntrada = id_subtipo_traspaso_entrada,
+        TraspasoSalida = id_subtipo_traspaso_salida,
+        RecuentoRecuento = id_subtipo_recuento,
+        EntradaCompraOt = id_entrada_compra_ot,
+        RecuentoOt = id_subtipo_recuento_ot,
+        TraspasoEntradaOt = id_traspaso_entrada_ot,
+        TraspasoSalidaOt = id_traspaso_salida_ot,
+        RecuentoOtInc = id_recuento_ot_inc,
+        RecuentoOtDecr = id_recuento_ot_decr,
+        RecuentoInc = id_recuento_inc,
+        RecuentoDecr = id_recuento_decr
+    }
+
     public long? Id { get; set; }
     public string Nombre { get; set; }
     public string Descripcion { get; set; }

@@ -1,3 +1,4 @@
+using static RenleZa.Persistencia.DataBase;
 using RenleZa.Nucleo.Modelo.ot2;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Persistencia.ModeloDAO.ot2;

@@ -32,7 +32,7 @@ public partial class FichaOTModeloVista : BaseModeloVista
     /// Opens the document popup at most once: skipped while clicks are blocked or a
     /// PopupDocumentoVista is already the top modal page.
     /// </summary>
-    public async Task AbrirPopupDocumento(OperacionFicha? operacion, InterfazDocumento interfazDocumento)
+    public async Task AbrirPopupDocumento(InterfazDocumento interfazDocumento, OperacionFicha? operacion = null)
     {
         if (CanClick() && !UtilidadesPresentacion.PaginaModalEstaEnTop(typeof(PopupDocumentoVista)))
         {

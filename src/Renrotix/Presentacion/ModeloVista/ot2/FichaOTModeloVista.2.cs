@@ -14,7 +14,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {
-        private bool _ModificacionCamposSeleccionablesOTsNoProgramadas;
 
         public bool ModificacionCamposSeleccionablesOTsNoProgramadas
         {
@@ -25,7 +24,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             }
             set => SetValue(ref _ModificacionCamposSeleccionablesOTsNoProgramadas, value);
         }
-        private bool _MostrarBotonCerrarOtOnline;
 
         public bool MostrarBotonCerrarOtOnline
         {
@@ -38,7 +36,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _MostrarBotonCerrarOtOnline, value);
         }
 
-        private bool _MostrarCampoMotivoParada;
 
         public bool MostrarCampoMotivoParada
         {
@@ -59,13 +56,11 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
         }
 
 
-        private long? _DiasToleranciaPeriodo;
         public long? DiasToleranciaPeriodo
         {
             get => _DiasToleranciaPeriodo;
             set => SetValue(ref _DiasToleranciaPeriodo, value);
         }
-        private bool _MostrarPestanaTareas;
         public bool MostrarPestanaTareas
         {
             get => _MostrarPestanaTareas;
@@ -74,53 +69,46 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 SetValue(ref _MostrarPestanaTareas, value);
 
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.Tareas && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private bool _EsRutinaria;
         public bool EsRutinaria
         {
             get => _EsRutinaria;
             set => SetValue(ref _EsRutinaria, value);
         }
 
-        private bool _MostrarBotonAnadirTarea;
         public bool MostrarBotonAnadirTarea
         {
             get => _MostrarBotonAnadirTarea
                     && UtilidadesSeguridad.UsuarioTieneAccion(Constantes.ACCION_APP_OT_2_ALTA_TAREA);
             set => SetValue(ref _MostrarBotonAnadirTarea, value);
         }
-        private bool _ActivarListaOtSubestado;
         public bool ActivarListaOtSubestado
         {
             get => _ActivarListaOtSubestado;
             set => SetValue(ref _ActivarListaOtSubestado, value);
         }
 
-        private System.Collections.ObjectModel.ObservableCollection<InterfazTarea> _Tareas;
         public System.Collections.ObjectModel.ObservableCollection<InterfazTarea> Tareas
         {
             get => _Tareas;
             set => SetValue(ref _Tareas, value);
         }
 
-        private bool _TareasVacia;
         public bool TareasVacia
         {
             get => _TareasVacia;
             set => SetValue(ref _TareasVacia, value);
         }
 
-        private bool _RegistrosHorasTecnicoVacia;
         public bool RegistrosHorasTecnicoVacia
         {
             get => _RegistrosHorasTecnicoVacia;
             set => SetValue(ref _RegistrosHorasTecnicoVacia, value);
         }
 
-        private long? _IdTipoMovimiento;
         public long? IdTipoMovimiento
         {
             get
@@ -133,14 +121,12 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _IdTipoMovimiento, value);
         }
 
-        private string _NombreTipoMovimiento;
         public string NombreTipoMovimiento
         {
             get => _NombreTipoMovimiento;
             set => SetValue(ref _NombreTipoMovimiento, value);
         }
 
-        private long? _IdSubtipoMovimiento;
         public long? IdSubtipoMovimiento
         {
             get
@@ -153,21 +139,18 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _IdSubtipoMovimiento, value);
         }
 
-        private string _NombreSubtipoMovimiento;
         public string NombreSubtipoMovimiento
         {
             get => _NombreSubtipoMovimiento;
             set => SetValue(ref _NombreSubtipoMovimiento, value);
         }
 
-        private string _CodigoDivisa;
         public string CodigoDivisa
         {
             get => _CodigoDivisa;
             set => SetValue(ref _CodigoDivisa, value);
         }
 
-        private bool _MostrarPestanaAplicaA;
         public bool MostrarPestanaAplicaA
         {
             get => _MostrarPestanaAplicaA;
@@ -176,61 +159,53 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 SetValue(ref _MostrarPestanaAplicaA, value);
 
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.AplicarA && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
 
-        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> _ListaAplicaA;
         public RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTOperacion> ListaAplicaA
         {
             get => _ListaAplicaA;
             set => SetValue(ref _ListaAplicaA, value);
         }
 
-        private bool _ListaAplicaAVacia;
         public bool ListaAplicaAVacia
         {
             get => _ListaAplicaAVacia;
             set => SetValue(ref _ListaAplicaAVacia, value);
         }
 
-        private bool? _MotivoParadaObligatorio;
         public bool? MotivoParadaObligatorio
         {
             get => _MotivoParadaObligatorio;
             set => SetValue(ref _MotivoParadaObligatorio, value);
         }
 
-        private bool? _ZonaObligatoriaFinCerrarCumpl;
         public bool? ZonaObligatoriaFinCerrarCumpl
         {
             get => _ZonaObligatoriaFinCerrarCumpl;
             set => SetValue(ref _ZonaObligatoriaFinCerrarCumpl, value);
         }
 
-        private bool? _ZonaObligatoria;
         public bool? ZonaObligatoria
         {
             get => _ZonaObligatoria;
             set => SetValue(ref _ZonaObligatoria, value);
         }
 
-        private bool? _TipoServicioObligatorio;
         public bool? TipoServicioObligatorio
         {
             get => _TipoServicioObligatorio;
             set => SetValue(ref _TipoServicioObligatorio, value);
         }
 
-        private bool? _ComentarioTecnicosObligatorio;
         public bool? ComentarioTecnicosObligatorio
         {
             get => _ComentarioTecnicosObligatorio;
             set => SetValue(ref _ComentarioTecnicosObligatorio, value);
         }
 
-        private bool _MostrarPestanaDocumentos;
         public bool MostrarPestanaDocumentos
         {
             get => _MostrarPestanaDocumentos;
@@ -238,32 +213,28 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaDocumentos, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.Documentos && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosClasificados;
         public RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosClasificados
         {
             get => _DocumentosClasificados;
             set => SetValue(ref _DocumentosClasificados, value);
         }
 
-        private bool _DocumentosVacio;
         public bool DocumentosVacio
         {
             get => _DocumentosVacio;
             set => SetValue(ref _DocumentosVacio, value);
         }
 
-        private bool _MostrarBotoneraDocumentos;
         public bool MostrarBotoneraDocumentos
         {
             get => _MostrarBotoneraDocumentos;
             set => SetValue(ref _MostrarBotoneraDocumentos, value);
         }
 
-        private bool _MostrarPestanaDocumentosGama;
         public bool MostrarPestanaDocumentosGama
         {
             get => _MostrarPestanaDocumentosGama;
@@ -271,25 +242,22 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaDocumentosGama, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.DocumentosGama && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> _DocumentosGamaClasificados;
         public RenleZa.Nucleo.Elementos.ObservableCollectionFast<InterfazClasificacionDocumento> DocumentosGamaClasificados
         {
             get => _DocumentosGamaClasificados;
             set => SetValue(ref _DocumentosGamaClasificados, value);
         }
 
-        private bool _DocumentosGamaVacio;
         public bool DocumentosGamaVacio
         {
             get => _DocumentosGamaVacio;
             set => SetValue(ref _DocumentosGamaVacio, value);
         }
 
-        private bool _MostrarPestanaTecnicos;
         public bool MostrarPestanaTecnicos
         {
             get => _MostrarPestanaTecnicos;
@@ -297,11 +265,10 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaTecnicos, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.Tecnicos && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private bool _MostrarBotonAnadirRegistroHoraTecnico;
         public bool MostrarBotonAnadirRegistroHoraTecnico
         {
             get => _MostrarBotonAnadirRegistroHoraTecnico
@@ -309,28 +276,24 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _MostrarBotonAnadirRegistroHoraTecnico, value);
         }
 
-        private System.Collections.ObjectModel.ObservableCollection<InterfazRegistroHorasTecnico> _RegistrosHorasTecnicos;
         public System.Collections.ObjectModel.ObservableCollection<InterfazRegistroHorasTecnico> RegistrosHorasTecnicos
         {
             get => _RegistrosHorasTecnicos;
             set => SetValue(ref _RegistrosHorasTecnicos, value);
         }
 
-        private System.Collections.Generic.List<OTRegistroHorasTecnico> _RegistrosHorasTecnicosEliminados;
         public System.Collections.Generic.List<OTRegistroHorasTecnico> RegistrosHorasTecnicosEliminados
         {
             get => _RegistrosHorasTecnicosEliminados;
             set => SetValue(ref _RegistrosHorasTecnicosEliminados, value);
         }
 
-        private bool _RegistrosHorasTecnicosVacio;
         public bool RegistrosHorasTecnicosVacio
         {
             get => _RegistrosHorasTecnicosVacio;
             set => SetValue(ref _RegistrosHorasTecnicosVacio, value);
         }
 
-        private bool _MostrarPestanaObjetos;
         public bool MostrarPestanaObjetos
         {
             get => _MostrarPestanaObjetos;
@@ -338,32 +301,28 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaObjetos, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.Objetos && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private System.Collections.ObjectModel.ObservableCollection<Objeto> _Objetos;
         public System.Collections.ObjectModel.ObservableCollection<Objeto> Objetos
         {
             get => _Objetos;
             set => SetValue(ref _Objetos, value);
         }
 
-        private System.Collections.Generic.List<Objeto> _ObjetosEliminados;
         public System.Collections.Generic.List<Objeto> ObjetosEliminados
         {
             get => _ObjetosEliminados;
             set => SetValue(ref _ObjetosEliminados, value);
         }
 
-        private bool _ObjetosVacio;
         public bool ObjetosVacio
         {
             get => _ObjetosVacio;
             set => SetValue(ref _ObjetosVacio, value);
         }
 
-        private bool _MostrarBotoneraObjetos;
         public bool MostrarBotoneraObjetos
         {
             get => _MostrarBotoneraObjetos
@@ -371,14 +330,12 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _MostrarBotoneraObjetos, value);
         }
 
-        private bool? _AsociarObjetoObligatorio;
         public bool? AsociarObjetoObligatorio
         {
             get => _AsociarObjetoObligatorio;
             set => SetValue(ref _AsociarObjetoObligatorio, value);
         }
 
-        private bool _MostrarPestanaMateriales;
         public bool MostrarPestanaMateriales
         {
             get => _MostrarPestanaMateriales;
@@ -386,11 +343,10 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaMateriales, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.Materiales && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private bool _MostrarBotoneraMateriales;
         public bool MostrarBotoneraMateriales
         {
             get => _MostrarBotoneraMateriales
@@ -398,35 +354,30 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             set => SetValue(ref _MostrarBotoneraMateriales, value);
         }
 
-        private System.Collections.ObjectModel.ObservableCollection<InterfazMaterial> _Materiales;
         public System.Collections.ObjectModel.ObservableCollection<InterfazMaterial> Materiales
         {
             get => _Materiales;
             set => SetValue(ref _Materiales, value);
         }
 
-        private string _TotalPrecioMateriales;
         public string TotalPrecioMateriales
         {
             get => _TotalPrecioMateriales;
             set => SetValue(ref _TotalPrecioMateriales, value);
         }
 
-        private System.Collections.Generic.List<OTMaterial> _MaterialesEliminados;
         public System.Collections.Generic.List<OTMaterial> MaterialesEliminados
         {
             get => _MaterialesEliminados;
             set => SetValue(ref _MaterialesEliminados, value);
         }
 
-        private bool _MaterialesVacio;
         public bool MaterialesVacio
         {
             get => _MaterialesVacio;
             set => SetValue(ref _MaterialesVacio, value);
         }
 
-        private bool _MostrarPestanaAtributosLibres;
         public bool MostrarPestanaAtributosLibres
         {
             get => _MostrarPestanaAtributosLibres;
@@ -434,25 +385,22 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 SetValue(ref _MostrarPestanaAtributosLibres, value);
                 if (SolapaSeleccionada == (long)EnumPestanasFichaOT.AtributosLibres && !value)
-                    SolapaSeleccionada = (long)EnumPestanasFichaOT.Datos;
+                    SolapaSeleccionada = (int)EnumPestanasFichaOT.Datos;
             }
         }
 
-        private System.Collections.Generic.List<RenleZa.Nucleo.Modelo.AtributosLibres.AtributoLibre> _AtributosLibres;
         public System.Collections.Generic.List<RenleZa.Nucleo.Modelo.AtributosLibres.AtributoLibre> AtributosLibres
         {
             get => _AtributosLibres;
             set => SetValue(ref _AtributosLibres, value);
         }
 
-        private RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTTraza> _ListaTrazas;
         public RenleZa.Nucleo.Elementos.ObservableCollectionFast<OTTraza> ListaTrazas
         {
             get => _ListaTrazas;
             set => SetValue(ref _ListaTrazas, value);
         }
 
-        private bool _TrazasVacia;
         public bool TrazasVacia
         {
             get => _TrazasVacia;

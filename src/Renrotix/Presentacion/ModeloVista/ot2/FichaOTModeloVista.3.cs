@@ -160,13 +160,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
         public override void OnStart()
         {
             base.OnStart();
-            ComprobarImagenesLocal().SafeFireAndForget();
+            ComprobarImagenesLocal().SafeFireAndForget(false);
         }
 
         public override void OnResume()
         {
             base.OnResume();
-            ComprobarImagenesLocal().SafeFireAndForget();
+            ComprobarImagenesLocal().SafeFireAndForget(false);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
                 iDocumento.OnPropertyChanged(nameof(InterfazDocumento.Imagen));
             }
@@ -187,7 +187,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
                 iDocumento.OnPropertyChanged(nameof(InterfazDocumento.Imagen));
             }
@@ -195,7 +195,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             {
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
                 iDocumento.OnPropertyChanged(nameof(InterfazDocumento.Imagen));
             }
@@ -538,7 +538,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 {
                     await servicioOT.PararYActualizarOTs(idOtsEjecucionActuales);
                     //Actualizar lista de OTs grids
-                    InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget();
+                    InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget(false);
                 }
             }
         }

@@ -295,7 +295,7 @@ public partial class FichaOTModeloVista : BaseModeloVista
             // it.
             if (!File.Exists(documento.Path))
             {
-                await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 iDocumento.OnPropertyChanged("Imagen");
             }
             else

@@ -15,6 +15,7 @@ using MoreLinq;
 using Newtonsoft.Json;
 using Plugin.NFC;
 using NFCNDEF = Plugin.NFC.NFCNDEF;
+using RenleZa.Nucleo;
 
 namespace RenleZa.Presentacion.ModeloVista.ot2
 {
@@ -176,7 +177,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
         public void TecnicoSeleccionado(Operario tecnico)
         {
-            AsignarOTTecnicoLista(tecnico).SafeFireAndForget().CheckFire(VistaCancellationToken);
+            AsignarOTTecnicoLista(tecnico).SafeFireAndForget(false).CheckFire(VistaCancellationToken);
         }
 
         private void AbrirSelectorInmueble()

@@ -23,22 +23,8 @@ using RenleZa.Presentacion.Vista.Elemento;
 
 namespace RenleZa.Presentacion.ModeloVista.ot2
 {
-    public class FichaOTModeloVista : BaseModeloVista
+    public partial class FichaOTModeloVista : BaseModeloVista
     {
-        //EXPANDER
-        public bool BotonExpander { get; set; }
-
-        public long? Id { get; set; }
-        public SolicitudTipo SolicitudTipo { get; set; }
-        public DateTime? FechaInicioPrevista { get; set; }
-        public long? IdEstadoFinalizacionOT { get; set; }
-        public string NombreEstadoFinalizacionOT { get; set; }
-        public ObservableCollection<OTSubestado> ListaOtSubestados { get; set; }
-        public OTSubestado OTSubestado { get; set; }
-        public long? DiasToleranciaPeriodo { get; set; }
-
-        public ObservableCollection<InterfazTarea> Tareas { get; set; }
-
         /// <summary>
         /// Gestiona el estado de finalización de la OT para el caso de finalizar OT
         /// </summary>

@@ -64,11 +64,78 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             InterfazOT.SetOT(ot);
             // The list reload is started and not awaited, so the detail fields load without
             // waiting for the list of my orders to refresh.
-            InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget();
+            InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget(false);
 
             // Field values are assigned only after SetOT, so values coming from the order itself
             // match OldOT and do not mark the order as modified.
             await CargarDatosFichaOT(ot);
+        }
+
+        /// <summary>
+        /// Reads the order the screen was opened with: from the device when it is held locally,
+        /// otherwise from the server, and shows it.
+        /// </summary>
+        private async Task CargarOTAsync()
+        {
+            Negocio.Servicio.ot2.ServicioOT servicioOT = new Negocio.Servicio.ot2.ServicioOT();
+            MostrarCargando = true;
+            try
+            {
+                await CargarValoresListaOtSubestados();
+
+                OT ot = EnLocal
+                    ? await servicioOT.ObtenerOTLocal((long)InterfazOT.Id).CheckFire(VistaCancellationToken)
+                    : await servicioOT.ObtenerOTServidor((long)InterfazOT.Id).CheckFire(VistaCancellationToken);
+
+                await CargarDatosFichaOTYCelda(ot);
+            }
+            catch (Exception excepcion)
+            {
+                TratarExcepcion(excepcion, "Error al cargar la OT.");
+            }
+            finally
+            {
+                MostrarCargando = false;
+            }
+        }
+
+        /// <summary>
+        /// Fills every field and tab of the screen from the order, then sets the buttons for its
+        /// state. The values the tab loaders read (EsRutinaria, the movement type) go first.
+        /// Loading is not an edit, so OTModificada ends false.
+        /// </summary>
+        private async Task CargarDatosFichaOT(OT ot)
+        {
+            if (ListaOtSubestados == null)
+                await CargarValoresListaOtSubestados();
+
+            Asignable = ot.Asignable;
+            EsRutinaria = ot.Rutinaria;
+            DiasToleranciaPeriodo = ot.DiasToleranciaPeriodo;
+            NombreZona = ot.NombreZona;
+            IdUsuarioTecnicoResponsable = ot.IdUsuarioTecnicoResponsable;
+            SiglasUsuarioTecnicoResponsable = ot.SiglasUsuarioTecnicoResponsable;
+            IdTipoMovimiento = ot.IdTipoMovimiento;
+            NombreTipoMovimiento = ot.NombreTipoMovimiento;
+            IdSubtipoMovimiento = ot.IdSubtipoMovimiento;
+            NombreSubtipoMovimiento = ot.NombreSubtipoMovimiento;
+            CodigoDivisa = ot.CodigoDivisa;
+            ZonaObligatoriaFinCerrarCumpl = ot.ZonaObligatoriaCerFinCum;
+
+            CargarDatosSolapaOTGeneral(ot);
+            CargarDatosSolapaOTTareas(ot.OTTareas ?? new List<OTTarea>());
+            CargarDatosSolapaOTAplicarA(ot.OTOperaciones ?? new List<OTOperacion>());
+            CargarDatosSolapaOTDocumentos(ot.Documentos ?? new List<Documento>());
+            CargarDatosSolapaOTDocumentosGama(ot.DocumentosGama ?? new List<Documento>());
+            CargarDatosSolapaOTRegistroHorasTecnico(ot.OTRegistrosHorasTecnicos ?? new List<OTRegistroHorasTecnico>());
+            CargarDatosSolapaOTObjetos(ot.OTObjetos ?? new List<Objeto>());
+            CargarDatosSolapaOTMateriales(ot.OTMateriales ?? new List<OTMaterial>());
+            CargarDatosSolapaOTAtributosLibres(ot.AtributosLibres ?? new List<AtributoLibre>());
+            CargarDatosVistaTrazas(ot.OTTrazas ?? new List<OTTraza>());
+
+            PostCargarDatosFichaOT();
+
+            OTModificada = false;
         }
 
         private bool _PendienteSincronizar;

@@ -13,6 +13,7 @@ using Microsoft.Maui.Controls;
 using MoreLinq;
 using Application = Microsoft.Maui.Controls.Application;
 using RenleZa.Recursos.Diccionario;
+using Utilidades = RenleZa.Nucleo.Utilidades;
 
 namespace RenleZa.Presentacion.ModeloVista.ot2;
 
@@ -50,7 +51,7 @@ public class ListaOTsModeloVista : BaseModeloVista
         {
             SetValue(ref _Filtros, value);
             Ajustes.FiltrosListaOTs = value;
-            CargarListaOTsAsync().SafeFireAndForget();
+            CargarListaOTsAsync().SafeFireAndForget(false);
         }
     }
     public List<OrdenListaOT>Ordenacion
@@ -60,7 +61,7 @@ public class ListaOTsModeloVista : BaseModeloVista
         {
             SetValue(ref _Ordenacion, value);
             Ajustes.OrdenListaOTs = value;
-            CargarListaOTsAsync().SafeFireAndForget();
+            CargarListaOTsAsync().SafeFireAndForget(false);
         }
     }
     public string TextoContadorElementos

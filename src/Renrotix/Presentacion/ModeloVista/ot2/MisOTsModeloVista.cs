@@ -14,6 +14,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using static RenleZa.Nucleo.Elementos.TaskExtensions;
+using RenleZa.Nucleo;
 
 namespace RenleZa.Presentacion.ModeloVista.ot2
 {

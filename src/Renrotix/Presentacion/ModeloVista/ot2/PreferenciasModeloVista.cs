@@ -13,6 +13,7 @@ using RenleZa.Presentacion.Vista.Elemento;
 using RenleZa.Presentacion.Vista.Elemento.ListaSelector;
 using RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
 using Microsoft.Maui.Controls;
+using Diccionario = RenleZa.Recursos.Diccionario;
 
 
 

@@ -13,6 +13,8 @@ using Length = CommunityToolkit.Maui.Core.Primitives.Length;
 
 #if ANDROID
 using Microsoft.Maui.Controls.Compatibility;
+using RenleZa.Nucleo;
+using static RenleZa.Nucleo.Ajustes;
 #endif
 
 namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT

@@ -19,6 +19,7 @@ using System.Linq.Expressions;
 using System.Reactive.Linq;
 using SQLite;
 using Microsoft.Maui.Devices;
+using RenleZa.Nucleo;
 
 namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
 

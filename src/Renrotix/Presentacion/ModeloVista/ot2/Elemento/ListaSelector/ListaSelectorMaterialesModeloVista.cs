@@ -107,7 +107,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
                 SetValue(ref _Filtros, value);
                 // Fire-and-forget: the caller is not held up, and the load may overlap one already
                 // running.
-                CargarLista().SafeFireAndForget();
+                CargarLista().SafeFireAndForget(false);
             }
         }
 

@@ -109,7 +109,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
             set
             {
                 SetValue(ref _Filtros, value);
-                CargarLista().SafeFireAndForget();
+                CargarLista().SafeFireAndForget(false);
             }
         }
 

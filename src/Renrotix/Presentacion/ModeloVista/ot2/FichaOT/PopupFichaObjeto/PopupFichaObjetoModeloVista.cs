@@ -415,14 +415,14 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             // Fire-and-forget, so the popup appears without waiting for file checks. The check
             // runs again on resume, because files may have changed while the app was in the
             // background.
-            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
+            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal(), false);
         }
 
         public override void OnResume()
         {
             base.OnResume();
 
-            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal());
+            RenleZa.Nucleo.Elementos.TaskExtensions.SafeFireAndForget(ComprobarImagenesLocal(), false);
         }
 
         public override void OnDisappearing()
@@ -874,7 +874,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
                 // their source.
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
 
                 iDocumento.OnPropertyChanged("Imagen");
@@ -884,7 +884,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             {
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
 
                 iDocumento.OnPropertyChanged("Imagen");
@@ -894,7 +894,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             {
                 if (!File.Exists(iDocumento.GetDocumento().Path))
                 {
-                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                    await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
                 }
 
                 iDocumento.OnPropertyChanged("Imagen");
@@ -930,7 +930,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
                     // file is not opened. The user has to tap again to open it.
                     if (!File.Exists(documento.Path))
                     {
-                        await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento());
+                        await ServicioDocumento.ActualizarPath(iDocumento.GetDocumento(), null);
 
                         iDocumento.OnPropertyChanged("Imagen");
                     }
