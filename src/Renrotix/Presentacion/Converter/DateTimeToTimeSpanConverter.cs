@@ -29,7 +29,7 @@ namespace RenleZa.Presentacion.Converter
                 DateTime dateTime = UtilidadesFecha.ObtenerFechaActual();
 
                 if (parameter != null && parameter is DatePicker datePicker)
-                    dateTime = datePicker.Date;
+                    dateTime = datePicker.Date ?? dateTime;
 
                 // Example: 09:15 with the picker on 5 May gives 5 May 09:15.
                 return dateTime.Date.Add(timeSpan);

@@ -26,7 +26,7 @@ namespace RenleZa.ServicioWeb.Servicio
 			// A null timeout leaves RequestTimeout as it was, and a value set here stays on this
 			// instance for later calls.
 			if (requestTimeOut.HasValue)
-				RequestTimeout = requestTimeOut.Value;
+				RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 				
 			var result = await EjecutarLlamadaAsync(path, RestSharp.Method.Get);
 			

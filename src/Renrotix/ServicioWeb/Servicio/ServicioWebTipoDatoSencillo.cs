@@ -26,7 +26,7 @@ namespace RenleZa.ServicioWeb.Servicio
 			// A null timeout keeps the current RequestTimeout, and a given value stays set on this
 			// instance afterwards.
 			if (requestTimeOut.HasValue)
-				RequestTimeout = requestTimeOut.Value;
+				RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 				
 			var result = await EjecutarLlamadaAsync(path, RestSharp.Method.Get);
 			

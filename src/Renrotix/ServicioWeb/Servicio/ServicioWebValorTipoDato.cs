@@ -25,7 +25,7 @@ namespace RenleZa.ServicioWeb.Servicio
 			// Without a timeout the current RequestTimeout is kept, and a given value stays set on
 			// this instance.
 			if (requestTimeOut.HasValue)
-				RequestTimeout = requestTimeOut.Value;
+				RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 				
 			var result = await EjecutarLlamadaAsync(path, RestSharp.Method.Get);
 			

@@ -80,6 +80,19 @@ namespace RenleZa.Presentacion.Interfaz.ot2
             CollectionChanged += ClasificacionOT_CollectionChanged;
         }
 
+        /// <summary>
+        /// A group that starts with the given orders: in the visible collection when expanded,
+        /// otherwise held in the collapsed one.
+        /// </summary>
+        public InterfazClasificacionOT(string nombre, List<InterfazOT> listaOTs, bool expandido = false) : base(expandido ? listaOTs : new List<InterfazOT>())
+        {
+            if (!expandido)
+                OTsColapsadas.AddRange(listaOTs);
+            _Nombre = nombre;
+            _Expandido = expandido;
+            CollectionChanged += ClasificacionOT_CollectionChanged;
+        }
+
         private void ClasificacionOT_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(Expandido)));

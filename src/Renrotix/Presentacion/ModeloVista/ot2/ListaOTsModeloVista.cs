@@ -188,8 +188,8 @@ public class ListaOTsModeloVista : BaseModeloVista
                             get: () => Filtros,
                             set: (value) => Filtros = value
                         ),
-                        marcarFiltroAlerta: MarcarFiltroAlerta,
-                        existeBoton: true
+                        MarcarEmbudoAlerta: MarcarFiltroAlerta,
+                        esOnline: true
                     )
                 );
             }
@@ -291,7 +291,7 @@ public class ListaOTsModeloVista : BaseModeloVista
             );
             var listaOTsTask = servicioOT.ObtenerPaginaOTsServidor(
                 pagina: Pagina,
-                numeroElementos: NumeroElementosPorPagina,
+                numeroElementosPorPagina: NumeroElementosPorPagina,
                 Filtros,
                 Ordenacion?.ToList()
             );
@@ -351,7 +351,7 @@ public class ListaOTsModeloVista : BaseModeloVista
 
                 List<OT> listaOTs = await servicioOT.ObtenerPaginaOTsServidor(
                     pagina: Pagina + 1,
-                    numeroElementos: NumeroElementosPorPagina,
+                    numeroElementosPorPagina: NumeroElementosPorPagina,
                     Filtros,
                     Ordenacion)
                     .CheckFire(VistaCancellationToken);

@@ -20,7 +20,7 @@ namespace RenleZa.ServicioWeb.Servicio.ot2
 			// object.
 			if(requestTimeOut.HasValue)
 			{
-				this.RequestTimeout = requestTimeOut.Value;
+				this.RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 			}
 
 			var materialesListaJson = await this.EjecutarLlamadaWebService<List<EstadoFinalizacionOTJson>>(endpoint, Method.Get);

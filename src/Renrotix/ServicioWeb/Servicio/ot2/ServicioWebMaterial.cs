@@ -34,7 +34,7 @@ namespace RenleZa.ServicioWeb.Servicio.ot2
 			List<KeyValuePair<string, string>> parametros = new List<KeyValuePair<string, string>>();
 			parametros.Add(new KeyValuePair<string, string>(PARAMETRO_NOMBRE_MODULO, Ajustes.NombreModulo));
 
-			ConversorJson conversor = new ConversorJson(new[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter });
+			ConversorJson conversor = new ConversorJson(new Newtonsoft.Json.JsonConverter[] { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter });
 			// Only a non-empty dictionary is serialized; dates and time spans use the listed
 			// converters.
 			var filtrosJson = ((filtros != null) && (filtros.Count > 0)) ? conversor.ToJson(filtros) : null;

@@ -96,7 +96,7 @@ public class ServicioWebOT : ServicioWebBase
     public async Task<OT?> ObtenerOT(long idOT)
     {
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_OT + "/" + idOT;
-        var ot = await EjecutarLlamadaWebService<OTJson>(url);
+        var ot = await EjecutarLlamadaWebService<OTJson>(url, RestSharp.Method.Get);
         return ot?.ToObject(true);
     }
 

@@ -70,7 +70,7 @@ namespace RenleZa.ServicioWeb.Servicio.ot2
             String resourceURL = $"{Ajustes.UrlServidor}/{ConstantesServicioWeb.PATH_OBTENER_OBJETO}/{idObjeto}";
 
             /********************** LLAMADA AL SERVICIO WEB **********************/
-            var response = await EjecutarLlamadaAsync(resourceURL, Method.Get, null, converters);
+            var response = await EjecutarLlamadaAsync(resourceURL, Method.Get, (object)null, converters);
 
             /********************** TRATAMIENTO DE RESULTADOS **********************/
             var data = JsonConvert.DeserializeObject<ObjetoJson>(response.Content, converters);

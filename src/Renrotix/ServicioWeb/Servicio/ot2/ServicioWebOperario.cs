@@ -83,7 +83,7 @@ namespace RenleZa.ServicioWeb.Servicio.ot2
             // This sets RequestTimeout on the instance and is never reset here, so later calls on
             // the same object keep this timeout.
             if (requestTimeOut != null)
-                RequestTimeout = requestTimeOut.Value;
+                RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 
             /********************** LLAMADA AL SERVICIO WEB **********************/
             var result = await EjecutarLlamadaWebService<List<OperarioJson>>(resourceURL, Method.Get, parameters);

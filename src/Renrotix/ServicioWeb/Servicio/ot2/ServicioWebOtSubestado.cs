@@ -14,15 +14,15 @@ public class ServicioWebOtSubestado : ServicioWebBase
     {
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_OT_SUBESTADO;
         List<KeyValuePair<string, string>> parametros = new List<KeyValuePair<string, string>>();
-        var converter = new[]
+        var converter = new JsonConverter[]
             { ConversorJson.DateTimeJsonConverter, ConversorJson.TimeSpanToDateJsonConverter };
         var conversor = new ConversorJson(converter);
         if (requestTimeOut != null)
         {
-            RequestTimeout = (int)requestTimeOut;
+            RequestTimeout = TimeSpan.FromSeconds((int)requestTimeOut);
         }
 
-        var resultado =  await EjecutarLlamadaAsync(url);
+        var resultado =  await EjecutarLlamadaAsync(url, RestSharp.Method.Get, parametros);
         return JsonConvert.DeserializeObject<List<OTSubestadoJson>>(resultado.Content!, converter)
             .Select(otSubestadoJson => otSubestadoJson.ToObject()).ToList();
     }

@@ -14,7 +14,7 @@ public class ServicioWebPrioridad : ServicioWebBase
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_PRIORIDAD;
         if (requestTimeOut != null)
         {
-            RequestTimeout = (int)requestTimeOut;
+            RequestTimeout = TimeSpan.FromSeconds((int)requestTimeOut);
         }
         return (await EjecutarLlamadaWebService<List<PrioridadJson>>(url, Method.Get))
             ?.Select(activoListaJson => activoListaJson.ToObject())

@@ -14,7 +14,7 @@ public class ServicioWebSolicitudTipo : ServicioWebBase
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_SOLICITUD_TIPO;
         if (requestTimeOut != null)
         {
-            RequestTimeout = (int)requestTimeOut;
+            RequestTimeout = TimeSpan.FromSeconds((int)requestTimeOut);
         }
         return (await EjecutarLlamadaWebService<List<SolicitudTipoJson>>(url, Method.Get))
             ?.Select(activoListaJson => activoListaJson.ToObject())

@@ -14,7 +14,7 @@ public class ServicioWebTareaRealizacion : ServicioWebBase
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_TAREA_REALIZACION;
         if (requestTimeOut != null)
         {
-            RequestTimeout = (int)requestTimeOut;
+            RequestTimeout = TimeSpan.FromSeconds((int)requestTimeOut);
         }
         return (await EjecutarLlamadaWebService<List<TareaRealizacionJson>>(url, Method.Get))
             ?.Select(activoListaJson => activoListaJson.ToObject())

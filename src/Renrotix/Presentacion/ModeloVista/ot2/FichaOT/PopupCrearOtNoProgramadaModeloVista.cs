@@ -6,6 +6,7 @@ using RenleZa.Presentacion.Vista.Elemento;
 using RenleZa.Recursos.Diccionario;
 
 #if ANDROID
+using Android.Speech;
 using Microsoft.Maui.Controls.Compatibility;
 #endif
 

@@ -12,10 +12,11 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using Length = CommunityToolkit.Maui.Core.Primitives.Length;
 
 #if ANDROID
+using Android.Speech;
 using Microsoft.Maui.Controls.Compatibility;
+#endif
 using RenleZa.Nucleo;
 using static RenleZa.Nucleo.Ajustes;
-#endif
 
 namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
 {
