@@ -915,8 +915,9 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
                 if (documentoImagen != null && documentoImagen.Contenido != null)
                 {
                     VisualizadorImagen visualizadorImagen =
-                        new VisualizadorImagen(documentoImagen.Contenido, (documento.Id == null), documento.Nombre + "." + documento.Extension)
+                        new VisualizadorImagen(documentoImagen.Contenido, (documento.Id == null))
                         {
+                            Title = documento.Nombre + "." + documento.Extension,
                             EliminarImagen = () =>
                             {
                                 ListaImagenes.Remove(iDocumento);
