@@ -1,0 +1,18 @@
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector;
+using RenleZa.Presentacion.Vista.Elemento;
+
+namespace RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
+
+public partial class ListaSelectorFamiliaVista : BasePopup<ListaSelectorFamiliaModeloVista>
+{
+    /// <summary>
+    /// The arguments go straight to the view model, which loads the list and calls back with the
+    /// chosen item.
+    /// </summary>
+    public ListaSelectorFamiliaVista(Action<Familia> familiaSeleccionada)
+        : base(familiaSeleccionada)
+    {
+        InitializeComponent();
+    }
+}
