@@ -1,7 +1,6 @@
 #region
 
 using System.ComponentModel.Design;
-using CommunityToolkit.Maui.Storage;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Modelo;

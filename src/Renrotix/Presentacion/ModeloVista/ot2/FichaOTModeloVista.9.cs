@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core.Extensions;
 using Controls.UserDialogs.Maui;
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Elementos;

@@ -115,8 +115,8 @@ public partial class ListaOTsVista
 
         // Binds each property to the same-named property on the view model, so the toolbar follows
         // view model changes.
-        SetBinding(ModoSeleccionProperty, nameof(ModoSeleccion));
-        SetBinding(MostrarFiltroAlertaProperty, nameof(MostrarFiltroAlerta));
+        this.SetBinding(ModoSeleccionProperty, nameof(ModoSeleccion));
+        this.SetBinding(MostrarFiltroAlertaProperty, nameof(MostrarFiltroAlerta));
 
         // Replaces the items declared in XAML with code-built ones so the filter icon reflects
         // MostrarFiltroAlerta from the start.

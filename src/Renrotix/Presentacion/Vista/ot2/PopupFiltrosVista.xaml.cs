@@ -10,7 +10,7 @@ namespace RenleZa.Presentacion.Vista.ot2;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 [XamlFilePath("Presentacion\\Vista\\ot2\\PopupFiltrosVista.xaml")]
-public partial class PopupFiltrosVista : Elemento.BasePopup<PopupFiltrosModeloVista>
+public partial class PopupFiltrosVista : Vista.Elemento.BasePopup<PopupFiltrosModeloVista>
 {
 	#region //DECLARACIONES
 	private PopupFiltrosModeloVista popupFiltrosModeloVista;

@@ -7,7 +7,6 @@ using Microsoft.Maui.Controls.Xaml;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupDocumentoVista : BasePopup<PopupDocumentoModeloVista>
 {
-    public bool DescripcionObligatoria { get; set; }
     /// <summary>
     /// Bindings default to two-way, so changes made in the popup flow back to the source; the
     /// handler runs before the new value is stored.

@@ -32,7 +32,7 @@ public PopupDocumentoVista(InterfazDocumento interfazDocumento, OperacionFicha o
         this.OperacionFicha = operacion;
         // This ties the required-description flag to the view model's DescripcionObligatoria, so
         // the label and subscription follow it.
-        SetBinding(DescripcionObligatoriaProperty, "DescripcionObligatoria");
+        this.SetBinding(DescripcionObligatoriaProperty, "DescripcionObligatoria");
         Opened += PopupDocumentoVista_Opened;
         Closed += PopupDocumentoVista_Closed;
     }
@@ -41,7 +41,7 @@ public PopupDocumentoVista(InterfazDocumento interfazDocumento, OperacionFicha o
     {
         InitializeComponent();
         this.OperacionFicha = operacion;
-        SetBinding(DescripcionObligatoriaProperty, "DescripcionObligatoria");
+        this.SetBinding(DescripcionObligatoriaProperty, "DescripcionObligatoria");
         Opened += PopupDocumentoVista_Opened;
         Closed += PopupDocumentoVista_Closed;
     }

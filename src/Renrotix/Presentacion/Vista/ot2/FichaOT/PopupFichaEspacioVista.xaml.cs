@@ -1,6 +1,6 @@
 namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
-public partial class PopupFichaEspacioVista : Elemento.BasePopup<ModeloVista.ot2.FichaOT.PopupFichaEspacioModeloVista>
+public partial class PopupFichaEspacioVista : Vista.Elemento.BasePopup<ModeloVista.ot2.FichaOT.PopupFichaEspacioModeloVista>
 {
     /// <summary>
     /// The space passes to the base popup, which builds the view model from it.

@@ -17,7 +17,6 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
         /// Lista de AtributoLibre
         /// </summary>
 
-        public List<AtributoLibre> ListaAtributosLibres { get; set; }
 
         /// <summary>
         /// Registered one-way under the name ListaAtributosLibres, so values flow only from the
@@ -30,7 +29,6 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
         #endregion ListaAtributosLibres
 
         #region Sobrantes Property
-        public bool MostrarPestanaAtributosLibres { get; set; }
         /// <summary>
         /// Defaults to false, so the attributes tab stays hidden until a binding sets it. It is
         /// one-way, so the popup never writes it back.

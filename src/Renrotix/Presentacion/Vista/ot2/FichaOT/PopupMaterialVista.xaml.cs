@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Extensions;
 using RenleZa.Nucleo.Modelo.ot2;
 using RenleZa.Nucleo.Utilidades;
 using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
@@ -48,10 +47,10 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
             // These bindings target the popup's own BindingContext. The two flags come from
             // view-model properties with different names, while the id and description bind to
             // properties named like the ones here.
-            SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
-            SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
-            SetBinding(IdMaterialProperty, nameof(IdMaterial));
-            SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
+            this.SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
+            this.SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
+            this.SetBinding(IdMaterialProperty, nameof(IdMaterial));
+            this.SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
 
             Opened += PopupMaterialVista_Opened;
             Closed += PopupMaterialVista_Closed;
@@ -67,10 +66,10 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
             // non-local one keeps the caller's operation.
             OperacionFicha = material.IdAlmacen != null ? OperacionFicha.Consulta : EnLocal ? OperacionFicha.Modificacion : operacion;
 
-            SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
-            SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
-            SetBinding(IdMaterialProperty, nameof(IdMaterial));
-            SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
+            this.SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
+            this.SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
+            this.SetBinding(IdMaterialProperty, nameof(IdMaterial));
+            this.SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
 
             Opened += PopupMaterialVista_Opened;
             Closed += PopupMaterialVista_Closed;
@@ -84,10 +83,10 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
 
             EnLocal = enLocal;
 
-            SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
-            SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
-            SetBinding(IdMaterialProperty, nameof(IdMaterial));
-            SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
+            this.SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
+            this.SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
+            this.SetBinding(IdMaterialProperty, nameof(IdMaterial));
+            this.SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
 
             Opened += PopupMaterialVista_Opened;
             Closed += PopupMaterialVista_Closed;
@@ -102,10 +101,10 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT
             // local forces Modificacion, and only then the passed operation applies.
             OperacionFicha = material.IdAlmacen != null ? OperacionFicha.Consulta : EnLocal ? OperacionFicha.Modificacion : operacion;
 
-            SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
-            SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
-            SetBinding(IdMaterialProperty, nameof(IdMaterial));
-            SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
+            this.SetBinding(HabilitarCampoDescripcionProperty, "HabilitarCampoDescripcionMaterial");
+            this.SetBinding(HabilitarCampoMaterialProperty, "HabilitarCampoNombre");
+            this.SetBinding(IdMaterialProperty, nameof(IdMaterial));
+            this.SetBinding(DescripcionMaterialProperty, nameof(DescripcionMaterial));
 
             Opened += PopupMaterialVista_Opened;
             Closed += PopupMaterialVista_Closed;

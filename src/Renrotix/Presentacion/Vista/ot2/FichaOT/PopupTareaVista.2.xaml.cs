@@ -4,7 +4,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>
 {
 	public PopupTareaVista()

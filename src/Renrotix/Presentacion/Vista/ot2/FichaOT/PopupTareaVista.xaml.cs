@@ -79,15 +79,15 @@ public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>
 		InitializeComponent();
         
         this.SetBinding(ObligarCampoObservacionesEstadoIncorrectoProperty,
-                    nameof(FichaOTModeloVista.ObligarCampoObservacionesEstadoRealizacionIncorrecto));
+                    "ObligarCampoObservacionesEstadoRealizacionIncorrecto");
         // This flag gets no constructor assignment, so its value comes only from the binding.
-        this.SetBinding(ObligarCampoObservacionesProperty, nameof(FichaOTModeloVista.ObligarCampoObservaciones));
-        this.SetBinding(ObservacionesTareaObligadasProperty, nameof(FichaOTModeloVista.ObservacionesTareaObligadas));
-        this.SetBinding(TareaRealizacionProperty, nameof(FichaOTModeloVista.TareaRealizacion));
-        this.SetBinding(ValorLecturaProperty, nameof(FichaOTModeloVista.ValorLectura));
-        this.SetBinding(ValorLecturaMaxProperty, nameof(FichaOTModeloVista.ValorLecturaMaximo));
-        this.SetBinding(ValorLecturaMinProperty, nameof(FichaOTModeloVista.ValorLecturaMinimo));
-        this.SetBinding(UnidadMedidaProperty, nameof(FichaOTModeloVista.UnidadMedida));
+        this.SetBinding(ObligarCampoObservacionesProperty, nameof(PopupTareaModeloVista.ObligarCampoObservaciones));
+        this.SetBinding(ObservacionesTareaObligadasProperty, "ObservacionesTareaObligadas");
+        this.SetBinding(TareaRealizacionProperty, nameof(PopupTareaModeloVista.TareaRealizacion));
+        this.SetBinding(ValorLecturaProperty, nameof(PopupTareaModeloVista.ValorLectura));
+        this.SetBinding(ValorLecturaMaxProperty, nameof(PopupTareaModeloVista.ValorLecturaMaximo));
+        this.SetBinding(ValorLecturaMinProperty, nameof(PopupTareaModeloVista.ValorLecturaMinimo));
+        this.SetBinding(UnidadMedidaProperty, nameof(PopupTareaModeloVista.UnidadMedida));
         this.Operacion = operacion;
 
         // These binding paths are resolved against the popup's BindingContext, not against the
@@ -120,14 +120,14 @@ public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>
         InitializeComponent();
 
         this.SetBinding(ObligarCampoObservacionesEstadoIncorrectoProperty,
-                    nameof(FichaOTModeloVista.ObligarCampoObservacionesEstadoRealizacionIncorrecto));
-        this.SetBinding(ObligarCampoObservacionesProperty, nameof(FichaOTModeloVista.ObligarCampoObservaciones));
-        this.SetBinding(ObservacionesTareaObligadasProperty, nameof(FichaOTModeloVista.ObservacionesTareaObligadas));
-        this.SetBinding(TareaRealizacionProperty, nameof(FichaOTModeloVista.TareaRealizacion));
-        this.SetBinding(ValorLecturaProperty, nameof(FichaOTModeloVista.ValorLectura));
-        this.SetBinding(ValorLecturaMaxProperty, nameof(FichaOTModeloVista.ValorLecturaMaximo));
-        this.SetBinding(ValorLecturaMinProperty, nameof(FichaOTModeloVista.ValorLecturaMinimo));
-        this.SetBinding(UnidadMedidaProperty, nameof(FichaOTModeloVista.UnidadMedida));
+                    "ObligarCampoObservacionesEstadoRealizacionIncorrecto");
+        this.SetBinding(ObligarCampoObservacionesProperty, nameof(PopupTareaModeloVista.ObligarCampoObservaciones));
+        this.SetBinding(ObservacionesTareaObligadasProperty, "ObservacionesTareaObligadas");
+        this.SetBinding(TareaRealizacionProperty, nameof(PopupTareaModeloVista.TareaRealizacion));
+        this.SetBinding(ValorLecturaProperty, nameof(PopupTareaModeloVista.ValorLectura));
+        this.SetBinding(ValorLecturaMaxProperty, nameof(PopupTareaModeloVista.ValorLecturaMaximo));
+        this.SetBinding(ValorLecturaMinProperty, nameof(PopupTareaModeloVista.ValorLecturaMinimo));
+        this.SetBinding(UnidadMedidaProperty, nameof(PopupTareaModeloVista.UnidadMedida));
         this.Operacion = operacion;
 
         this.SetBinding(EstadoRealizacionObligatorioProperty, nameof(EstadoRealizacionObligatorio));

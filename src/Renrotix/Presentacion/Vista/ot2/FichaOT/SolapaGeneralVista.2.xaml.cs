@@ -5,13 +5,6 @@ namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaGeneralVista : ContentView
 {
-    public OperacionFicha Operacion { get; set; }
-    public Objeto Objeto { get; set; }
-    public bool MasDeUnObjeto { get; set; }
-    public bool MotivoParadaObligatorio { get; set; }
-    public bool TipoServicioObligatorio { get; set; }
-    public bool ZonaObligatoria { get; set; }
-    public bool ComentarioTecnicosObligatorio { get; set; }
 
     /// <summary>
     /// Two-way mode lets a change made in this tab flow back to the bound source. The handler is

@@ -59,14 +59,14 @@ public partial class SolapaGeneralVista : ContentView
 
         // Each binding uses the inherited BindingContext, so the property names must match the
         // view model's; a changed value reaches the matching changed handler.
-        SetBinding(OperacionProperty, "Operacion");
-        SetBinding(MasDeUnObjetoProperty, "MasDeUnObjeto");
-        SetBinding(ObjetoProperty, "Objeto");
+        this.SetBinding(OperacionProperty, "Operacion");
+        this.SetBinding(MasDeUnObjetoProperty, "MasDeUnObjeto");
+        this.SetBinding(ObjetoProperty, "Objeto");
 
-        SetBinding(MotivoParadaObligatorioProperty, "MotivoParadaObligatorio");
-        SetBinding(TipoServicioObligatorioProperty, "TipoServicioObligatorio");
-        SetBinding(ComentarioTecnicosObligatorioProperty, "ComentarioTecnicosObligatorio");
-        SetBinding(ZonaObligatoriaProperty, "ZonaObligatoria");
+        this.SetBinding(MotivoParadaObligatorioProperty, "MotivoParadaObligatorio");
+        this.SetBinding(TipoServicioObligatorioProperty, "TipoServicioObligatorio");
+        this.SetBinding(ComentarioTecnicosObligatorioProperty, "ComentarioTecnicosObligatorio");
+        this.SetBinding(ZonaObligatoriaProperty, "ZonaObligatoria");
     }
 
     /// <summary>
