@@ -9,7 +9,6 @@ namespace RenleZa.Presentacion.Vista.ot2;
 
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Presentacion\\Vista\\ot2\\PopupFiltrosVista.xaml")]
 public partial class PopupFiltrosVista : Vista.Elemento.BasePopup<PopupFiltrosModeloVista>
 {
 	#region //DECLARACIONES

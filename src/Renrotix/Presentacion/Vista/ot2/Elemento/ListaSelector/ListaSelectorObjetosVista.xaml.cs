@@ -1,14 +1,13 @@
 using RenleZa.Nucleo.Modelo;
 using RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector;
-using RenleZa.Presentacion.Vista.Elemento;
 
 namespace RenleZa.Presentacion.Vista.ot2.Elemento.ListaSelector;
 
-public partial class ListaSelectorObjetosVista : BasePopup<ListaSelectorObjetosModeloVista>
+public partial class ListaSelectorObjetosVista : BaseContentPage<ListaSelectorObjetosModeloVista>
 {
     /// <summary>
-    /// The arguments go straight to the view model, which loads the list and calls back with the
-    /// chosen item.
+    /// A page, pushed on the navigation stack and popped by the view model once an object is
+    /// chosen or the selector is closed. The arguments go straight to the view model.
     /// </summary>
     public ListaSelectorObjetosVista(Func<Objeto, Task<bool>> objetoSeleccionado, bool local, List<long?> idsObjetosEnOT, Espacio espacioOT, Familia familiaOT)
         : base(objetoSeleccionado, local, idsObjetosEnOT, espacioOT, familiaOT)
