@@ -20,4 +20,21 @@ public partial class SolapaGeneralFichaObjetoVista : ContentView
     defaultValue: 0d,
     defaultBindingMode: BindingMode.OneWay,
     propertyChanged: OnAlturaSolapaGeneralFichaObjetoPropertyChanged);
+
+    public SolapaGeneralFichaObjetoVista()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// The popup gives the general tab the height it has room for; the tab takes it as its
+    /// requested height.
+    /// </summary>
+    private static void OnAlturaSolapaGeneralFichaObjetoPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is SolapaGeneralFichaObjetoVista vista && newValue is double altura && altura > 0)
+        {
+            vista.HeightRequest = altura;
+        }
+    }
 }
