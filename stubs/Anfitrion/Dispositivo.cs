@@ -24,6 +24,7 @@ public sealed class Dispositivo
           archivo <ruta>               entrega un archivo a quien lo pidió (foto, documento)
           push <json>                  llega una notificación push: {"title":..,"body":..,"additionalData":{..}}
           qr <código>                  la cámara que está leyendo códigos lee este
+          navegar <dirección>          la página web en pantalla va a esa dirección (p. ej. la que devuelve su formulario)
           refrescar                    arrastra hacia abajo la lista para actualizarla
           dormir | reanudar            la aplicación pasa a segundo plano | vuelve
           esperar [segundos]           deja pasar el tiempo
@@ -178,6 +179,8 @@ public sealed class Dispositivo
                 string leido = null;
                 return Usar(Leer().Objetivos.FirstOrDefault(o => o.Tipo == "cámara"), "No hay ninguna cámara leyendo códigos en pantalla.",
                     o => leido = Complementos.EntregarQr(o.Elemento, resto) ? null : "La cámara no está leyendo ahora.") ?? leido;
+            case "navegar":
+                return Usar(Leer().Objetivos.FirstOrDefault(o => o.Tipo == "web"), "No hay ninguna página web en pantalla.", o => Navegar((WebView)o.Elemento, resto));
             case "refrescar":
                 return Usar(Leer().Objetivos.FirstOrDefault(o => o.Tipo == "refrescar"), "No hay ninguna lista que se pueda refrescar.", o => o.Pulsar());
             case "atras":
@@ -231,6 +234,13 @@ public sealed class Dispositivo
         ((IWindow)Ventana).Deactivated();
         ((IWindow)Ventana).Stopped();
         Dormido = true;
+    }
+
+    /// <summary>The web view goes to the address as its platform view reports it: Navigating (the page may cancel), then Navigated.</summary>
+    static void Navegar(WebView web, string direccion)
+    {
+        if (!((IWebView)web).Navigating(WebNavigationEvent.NewPage, direccion))
+            ((IWebView)web).Navigated(WebNavigationEvent.NewPage, direccion, WebNavigationResult.Success);
     }
 
     /// <summary>Acts on what was found: the message when nothing was, or it is disabled; else null.</summary>

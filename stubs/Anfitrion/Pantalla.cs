@@ -200,7 +200,8 @@ public sealed class LectorPantalla
                     Linea("(cargando...)");
                 return;
             case WebView web:
-                Linea($"(web: {(web.Source as UrlWebViewSource)?.Url ?? "contenido"})");
+                Anadir("web", web, ["web", web.StyleId, web.AutomationId]);
+                Linea($"(web: {(web.Source as UrlWebViewSource)?.Url ?? "contenido"}; escriba navegar <dirección>)");
                 return;
             case ListView lista:
                 Lista(lista);

@@ -75,6 +75,8 @@ public class Estado
     public List<JsonObject> Registros { get; } = new();
     /// <summary>Sign-outs recorded by the single sign-on page.</summary>
     public List<string> CierresSso { get; } = new();
+    /// <summary>Users signed in on the single sign-on page, until when (sign-out ends it).</summary>
+    public Dictionary<string, DateTime> AccesosSso { get; } = new(StringComparer.OrdinalIgnoreCase);
     public List<CodigoCorreo> CodigosCorreo { get; } = new();
     public DateTime Arranque { get; } = DateTime.Now;
     public int GestorLogin { get; set; }

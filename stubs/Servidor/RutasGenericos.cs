@@ -101,7 +101,7 @@ public static class RutasGenericos
         string dispositivo = $"{c.Txt("marca")} {c.Txt("modelo")}".Trim();
         if (c.Txt("accessToken") is string acceso)
         {
-            var u = p.Estado.BuscarUsuario(Seguridad.LeerJwt(acceso, p.Estado.ClaveSso)?.Txt("preferred_username"));
+            var (u, _) = RutasSso.Accedido(p, Seguridad.LeerJwt(acceso, p.Estado.ClaveSso)?.Txt("preferred_username"));
             if (u == null) return Fallo(401, null, "El token de acceso no es válido o ha caducado");
             return Entrar(p, u, c.Txt("idCpu"), c.Si("bajaSesiones"), c.Si("actualizarSesiones"), dispositivo, false);
         }
@@ -113,7 +113,10 @@ public static class RutasGenericos
     static IResult LoginAntiguo(Peticion p)
     {
         var basic = Basic(p.Ctx);
-        var (usuario, fallo) = Comprobar(p, basic?.Usuario, basic?.Password, p.Cuerpo?["validacion_tfa"] as JsonObject);
+        // With single sign-on the app sends the user name of its token and no password.
+        var (usuario, fallo) = p.Estado.GestorLogin == 8 && basic?.Password == ""
+            ? RutasSso.Accedido(p, basic?.Usuario)
+            : Comprobar(p, basic?.Usuario, basic?.Password, p.Cuerpo?["validacion_tfa"] as JsonObject);
         return fallo ?? Entrar(p, usuario!, p.Q("CPU"), bool.TryParse(p.Q("BAJA_SESION"), out bool b) && b,
             bool.TryParse(p.Q("ACTUALIZAR_SESION"), out bool a) && a, $"{p.Q("MARCA")} {p.Q("MODELO")}".Trim(), true);
     }

@@ -42,10 +42,19 @@ public static class RutasSso
         string token = Seguridad.CrearJwt(u, p.Estado.ClaveSso, $"{req.Scheme}://{req.Host}{req.PathBase}/sso");
         string parametros = $"access_token={Uri.EscapeDataString(token)}&token_type=Bearer&expires_in=3600"
             + (Campo(p, "state") is { Length: > 0 } estado ? $"&state={Uri.EscapeDataString(estado)}" : "");
+        p.Estado.AccesosSso[u.NombreUsuario] = DateTime.Now.AddSeconds(3600);
         Console.WriteLine($"[sso] acceso concedido a {u.NombreUsuario}");
         return Results.Redirect(Campo(p, "response_mode") == "query"
             ? destino + (destino.Contains('?') ? "&" : "?") + parametros
             : destino + "#" + parametros);
+    }
+
+    /// <summary>The user of a sign-in made on this page that is still on: the app's sign-in by user name with no password.</summary>
+    public static (Usuario?, IResult?) Accedido(Peticion p, string? nombre)
+    {
+        var u = p.Estado.BuscarUsuario(nombre);
+        return u != null && p.Estado.AccesosSso.TryGetValue(u.NombreUsuario, out var hasta) && hasta > DateTime.Now
+            ? (u, null) : (null, Fallo(401, null, "El usuario no ha iniciado sesión en el servidor de identidad"));
     }
 
     static IResult Salir(Peticion p)
@@ -53,6 +62,7 @@ public static class RutasSso
         string? token = Campo(p, "id_token_hint") ?? Campo(p, "access_token") ?? Campo(p, "refresh_token");
         string quien = Seguridad.LeerJwt(token, p.Estado.ClaveSso)?.Txt("preferred_username") ?? "desconocido";
         p.Estado.CierresSso.Add($"{J.Fecha(DateTime.Now)} {quien}");
+        p.Estado.AccesosSso.Remove(quien);
         Console.WriteLine($"[sso] cierre de sesión de {quien}");
         return Campo(p, "post_logout_redirect_uri") is string vuelta ? Results.Redirect(vuelta) : Results.Content("Sesión cerrada", "text/plain; charset=utf-8");
     }

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using RenleZa.Nucleo.Utilidades;
@@ -51,8 +52,17 @@ namespace RenleZa.Nucleo.Componentes
             e.Cancel = true;
             string accessToken = ObtenerParametro(e.Url, "access_token");
             await Navigation.PopModalAsync();
-            if (!string.IsNullOrEmpty(accessToken) && LoginConAccessToken != null)
-                await LoginConAccessToken(accessToken);
+            try
+            {
+                if (!string.IsNullOrEmpty(accessToken) && LoginConAccessToken != null)
+                    await LoginConAccessToken(accessToken);
+            }
+            catch (Exception ex)
+            {
+                // Nadie espera a este evento: el error del token se muestra aquí.
+                Log.e("Error en el login Keycloak.", ex);
+                UtilidadesDialogos.Alerta(ex.Message);
+            }
         }
 
         /// <summary>
@@ -104,6 +114,7 @@ namespace RenleZa.Nucleo.Componentes
 
     public class LoginKeycloakException : Elementos.ElneTia
     {
-        public LoginKeycloakException(string message) : base(message) { }
+        public LoginKeycloakException(string message, [CallerFilePath] string sourceFilePath = "", [CallerMemberName] string memberName = "")
+            : base(message, sourceFilePath, memberName) { }
     }
 }
