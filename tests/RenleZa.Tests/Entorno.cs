@@ -13,6 +13,9 @@ namespace RenleZa.Tests;
 /// </summary>
 public sealed class Entorno : IDisposable
 {
+    // The host points TMPDIR into its data folder, so the system's own temporary folder is kept here.
+    private static readonly string CarpetaTemporal = Path.GetTempPath();
+
     public WebApplication Servidor { get; }
     public global::Servidor.Estado Estado { get; }
     public string Url { get; }
@@ -25,7 +28,7 @@ public sealed class Entorno : IDisposable
         Servidor.StartAsync().GetAwaiter().GetResult();
         Estado = Servidor.Services.GetRequiredService<global::Servidor.Estado>();
         Url = $"http://127.0.0.1:{new Uri(Servidor.Urls.First()).Port}/taldelio";
-        CarpetaDatos = Directory.CreateTempSubdirectory("renleza-").FullName;
+        CarpetaDatos = Directory.CreateDirectory(Path.Combine(CarpetaTemporal, "renleza-" + Guid.NewGuid().ToString("N"))).FullName;
         Movil = Dispositivo.Iniciar(CarpetaDatos);
     }
 
