@@ -62,9 +62,10 @@ namespace OneSignalSDK.DotNet.Core.Notifications
     public class NotificationsManager
     {
         /// <summary>
-        /// Whether this device may show notifications; granted when the push subscription opts in.
+        /// Whether this device may show notifications. The stand-in device allows them from the start, as
+        /// Android does for apps before version 13.
         /// </summary>
-        public bool Permission { get; internal set; }
+        public bool Permission { get; internal set; } = true;
 
         public event EventHandler<NotificationWillDisplayEventArgs> WillDisplay;
 
