@@ -1,24 +1,17 @@
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Recursos.Efectos;
-using Renrotix.Recursos.Navegacion;
-using Renrotix.Negocio.Servicio.Administracion;
-using Renrotix.Persistencia.BaseDatos.ot2;
-using Renrotix.Recursos.Elementos;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Maui.Tabs;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Persistencia.BaseDatos.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 using System.Net.Http;
-using Renrotix.Recursos.Menus;
-using Renrotix.ServicioWeb.Servicio.ot2;
-using Renrotix.Nucleo.Enums;
+using RenleZa.ServicioWeb.Servicio.ot2;
 using Newtonsoft.Json.Linq;
-using Renrotix.ServicioWeb.Servicio;
-using Renrotix.Nucleo;
+using RenleZa.ServicioWeb.Servicio;
+using RenleZa.Nucleo;
 using System.Diagnostics;
 
-namespace Renrotix.Negocio.Servicio.ot2
+namespace RenleZa.Negocio.Servicio.ot2
 {
     public class ServicioOT
     {
@@ -273,7 +266,7 @@ namespace Renrotix.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot.Id.Value, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot.Id.Value, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -385,7 +378,7 @@ namespace Renrotix.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(idOT, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(idOT, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -516,7 +509,7 @@ namespace Renrotix.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {
@@ -1040,7 +1033,7 @@ namespace Renrotix.Negocio.Servicio.ot2
                         {
                             mensaje = e.Message;
                         }
-                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget();
+                        ActualizarErrorSincLocal(ot, true, mensaje).SafeFireAndForget(false);
                     }
                     finally
                     {

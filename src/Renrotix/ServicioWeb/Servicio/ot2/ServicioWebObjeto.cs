@@ -1,7 +1,7 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.Nucleo.Modelo;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using System;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2
+namespace RenleZa.ServicioWeb.Servicio.ot2
 {
     public class ServicioWebObjeto : ServicioWebBase
     {
@@ -70,7 +70,7 @@ namespace Renrotix.ServicioWeb.Servicio.ot2
             String resourceURL = $"{Ajustes.UrlServidor}/{ConstantesServicioWeb.PATH_OBTENER_OBJETO}/{idObjeto}";
 
             /********************** LLAMADA AL SERVICIO WEB **********************/
-            var response = await EjecutarLlamadaAsync(resourceURL, Method.Get, null, converters);
+            var response = await EjecutarLlamadaAsync(resourceURL, Method.Get, (object)null, converters);
 
             /********************** TRATAMIENTO DE RESULTADOS **********************/
             var data = JsonConvert.DeserializeObject<ObjetoJson>(response.Content, converters);

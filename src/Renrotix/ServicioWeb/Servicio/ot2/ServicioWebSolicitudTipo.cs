@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.ServicioWeb.ModeloJson.ot2;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.ServicioWeb.ModeloJson.ot2;
 using RestSharp;
 
-namespace Renrotix.ServicioWeb.Servicio.ot2;
+namespace RenleZa.ServicioWeb.Servicio.ot2;
 
 public class ServicioWebSolicitudTipo : ServicioWebBase
 {
@@ -14,7 +14,7 @@ public class ServicioWebSolicitudTipo : ServicioWebBase
         var url = Nucleo.Ajustes.UrlServidor + "/" + ConstantesServicioWeb.PATH_SOLICITUD_TIPO;
         if (requestTimeOut != null)
         {
-            RequestTimeout = (int)requestTimeOut;
+            RequestTimeout = TimeSpan.FromSeconds((int)requestTimeOut);
         }
         return (await EjecutarLlamadaWebService<List<SolicitudTipoJson>>(url, Method.Get))
             ?.Select(activoListaJson => activoListaJson.ToObject())

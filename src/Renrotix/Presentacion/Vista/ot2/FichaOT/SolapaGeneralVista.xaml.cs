@@ -1,13 +1,13 @@
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Presentacion.ModeloVista.ot2;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Presentacion.ModeloVista.ot2;
+using RenleZa.Recursos.Diccionario;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using ControlesRenrotix = Renrotix.Presentacion.Controles;
+using ControlesRenrotix = RenleZa.Presentacion.Controles;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 public partial class SolapaGeneralVista : ContentView
 {
@@ -59,14 +59,14 @@ public partial class SolapaGeneralVista : ContentView
 
         // Each binding uses the inherited BindingContext, so the property names must match the
         // view model's; a changed value reaches the matching changed handler.
-        SetBinding(OperacionProperty, "Operacion");
-        SetBinding(MasDeUnObjetoProperty, "MasDeUnObjeto");
-        SetBinding(ObjetoProperty, "Objeto");
+        this.SetBinding(OperacionProperty, "Operacion");
+        this.SetBinding(MasDeUnObjetoProperty, "MasDeUnObjeto");
+        this.SetBinding(ObjetoProperty, "Objeto");
 
-        SetBinding(MotivoParadaObligatorioProperty, "MotivoParadaObligatorio");
-        SetBinding(TipoServicioObligatorioProperty, "TipoServicioObligatorio");
-        SetBinding(ComentarioTecnicosObligatorioProperty, "ComentarioTecnicosObligatorio");
-        SetBinding(ZonaObligatoriaProperty, "ZonaObligatoria");
+        this.SetBinding(MotivoParadaObligatorioProperty, "MotivoParadaObligatorio");
+        this.SetBinding(TipoServicioObligatorioProperty, "TipoServicioObligatorio");
+        this.SetBinding(ComentarioTecnicosObligatorioProperty, "ComentarioTecnicosObligatorio");
+        this.SetBinding(ZonaObligatoriaProperty, "ZonaObligatoria");
     }
 
     /// <summary>
