@@ -612,7 +612,7 @@ namespace RenleZa.Presentacion.ModeloVista
                 }
 
                 // Cargar nuevo icono
-                string valorConstante = await servicioWebGenericos.ObtenerValorConstante(Constantes.NOMBRE_CONSTANTE_ICONO_ATRAS);
+                string valorConstante = await servicioWebGenericos.ObtenerValorConstante(Constantes.NOMBRE_CONSTANTE_ICONO_SOL_DIRECTA);
                 // long.Parse throws on a non-numeric constant; the finally block then still
                 // guarantees an icon.
                 ImageSource imagenSolDirecta = valorConstante != null ? await servicioDocumento.ObtenerImagenServidor(long.Parse(valorConstante)) : null;
