@@ -161,7 +161,7 @@ public sealed class LectorPantalla
                 string[] nombresImagen = [Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId];
                 if (Tocable(imagen))
                 {
-                    Anadir("imagen", imagen, nombresImagen, () => Tocar(imagen));
+                    Anadir("imagen", imagen, [.. nombresImagen, Primero(nombresImagen) ?? "imagen"], () => Tocar(imagen));
                     Linea($"[imagen: {Primero(nombresImagen) ?? "imagen"}]{desactivado}");
                 }
                 return;
@@ -395,8 +395,8 @@ public sealed class LectorPantalla
         Linea($"{clase} {etiqueta} = {valor}{estado}");
     }
 
-    /// <summary>The text of the label just before (or after, for switches) the element in its layout.</summary>
-    static string EtiquetaVecina(View vista, bool despues)
+    /// <summary>The text of the label just before (or after, for switches) the element in its layout, else before the layout that holds it.</summary>
+    static string EtiquetaVecina(View vista, bool despues, bool arriba = true)
     {
         if (vista.Parent is not Layout layout)
             return null;
@@ -407,7 +407,7 @@ public sealed class LectorPantalla
         foreach (int i in candidatos)
             if (i >= 0 && i < layout.Count && layout[i] is Label { IsVisible: true } etiqueta && !string.IsNullOrWhiteSpace(etiqueta.Text))
                 return Una(etiqueta.Text);
-        return null;
+        return arriba ? EtiquetaVecina(layout, false, false) : null;
     }
 
     /// <summary>Runs a change as the user makes it: focus in, change, focus out.</summary>
