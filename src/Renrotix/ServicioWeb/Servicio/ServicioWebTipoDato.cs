@@ -1,10 +1,10 @@
-using static Renrotix.Nucleo.Ajustes;
-using Renrotix.ServicioWeb.ModeloJson;
-using Renrotix.Nucleo.Modelo;
+using static RenleZa.Nucleo.Ajustes;
+using RenleZa.ServicioWeb.ModeloJson;
+using RenleZa.Nucleo.Modelo;
 using Newtonsoft.Json;
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.ServicioWeb.Servicio
+namespace RenleZa.ServicioWeb.Servicio
 {
 	/// <summary>
 	/// Client for downloading the full list of data types from the server, with no paging or
@@ -26,7 +26,7 @@ namespace Renrotix.ServicioWeb.Servicio
 			// A null timeout leaves RequestTimeout as it was, and a value set here stays on this
 			// instance for later calls.
 			if (requestTimeOut.HasValue)
-				RequestTimeout = requestTimeOut.Value;
+				RequestTimeout = TimeSpan.FromSeconds(requestTimeOut.Value);
 				
 			var result = await EjecutarLlamadaAsync(path, RestSharp.Method.Get);
 			

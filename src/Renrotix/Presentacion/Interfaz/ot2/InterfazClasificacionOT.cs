@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Elementos;
+using RenleZa.Nucleo.Elementos;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 
-namespace Renrotix.Presentacion.Interfaz.ot2
+namespace RenleZa.Presentacion.Interfaz.ot2
 {
     /// <summary>
     /// Work-order group using the same two-collection scheme as the document group, but starting
@@ -77,6 +77,19 @@ namespace Renrotix.Presentacion.Interfaz.ot2
             _Expandido = expandido;
             // Only the visible collection is observed, so changes made only to OTsColapsadas raise
             // no count notification.
+            CollectionChanged += ClasificacionOT_CollectionChanged;
+        }
+
+        /// <summary>
+        /// A group that starts with the given orders: in the visible collection when expanded,
+        /// otherwise held in the collapsed one.
+        /// </summary>
+        public InterfazClasificacionOT(string nombre, List<InterfazOT> listaOTs, bool expandido = false) : base(expandido ? listaOTs : new List<InterfazOT>())
+        {
+            if (!expandido)
+                OTsColapsadas.AddRange(listaOTs);
+            _Nombre = nombre;
+            _Expandido = expandido;
             CollectionChanged += ClasificacionOT_CollectionChanged;
         }
 

@@ -1,47 +1,28 @@
-using Renrotix.Nucleo;
-using Renrotix.Recursos.Diccionario;
-using Renrotix.Nucleo.Repositorios.Sync;
-using Renrotix.Nucleo.Repositorios.Sql;
-using Renrotix.Nucleo.Servicios;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Nucleo.Gestores;
-using Renrotix.Presentacion.Estaticos;
+using RenleZa.Nucleo;
+using RenleZa.Recursos.Diccionario;
+using RenleZa.Nucleo.Utilidades;
 using Microsoft.Maui.Controls;
-using Renrotix.Nucleo.Modelo;
-using Renrotix.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Modelo.ot2;
 using System.Collections.ObjectModel;
-using Renrotix.Presentacion.Mapa;
 using MoreLinq;
-using Renrotix.Nucleo.Repositorios.Akavache;
 using Newtonsoft.Json;
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Nucleo.Modelo.MensajeriaModels;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
 using Microsoft.Maui.Devices.Sensors;
 using CommunityToolkit.Maui.Views;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
-using Renrotix.Nucleo.Modelo.Notificacion;
-using Renrotix.DesignSystem.Componentes.Forms;
-using Renrotix.DesignSystem.Componentes.CeldaLista;
-using Renrotix.DesignSystem.Componentes;
-using Renrotix.Nucleo.BD;
-using Renrotix.Nucleo.Repositorios.Sync.Solicitudes;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.Secciones.ot2;
-using Renrotix.Presentacion.Interfaz.organizacion;
-using Renrotix.Nucleo.Modelo.helpers;
+using RenleZa.Nucleo.Elementos;
 using Microsoft.Maui.Graphics.Text;
 using ZXing.Net.Maui.Controls;
-using Renrotix.Presentacion.Secciones.general;
 using Font = Microsoft.Maui.Graphics.Font;
 using Rect = Microsoft.Maui.Graphics.Rect;
-using Renrotix.Presentacion.Interfaz;
-using static Renrotix.Nucleo.Constantes;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.Interfaz;
+using static RenleZa.Nucleo.Constantes;
+using RenleZa.Presentacion.Interfaz.ot2;
 using Microsoft.Maui.Controls.Shapes;
 using System.Reactive;
-using Renrotix.Nucleo.Utilidades.log;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2
+namespace RenleZa.Presentacion.ModeloVista.ot2
 {
     public partial class FichaOTModeloVista : BaseModeloVista
     {
@@ -83,11 +64,78 @@ namespace Renrotix.Presentacion.ModeloVista.ot2
             InterfazOT.SetOT(ot);
             // The list reload is started and not awaited, so the detail fields load without
             // waiting for the list of my orders to refresh.
-            InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget();
+            InterfazOT.FuncRecargarListaMisOTs?.Invoke().SafeFireAndForget(false);
 
             // Field values are assigned only after SetOT, so values coming from the order itself
             // match OldOT and do not mark the order as modified.
             await CargarDatosFichaOT(ot);
+        }
+
+        /// <summary>
+        /// Reads the order the screen was opened with: from the device when it is held locally,
+        /// otherwise from the server, and shows it.
+        /// </summary>
+        private async Task CargarOTAsync()
+        {
+            Negocio.Servicio.ot2.ServicioOT servicioOT = new Negocio.Servicio.ot2.ServicioOT();
+            MostrarCargando = true;
+            try
+            {
+                await CargarValoresListaOtSubestados();
+
+                OT ot = EnLocal
+                    ? await servicioOT.ObtenerOTLocal((long)InterfazOT.Id).CheckFire(VistaCancellationToken)
+                    : await servicioOT.ObtenerOTServidor((long)InterfazOT.Id).CheckFire(VistaCancellationToken);
+
+                await CargarDatosFichaOTYCelda(ot);
+            }
+            catch (Exception excepcion)
+            {
+                TratarExcepcion(excepcion, "Error al cargar la OT.");
+            }
+            finally
+            {
+                MostrarCargando = false;
+            }
+        }
+
+        /// <summary>
+        /// Fills every field and tab of the screen from the order, then sets the buttons for its
+        /// state. The values the tab loaders read (EsRutinaria, the movement type) go first.
+        /// Loading is not an edit, so OTModificada ends false.
+        /// </summary>
+        private async Task CargarDatosFichaOT(OT ot)
+        {
+            if (ListaOtSubestados == null)
+                await CargarValoresListaOtSubestados();
+
+            Asignable = ot.Asignable;
+            EsRutinaria = ot.Rutinaria;
+            DiasToleranciaPeriodo = ot.DiasToleranciaPeriodo;
+            NombreZona = ot.NombreZona;
+            IdUsuarioTecnicoResponsable = ot.IdUsuarioTecnicoResponsable;
+            SiglasUsuarioTecnicoResponsable = ot.SiglasUsuarioTecnicoResponsable;
+            IdTipoMovimiento = ot.IdTipoMovimiento;
+            NombreTipoMovimiento = ot.NombreTipoMovimiento;
+            IdSubtipoMovimiento = ot.IdSubtipoMovimiento;
+            NombreSubtipoMovimiento = ot.NombreSubtipoMovimiento;
+            CodigoDivisa = ot.CodigoDivisa;
+            ZonaObligatoriaFinCerrarCumpl = ot.ZonaObligatoriaCerFinCum;
+
+            CargarDatosSolapaOTGeneral(ot);
+            CargarDatosSolapaOTTareas(ot.OTTareas ?? new List<OTTarea>());
+            CargarDatosSolapaOTAplicarA(ot.OTOperaciones ?? new List<OTOperacion>());
+            CargarDatosSolapaOTDocumentos(ot.Documentos ?? new List<Documento>());
+            CargarDatosSolapaOTDocumentosGama(ot.DocumentosGama ?? new List<Documento>());
+            CargarDatosSolapaOTRegistroHorasTecnico(ot.OTRegistrosHorasTecnicos ?? new List<OTRegistroHorasTecnico>());
+            CargarDatosSolapaOTObjetos(ot.OTObjetos ?? new List<Objeto>());
+            CargarDatosSolapaOTMateriales(ot.OTMateriales ?? new List<OTMaterial>());
+            CargarDatosSolapaOTAtributosLibres(ot.AtributosLibres ?? new List<AtributoLibre>());
+            CargarDatosVistaTrazas(ot.OTTrazas ?? new List<OTTraza>());
+
+            PostCargarDatosFichaOT();
+
+            OTModificada = false;
         }
 
         private bool _PendienteSincronizar;

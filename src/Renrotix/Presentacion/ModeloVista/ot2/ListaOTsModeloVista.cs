@@ -1,20 +1,21 @@
-using Renrotix.Nucleo;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Nucleo.Modelo.ot2;
-using Renrotix.Nucleo.Utilidades;
-using Renrotix.Negocio.Servicio.ot2;
-using Renrotix.Presentacion.Vista.Elemento;
-using Renrotix.Presentacion.Vista.ot2;
-using Renrotix.Presentacion.Interfaz.ot2;
+using RenleZa.Nucleo;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Nucleo.Modelo.ot2;
+using RenleZa.Nucleo.Utilidades;
+using RenleZa.Negocio.Servicio.ot2;
+using RenleZa.Presentacion.Vista.Elemento;
+using RenleZa.Presentacion.Vista.ot2;
+using RenleZa.Presentacion.Interfaz.ot2;
 using System.Diagnostics;
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;
 using Microsoft.Maui.Controls;
 using MoreLinq;
 using Application = Microsoft.Maui.Controls.Application;
-using Renrotix.Recursos.Diccionario;
+using RenleZa.Recursos.Diccionario;
+using Utilidades = RenleZa.Nucleo.Utilidades;
 
-namespace Renrotix.Presentacion.ModeloVista.ot2;
+namespace RenleZa.Presentacion.ModeloVista.ot2;
 
 public class ListaOTsModeloVista : BaseModeloVista
 {
@@ -50,7 +51,7 @@ public class ListaOTsModeloVista : BaseModeloVista
         {
             SetValue(ref _Filtros, value);
             Ajustes.FiltrosListaOTs = value;
-            CargarListaOTsAsync().SafeFireAndForget();
+            CargarListaOTsAsync().SafeFireAndForget(false);
         }
     }
     public List<OrdenListaOT>Ordenacion
@@ -60,7 +61,7 @@ public class ListaOTsModeloVista : BaseModeloVista
         {
             SetValue(ref _Ordenacion, value);
             Ajustes.OrdenListaOTs = value;
-            CargarListaOTsAsync().SafeFireAndForget();
+            CargarListaOTsAsync().SafeFireAndForget(false);
         }
     }
     public string TextoContadorElementos
@@ -187,8 +188,8 @@ public class ListaOTsModeloVista : BaseModeloVista
                             get: () => Filtros,
                             set: (value) => Filtros = value
                         ),
-                        marcarFiltroAlerta: MarcarFiltroAlerta,
-                        existeBoton: true
+                        MarcarEmbudoAlerta: MarcarFiltroAlerta,
+                        esOnline: true
                     )
                 );
             }
@@ -290,7 +291,7 @@ public class ListaOTsModeloVista : BaseModeloVista
             );
             var listaOTsTask = servicioOT.ObtenerPaginaOTsServidor(
                 pagina: Pagina,
-                numeroElementos: NumeroElementosPorPagina,
+                numeroElementosPorPagina: NumeroElementosPorPagina,
                 Filtros,
                 Ordenacion?.ToList()
             );
@@ -350,7 +351,7 @@ public class ListaOTsModeloVista : BaseModeloVista
 
                 List<OT> listaOTs = await servicioOT.ObtenerPaginaOTsServidor(
                     pagina: Pagina + 1,
-                    numeroElementos: NumeroElementosPorPagina,
+                    numeroElementosPorPagina: NumeroElementosPorPagina,
                     Filtros,
                     Ordenacion)
                     .CheckFire(VistaCancellationToken);
@@ -504,7 +505,7 @@ public class ListaOTsModeloVista : BaseModeloVista
 
         Utilidades.Log.i("Número de OTs para asignar = " + listaOTsSeleccionadas.Count() + ".");
 
-        int concurrencia = Renrotix.Nucleo.Ajustes.NumeroConcurrenciaOTs;
+        int concurrencia = RenleZa.Nucleo.Ajustes.NumeroConcurrenciaOTs;
 
         // asignarOTsTasks keeps every task in selection order so that index jot below matches
         // listaOTsSeleccionadas[jot]; tasks only holds those still pending.

@@ -1,10 +1,10 @@
 using CommunityToolkit.Maui.Behaviors;
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.Interfaz.ot2;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Presentacion.Interfaz.ot2;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using MoreLinq;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 public partial class ListaOTsVista
 {
@@ -115,8 +115,8 @@ public partial class ListaOTsVista
 
         // Binds each property to the same-named property on the view model, so the toolbar follows
         // view model changes.
-        SetBinding(ModoSeleccionProperty, nameof(ModoSeleccion));
-        SetBinding(MostrarFiltroAlertaProperty, nameof(MostrarFiltroAlerta));
+        this.SetBinding(ModoSeleccionProperty, nameof(ModoSeleccion));
+        this.SetBinding(MostrarFiltroAlertaProperty, nameof(MostrarFiltroAlerta));
 
         // Replaces the items declared in XAML with code-built ones so the filter icon reflects
         // MostrarFiltroAlerta from the start.

@@ -1,16 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-using Renrotix.Nucleo.Elementos;
-using Renrotix.Presentacion.ModeloVista.ot2;
+using RenleZa.Nucleo.Elementos;
+using RenleZa.Presentacion.ModeloVista.ot2;
 using Microsoft.Maui.Controls.Xaml;
 
-namespace Renrotix.Presentacion.Vista.ot2;
+namespace RenleZa.Presentacion.Vista.ot2;
 
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
-[XamlFilePath("Presentacion\\Vista\\ot2\\PopupFiltrosVista.xaml")]
-public partial class PopupFiltrosVista : Elemento.BasePopup<PopupFiltrosModeloVista>
+public partial class PopupFiltrosVista : Vista.Elemento.BasePopup<PopupFiltrosModeloVista>
 {
 	#region //DECLARACIONES
 	private PopupFiltrosModeloVista popupFiltrosModeloVista;

@@ -1,13 +1,12 @@
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT;
-using Renrotix.Presentacion.Vista.Elemento;
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT;
+using RenleZa.Presentacion.Vista.Elemento;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT;
 
 using Microsoft.Maui.Controls.Xaml;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PopupDocumentoVista : BasePopup<PopupDocumentoModeloVista>
 {
-    public bool DescripcionObligatoria { get; set; }
     /// <summary>
     /// Bindings default to two-way, so changes made in the popup flow back to the source; the
     /// handler runs before the new value is stored.

@@ -1,22 +1,6 @@
-using Renrotix.Comun.AD.FichaOT;
-using Renrotix.Comun.AD.Mantenimiento;
-using Renrotix.Comun.AD.Organicas;
-using Renrotix.Comun.AD.Preventivo;
-using Renrotix.Comun.AD.Vehiculo;
-using Renrotix.Comun.BD.Organizacion;
-using Renrotix.Comun.Servicio.Enum;
-using Renrotix.Comun.Servicio.FichaOT.UsuarioVencimientoOTService;
-using Renrotix.Comun.Utilidad;
-using Renrotix.Presentacion.Controlador.FichaOT;
-using Renrotix.Presentacion.Controlador.Mantenimiento;
-using Renrotix.Presentacion.Controlador.Preventivo;
-using Renrotix.Presentacion.RDO;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.ColaboradorSecundario;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.Reubicacion;
-using Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto.Sistema;
 using System.Reflection.Emit;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT.PopupFichaObjeto;
 
 public partial class SolapaGeneralFichaObjetoVista : ContentView
 {
@@ -36,4 +20,21 @@ public partial class SolapaGeneralFichaObjetoVista : ContentView
     defaultValue: 0d,
     defaultBindingMode: BindingMode.OneWay,
     propertyChanged: OnAlturaSolapaGeneralFichaObjetoPropertyChanged);
+
+    public SolapaGeneralFichaObjetoVista()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// The popup gives the general tab the height it has room for; the tab takes it as its
+    /// requested height.
+    /// </summary>
+    private static void OnAlturaSolapaGeneralFichaObjetoPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+    {
+        if (bindable is SolapaGeneralFichaObjetoVista vista && newValue is double altura && altura > 0)
+        {
+            vista.HeightRequest = altura;
+        }
+    }
 }
