@@ -32,6 +32,8 @@ public class PrincipalTests
         Assert.Equal((1L, 3L, 5242880L), (cabecera, atras, tamano));
         Assert.Contains("APPRESTOT2ASIGNAROT", acciones);
         Assert.True(enviarLog);
+        lock (entorno.Estado)
+            Assert.NotNull(entorno.Estado.Sesiones.Single(x => x.Abierta).IdentificadorPush);
 
         string menu = entorno.Orden("menu");
         Assert.Contains("- Mis solicitudes\n  - Contacto\n  - Acerca de\n  - Cambiar Contraseña\n  - Cerrar Sesión", menu.ReplaceLineEndings("\n"));
@@ -118,8 +120,10 @@ public class PrincipalTests
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
+        Assert.True(OneSignalSDK.DotNet.OneSignal.ConsentGiven);
 
         Assert.Contains("== LoginVista ==", entorno.Ordenes("menu", "pulsar Cerrar Sesión"));
+        Assert.False(OneSignalSDK.DotNet.OneSignal.ConsentGiven);
         Assert.Equal((null, null, 0), entorno.Movil.EnUI(() => (Ajustes.TokenSesion, Ajustes.IdUsuario, Ajustes.AccionesUsuario.Count)));
         Assert.Contains("== LoginVista ==", entorno.Reiniciar());
     }
