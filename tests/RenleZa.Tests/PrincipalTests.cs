@@ -84,6 +84,19 @@ public class PrincipalTests
     }
 
     [Fact]
+    public void Sin_servicio_de_solicitud_directa_no_se_muestra_la_barra()
+    {
+        using var entorno = new Entorno();
+        lock (entorno.Estado)
+            entorno.Estado.Datos.Remove("servicioSolicitudDirecta");
+
+        string principal = entorno.Entrar("ana", "ana123");
+
+        Assert.Contains("[» Mantenimiento] | [» Limpieza] | [» Informática]", principal);
+        Assert.DoesNotContain("Solicitud rápida", principal);
+    }
+
+    [Fact]
     public void J15_contacto_muestra_los_datos_del_servidor_y_abre_correo_y_telefono()
     {
         using var entorno = new Entorno();
