@@ -14,9 +14,6 @@ namespace RenleZa.Tests;
 /// <summary>Main screen, catalogue, direct request, contact, log out and errors sent to the server (J7, J8, J10, J15, J17, J19).</summary>
 public class PrincipalTests
 {
-    /// <summary>The host points TMPDIR into the data folder of the app it started last, which is gone once that test ends.</summary>
-    public PrincipalTests() => Environment.SetEnvironmentVariable("TMPDIR", null);
-
     [Fact]
     public void J7_la_pagina_principal_carga_catalogo_usuario_constantes_menu_e_insignia_y_refresca()
     {
