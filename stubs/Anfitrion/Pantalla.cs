@@ -161,7 +161,7 @@ public sealed class LectorPantalla
                 string[] nombresImagen = [Fuente(imagen.Source), imagen.StyleId, imagen.AutomationId];
                 if (Tocable(imagen))
                 {
-                    Anadir("imagen", imagen, nombresImagen, () => Tocar(imagen));
+                    Anadir("imagen", imagen, [.. nombresImagen, Primero(nombresImagen) ?? "imagen"], () => Tocar(imagen));
                     Linea($"[imagen: {Primero(nombresImagen) ?? "imagen"}]{desactivado}");
                 }
                 return;
@@ -200,7 +200,8 @@ public sealed class LectorPantalla
                     Linea("(cargando...)");
                 return;
             case WebView web:
-                Linea($"(web: {(web.Source as UrlWebViewSource)?.Url ?? "contenido"})");
+                Anadir("web", web, ["web", web.StyleId, web.AutomationId]);
+                Linea($"(web: {(web.Source as UrlWebViewSource)?.Url ?? "contenido"}; escriba navegar <dirección>)");
                 return;
             case ListView lista:
                 Lista(lista);
@@ -410,8 +411,8 @@ public sealed class LectorPantalla
         Linea($"{clase} {etiqueta} = {valor}{estado}");
     }
 
-    /// <summary>The text of the label just before (or after, for switches) the element in its layout.</summary>
-    static string EtiquetaVecina(View vista, bool despues)
+    /// <summary>The text of the label just before (or after, for switches) the element in its layout, else before the layout that holds it.</summary>
+    static string EtiquetaVecina(View vista, bool despues, bool arriba = true)
     {
         if (vista.Parent is not Layout layout)
             return null;
@@ -422,7 +423,7 @@ public sealed class LectorPantalla
         foreach (int i in candidatos)
             if (i >= 0 && i < layout.Count && layout[i] is Label { IsVisible: true } etiqueta && !string.IsNullOrWhiteSpace(etiqueta.Text))
                 return Una(etiqueta.Text);
-        return null;
+        return arriba ? EtiquetaVecina(layout, false, false) : null;
     }
 
     /// <summary>Runs a change as the user makes it: focus in, change, focus out.</summary>
@@ -487,7 +488,7 @@ public sealed class LectorPantalla
             return null;
         int capaAlta = objetivos.Count == 0 ? 0 : objetivos.Max(o => o.Capa);
         var candidatos = objetivos.Where(filtro).Where(o => capaAlta < 2 || o.Capa == 2)
-            .OrderByDescending(o => o.Capa).ThenBy(o => o.Tipo is "fila" or "zona" ? 1 : 0).ToList();
+            .OrderByDescending(o => o.Capa).ThenBy(o => o.Tipo is "fila" or "zona" ? 1 : 0).ThenBy(o => o.Tipo == "interruptor" ? 1 : 0).ToList();
         foreach (Func<string, bool> regla in new Func<string, bool>[] { t => t == b, t => t.StartsWith(b), t => t.Contains(b) })
         {
             var hallado = candidatos.FirstOrDefault(o => o.Nombres.Select(Normal).Any(regla));

@@ -75,10 +75,14 @@ public class Estado
     public List<JsonObject> Registros { get; } = new();
     /// <summary>Sign-outs recorded by the single sign-on page.</summary>
     public List<string> CierresSso { get; } = new();
+    /// <summary>Users signed in on the single sign-on page, until when (sign-out ends it).</summary>
+    public Dictionary<string, DateTime> AccesosSso { get; } = new(StringComparer.OrdinalIgnoreCase);
     public List<CodigoCorreo> CodigosCorreo { get; } = new();
     public DateTime Arranque { get; } = DateTime.Now;
     public int GestorLogin { get; set; }
     public string VersionMinimaApp { get; set; }
+    /// <summary>Server data without the LOGINV2 functionality: the app uses the old login.</summary>
+    public bool SinLoginV2 { get; set; }
     /// <summary>Key that signs the single sign-on tokens of this instance.</summary>
     public byte[] ClaveSso { get; } = System.Security.Cryptography.RandomNumberGenerator.GetBytes(32);
     private long contador = 100000;

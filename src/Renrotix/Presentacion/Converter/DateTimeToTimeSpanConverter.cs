@@ -1,9 +1,9 @@
-using Renrotix.Nucleo.Utilidades;
+using RenleZa.Nucleo.Utilidades;
 using Microsoft.Maui.Controls;
 using System;
 using System.Globalization;
 
-namespace Renrotix.Presentacion.Converter
+namespace RenleZa.Presentacion.Converter
 {
     public class DateTimeToTimeSpanConverter : IValueConverter
     {
@@ -29,7 +29,7 @@ namespace Renrotix.Presentacion.Converter
                 DateTime dateTime = UtilidadesFecha.ObtenerFechaActual();
 
                 if (parameter != null && parameter is DatePicker datePicker)
-                    dateTime = datePicker.Date;
+                    dateTime = datePicker.Date ?? dateTime;
 
                 // Example: 09:15 with the picker on 5 May gives 5 May 09:15.
                 return dateTime.Date.Add(timeSpan);

@@ -1,11 +1,11 @@
-using Renrotix.Nucleo.Modelo.AtributosLibres;
-using Renrotix.Presentacion.ModeloVista.Elemento;
-using Renrotix.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
-using Renrotix.Presentacion.Vista.Elemento;
+using RenleZa.Nucleo.Modelo.AtributosLibres;
+using RenleZa.Presentacion.ModeloVista.Elemento;
+using RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto;
+using RenleZa.Presentacion.Vista.Elemento;
 using Microsoft.Maui.Controls.Shapes;
 using System.Collections.Generic;
 
-namespace Renrotix.Presentacion.Vista.ot2.FichaOT
+namespace RenleZa.Presentacion.Vista.ot2.FichaOT
 {
     /// <summary>
     /// Clase PopupFichaObjetoVista.
@@ -17,7 +17,6 @@ namespace Renrotix.Presentacion.Vista.ot2.FichaOT
         /// Lista de AtributoLibre
         /// </summary>
 
-        public List<AtributoLibre> ListaAtributosLibres { get; set; }
 
         /// <summary>
         /// Registered one-way under the name ListaAtributosLibres, so values flow only from the
@@ -30,7 +29,6 @@ namespace Renrotix.Presentacion.Vista.ot2.FichaOT
         #endregion ListaAtributosLibres
 
         #region Sobrantes Property
-        public bool MostrarPestanaAtributosLibres { get; set; }
         /// <summary>
         /// Defaults to false, so the attributes tab stays hidden until a binding sets it. It is
         /// one-way, so the popup never writes it back.
