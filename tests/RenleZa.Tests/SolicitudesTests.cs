@@ -21,7 +21,7 @@ public class SolicitudesTests
     [Fact]
     public void Crear_solicitud_desde_un_servicio_con_sus_campos_atributos_libres_y_foto()
     {
-        using var entorno = NuevoEntorno();
+        using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
         string ficha = entorno.Ordenes("pulsar Mantenimiento", "pulsar Averías eléctricas");
         Assert.Contains("== Averías eléctricas ==", ficha);
@@ -74,7 +74,7 @@ public class SolicitudesTests
     [Fact]
     public void Mis_solicitudes_por_meses_se_refrescan_y_se_filtran_las_que_requieren_recepcion()
     {
-        using var entorno = NuevoEntorno();
+        using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
         string lista = entorno.Ordenes("menu", "pulsar Mis solicitudes");
         Assert.Contains("# febrero 2025", lista);
@@ -102,7 +102,7 @@ public class SolicitudesTests
     [Fact]
     public void Detalle_de_una_solicitud_de_solo_lectura_con_su_foto()
     {
-        using var entorno = NuevoEntorno();
+        using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
         entorno.Ordenes("menu", "pulsar Mis solicitudes");
         string ficha = entorno.Orden("pulsar 5002");
@@ -118,7 +118,7 @@ public class SolicitudesTests
     [Fact]
     public void Recepcionar_rechazando_exige_observaciones_y_actualiza_la_solicitud()
     {
-        using var entorno = NuevoEntorno();
+        using var entorno = new Entorno();
         entorno.Entrar("elena", "elena123");
         entorno.Ordenes("menu", "pulsar Mis solicitudes", "pulsar 5001");
         Assert.Contains("-- ventana emergente --", entorno.Orden("pulsar RECEPCIONAR"));
@@ -140,7 +140,7 @@ public class SolicitudesTests
     [Fact]
     public void Un_codigo_QR_leido_por_la_camara_rellena_inmueble_zona_y_elemento()
     {
-        using var entorno = NuevoEntorno();
+        using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
         entorno.Ordenes("pulsar Mantenimiento", "pulsar Averías eléctricas");
         var modelo = ModeloVista(entorno);
@@ -162,16 +162,6 @@ public class SolicitudesTests
         Assert.Contains("CE-01 - Cuadro eléctrico CE-01", ficha);
     }
 
-    /// <summary>
-    /// A program started before in this process left TMPDIR on its (deleted) cache folder; the next
-    /// one makes its data folder in the system's temporary folder again.
-    /// </summary>
-    static Entorno NuevoEntorno()
-    {
-        Environment.SetEnvironmentVariable("TMPDIR", null);
-        return new Entorno();
-    }
-
     static FormularioSolicitudModeloVista ModeloVista(Entorno entorno) =>
         entorno.Movil.EnUI(() => (FormularioSolicitudModeloVista)entorno.Movil.Pagina.BindingContext);
 
@@ -189,7 +179,7 @@ public class SolicitudesTests
     /// <summary>One signed-in program for the rules below.</summary>
     public sealed class Sesion : IDisposable
     {
-        public Entorno Entorno { get; } = NuevoEntorno();
+        public Entorno Entorno { get; } = new();
 
         public Sesion() => Entorno.Entrar("ana", "ana123");
 
