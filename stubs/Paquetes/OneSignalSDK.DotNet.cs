@@ -106,12 +106,16 @@ namespace OneSignalSDK.DotNet.Core.User
         public event EventHandler<UserStateChangedEventArgs> Changed;
 
         /// <summary>
-        /// The device gets its id (once) and permission, and Changed is raised.
+        /// The device gets permission and, the first time, its id, which raises Changed.
         /// </summary>
         internal void Suscribir()
         {
-            OneSignalId ??= Guid.NewGuid().ToString();
             OneSignal.Notifications.Permission = true;
+            if (OneSignalId != null)
+            {
+                return;
+            }
+            OneSignalId = Guid.NewGuid().ToString();
             Changed?.Invoke(this, new UserStateChangedEventArgs());
         }
     }

@@ -118,6 +118,7 @@ public class Estado
         };
         if (data != null) n["data"] = data;
         Notificaciones.Add(n);
+        Console.WriteLine($"[notificación] {n.Txt("idNotificacion")} para el usuario {idUsuario}: {titulo}");
     }
 
     public void EnviarCorreo(string? para, string asunto, string texto)

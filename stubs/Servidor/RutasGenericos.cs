@@ -281,7 +281,10 @@ public static class RutasGenericos
         var n = p.Estado.Notificaciones.FirstOrDefault(x => x.Num("idNotificacion") == p.RL("id") && x.Num("idUsuario") == p.U.IdUsuario);
         if (n == null) return W(null, -1, "La notificación no existe");
         if (n.Txt("fechaRecibidaNotificacion") == null)
+        {
             n["fechaRecibidaNotificacion"] = J.Fecha(J.LeerFecha(p.Cuerpo?.ToString(), p.Cultura) ?? DateTime.Now);
+            Console.WriteLine($"[notificación] {n.Txt("idNotificacion")} recibida por {p.U.NombreUsuario} el {n.Txt("fechaRecibidaNotificacion")}");
+        }
         return W(1);
     }
 

@@ -29,8 +29,18 @@ public static class RutasOt
                 ot.Remove(k);
             return null;
         }));
-        r.Map("POST,PUT", OT + "/ot/{id:long}/bloquear", p => Modificar(p, ot => { ot["idAppSesionBloq"] = p.Sesion!.Id; return null; }));
-        r.Map("POST,PUT", OT + "/ot/{id:long}/desbloquear", p => Modificar(p, ot => { ot.Remove("idAppSesionBloq"); return null; }));
+        r.Map("POST,PUT", OT + "/ot/{id:long}/bloquear", p => Modificar(p, ot =>
+        {
+            ot["idAppSesionBloq"] = p.Sesion!.Id;
+            Console.WriteLine($"[ot] {ot.Txt("idOt")} bloqueada por la sesión {p.Sesion.Id} ({p.U.NombreUsuario})");
+            return null;
+        }));
+        r.Map("POST,PUT", OT + "/ot/{id:long}/desbloquear", p => Modificar(p, ot =>
+        {
+            ot.Remove("idAppSesionBloq");
+            Console.WriteLine($"[ot] {ot.Txt("idOt")} desbloqueada ({p.U.NombreUsuario})");
+            return null;
+        }));
         r.Map("PUT,POST", OT + "/ot/obtenerAsignacion", ObtenerAsignacion);
         r.Map("PUT", OT + "/ot", Actualizar);
         r.Map("PUT", OT + "/ot/{idTecnico:long}", Actualizar);

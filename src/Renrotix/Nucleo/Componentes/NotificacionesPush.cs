@@ -105,7 +105,7 @@ public class NotificacionesPush
     {
         var data = e.Notification;
 
-        Dictionary<string, Action<Dictionary<string, object>>> accionesNotificaciones = new Dictionary<string, Action<Dictionary<string, object>>> { { Constantes.ACCION_APP_OT_2_ASIGNAR_OT, AccionBloquearYObtenerOTServidorYGuardarLocal }, { Constantes.ACCION_APP_OT_2_DESASIGNAR_OT, AccionEliminarOTLocal }, { Constantes.ACCION_APP_OT_2_GUARDAR_OT, AccionActualizarOTModificada } };
+        Dictionary<string, Func<Dictionary<string, object>, Task>> accionesNotificaciones = new Dictionary<string, Func<Dictionary<string, object>, Task>> { { Constantes.ACCION_APP_OT_2_ASIGNAR_OT, AccionBloquearYObtenerOTServidorYGuardarLocal }, { Constantes.ACCION_APP_OT_2_DESASIGNAR_OT, AccionEliminarOTLocal }, { Constantes.ACCION_APP_OT_2_GUARDAR_OT, AccionActualizarOTModificada } };
         if (accionesNotificaciones != null && accionesNotificaciones.Count > 0)
         {
             // Actuar en consecuencia:
@@ -162,7 +162,7 @@ public class NotificacionesPush
         OneSignal.ConsentGiven = false;
     }
 
-    private static void HandleNotificationReceived(DisplayableNotification notification, Dictionary<string, Action<Dictionary<string, object>>> accionesNotificaciones)
+    private static void HandleNotificationReceived(DisplayableNotification notification, Dictionary<string, Func<Dictionary<string, object>, Task>> accionesNotificaciones)
     {
         NotificationReceivedFunction(notification, accionesNotificaciones);
     }
@@ -171,9 +171,9 @@ public class NotificacionesPush
     /// async void: exceptions after the first await cannot be observed by the caller, hence the
     /// catch-all that only logs the message.
     /// </summary>
-    private static async void NotificationReceivedFunction(DisplayableNotification notification, Dictionary<string, Action<Dictionary<string, object>>> accionesNotificaciones)
+    private static async void NotificationReceivedFunction(DisplayableNotification notification, Dictionary<string, Func<Dictionary<string, object>, Task>> accionesNotificaciones)
     {
-        Action<Dictionary<string, object>> accionNotificacion = null;
+        Func<Dictionary<string, object>, Task> accionNotificacion = null;
         ServicioNotificacion servicioNotificacion = new ServicioNotificacion();
         try
         {
@@ -202,9 +202,9 @@ public class NotificacionesPush
             }
             // Any notice without a matching action still refreshes counters and lists on the open
             // screens.
-            accionNotificacion ??= AccionActualizarNotificacionesPushStack;
+            accionNotificacion ??= data => { AccionActualizarNotificacionesPushStack(data); return Task.CompletedTask; };
             //Actuar en consecuencia de la notificación
-            accionNotificacion?.Invoke(notification.AdditionalData.ToDictionary());
+            await accionNotificacion(notification.AdditionalData.ToDictionary());
         }
         catch (Exception e)
         {
@@ -344,7 +344,7 @@ public class NotificacionesPush
     /// Loading is shown before and cleared after the work, so every path, including an unparsable
     /// idOt, ends with the indicator off unless an await throws.
     /// </summary>
-    private static async void AccionBloquearYObtenerOTServidorYGuardarLocal(Dictionary<string, object> data)
+    private static async Task AccionBloquearYObtenerOTServidorYGuardarLocal(Dictionary<string, object> data)
     {
         ServicioOT servicioOT = new ServicioOT();
         MostrarCargandoActualizarNotificacionesPushStack(data, true);
@@ -369,7 +369,7 @@ public class NotificacionesPush
         MostrarCargandoActualizarNotificacionesPushStack(data, false);
     }
 
-    private static async void AccionEliminarOTLocal(Dictionary<string, object> data)
+    private static async Task AccionEliminarOTLocal(Dictionary<string, object> data)
     {
 
         ServicioOT servicioOT = new ServicioOT();
@@ -387,7 +387,7 @@ public class NotificacionesPush
         AccionActualizarNotificacionesPushStack(data);
         MostrarCargandoActualizarNotificacionesPushStack(data, false);
     }
-    private static async void AccionActualizarOTModificada(Dictionary<string, object> data)
+    private static async Task AccionActualizarOTModificada(Dictionary<string, object> data)
     {
         ServicioOT servicioOT = new ServicioOT();
         MostrarCargandoActualizarNotificacionesPushStack(data, true);
