@@ -28,9 +28,13 @@ public sealed class Entorno : IDisposable
         Servidor.StartAsync().GetAwaiter().GetResult();
         Estado = Servidor.Services.GetRequiredService<global::Servidor.Estado>();
         Url = $"http://127.0.0.1:{new Uri(Servidor.Urls.First()).Port}/taldelio";
-        CarpetaDatos = Directory.CreateDirectory(Path.Combine(CarpetaTemporal, "renleza-" + Guid.NewGuid().ToString("N"))).FullName;
+        CarpetaDatos = NuevaCarpeta();
         Movil = Dispositivo.Iniciar(CarpetaDatos);
     }
+
+    /// <summary>A new empty folder under the system's temporary folder.</summary>
+    public static string NuevaCarpeta() =>
+        Directory.CreateDirectory(Path.Combine(CarpetaTemporal, "renleza-" + Guid.NewGuid().ToString("N"))).FullName;
 
     /// <summary>Runs one order and returns the screen (or the host's one-line answer).</summary>
     public string Orden(string orden) => Movil.Ejecutar(orden);

@@ -183,7 +183,7 @@ public class PrincipalTests
     [InlineData("12.6.06.00.00", 6, false)]
     public void El_menu_lateral_ofrece_cambiar_la_contrasena_segun_version_y_gestor_de_login(string version, int gestorLogin, bool cambiarPassword)
     {
-        Anfitrion.Plataforma.Instalar(Directory.CreateTempSubdirectory("renleza-").FullName);
+        Anfitrion.Plataforma.Instalar(Entorno.NuevaCarpeta());
         Ajustes.VersionRenrotix = version;
         Ajustes.GestorLogin = gestorLogin;
 
