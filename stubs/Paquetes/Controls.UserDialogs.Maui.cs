@@ -37,11 +37,6 @@ namespace Controls.UserDialogs.Maui
         public static IUserDialogs Instance { get; set; } = new UserDialogsConsola();
     }
 
-    public class AlertConfig
-    {
-        public static Color DefaultPositiveButtonTextColor { get; set; }
-    }
-
     public class ConfirmConfig
     {
         public string Title { get; set; }

@@ -91,17 +91,5 @@ namespace RenleZa.ServicioWeb
 
         public static string
             CODIGO_WS_ERROR_OT_NO_PERMITE_INICIAR = "WS_ERROR_OT_NO_PERMITE_INICIAR";
-
-        /// <summary>
-        /// Table names sent to obtenerDatosTablas, the same names the local tables are known by.
-        /// </summary>
-        public const string
-            TIPO_PRIORIDAD_ANS = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_PRIORIDAD_ANS,
-            TIPO_SOLICITUD = Nucleo.Modelo.Entidad.NOMBRE_TABLA_SOLICITUD_TIPO,
-            TIPO_OT_AREA_REALIZACION = Nucleo.Modelo.Entidad.NOMBRE_TABLA_OT_TAREA_REALIZACION,
-            TIPO_DOCUMENTO = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_DOCUMENTO,
-            TIPO_HORA = Nucleo.Modelo.Entidad.NOMBRE_TABLA_TIPO_HORA,
-            ESTADO_FINALIZACION_OT = Nucleo.Modelo.Entidad.NOMBRE_TABLA_ESTADO_FINALIZACION_OT,
-            OPERARIO = Nucleo.Modelo.Entidad.NOMBRE_TABLA_OPERARIO;
     }
 }

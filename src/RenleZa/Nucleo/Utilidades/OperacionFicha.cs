@@ -8,9 +8,6 @@ namespace RenleZa.Nucleo.Utilidades
         Alta,
         Modificacion,
         Consulta,
-        Insercion,
-        Modificar,
-        Crear,
         ENTRADA
     }
 }

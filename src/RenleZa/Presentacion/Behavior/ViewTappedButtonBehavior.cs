@@ -91,35 +91,14 @@ public class ViewTappedButtonBehavior : Behavior<View>
         }
     }
 
+    /// <summary>
+    /// Fade is the animation the views ask for; the other kinds play nothing.
+    /// </summary>
     private async Task Animar(View vista)
     {
-        switch (AnimationType)
+        if (AnimationType == AnimationType.Fade)
         {
-            case AnimationType.Fade:
-                await UtilidadesPresentacion.ChangeOpacyToAnimation(vista, EventArgs.Empty, 0.6, 100u);
-                break;
-            case AnimationType.Scale:
-                await UtilidadesPresentacion.ButtonZoomToAnimation(vista, EventArgs.Empty, 0.9, 100u);
-                break;
-            case AnimationType.FlipHorizontal:
-                await vista.RotateYTo(180, 150);
-                await vista.RotateYTo(0, 150);
-                break;
-            case AnimationType.FlipVertical:
-                await vista.RotateXTo(180, 150);
-                await vista.RotateXTo(0, 150);
-                break;
-            case AnimationType.Rotate:
-                await vista.RotateTo(360, 250);
-                vista.Rotation = 0;
-                break;
-            case AnimationType.Shake:
-                await vista.TranslateTo(-10, 0, 50);
-                await vista.TranslateTo(10, 0, 50);
-                await vista.TranslateTo(0, 0, 50);
-                break;
-            default:
-                break;
+            await UtilidadesPresentacion.ChangeOpacyToAnimation(vista, EventArgs.Empty, 0.6, 100u);
         }
     }
 }

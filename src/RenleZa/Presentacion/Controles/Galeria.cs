@@ -96,12 +96,7 @@ public class Galeria : Grid
                     RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 }
 
-                // A selector template picks the template for each item.
-                DataTemplate plantilla = ItemTemplate is DataTemplateSelector selector
-                    ? selector.SelectTemplate(item, this)
-                    : ItemTemplate;
-
-                if (plantilla.CreateContent() is View vista)
+                if (ItemTemplate.CreateContent() is View vista)
                 {
                     vista.BindingContext = item;
                     this.Add(vista, indice % columnas, fila);

@@ -2,7 +2,7 @@ namespace RenleZa.Presentacion.Controles;
 
 /// <summary>
 /// Date picker that may hold no date (Date null) until the user picks one, and then shows
-/// PlaceholderText in PlaceholderColor instead of a date.
+/// PlaceholderText instead of a date.
 /// </summary>
 public class NullDatePicker : DatePicker
 {
@@ -20,22 +20,6 @@ public class NullDatePicker : DatePicker
     {
         get => (string)GetValue(PlaceholderTextProperty);
         set => SetValue(PlaceholderTextProperty, value);
-    }
-
-    /// <summary>
-    /// Color del texto del placeholder
-    /// </summary>
-    public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(
-        nameof(PlaceholderColor),
-        typeof(Color),
-        typeof(NullDatePicker),
-        Colors.Gray,
-        BindingMode.OneWay);
-
-    public Color PlaceholderColor
-    {
-        get => (Color)GetValue(PlaceholderColorProperty);
-        set => SetValue(PlaceholderColorProperty, value);
     }
 
     /// <summary>

@@ -148,13 +148,13 @@ namespace RenleZa.ServicioWeb.Servicio
 
             List<string> tablas = new()
             {
-                ConstantesServicioWeb.TIPO_PRIORIDAD_ANS,
-                ConstantesServicioWeb.TIPO_SOLICITUD,
-                ConstantesServicioWeb.TIPO_OT_AREA_REALIZACION,
-                ConstantesServicioWeb.TIPO_DOCUMENTO,
-                ConstantesServicioWeb.TIPO_HORA,
-                ConstantesServicioWeb.ESTADO_FINALIZACION_OT,
-                ConstantesServicioWeb.OPERARIO
+                Entidad.NOMBRE_TABLA_TIPO_PRIORIDAD_ANS,
+                Entidad.NOMBRE_TABLA_SOLICITUD_TIPO,
+                Entidad.NOMBRE_TABLA_OT_TAREA_REALIZACION,
+                Entidad.NOMBRE_TABLA_TIPO_DOCUMENTO,
+                Entidad.NOMBRE_TABLA_TIPO_HORA,
+                Entidad.NOMBRE_TABLA_ESTADO_FINALIZACION_OT,
+                Entidad.NOMBRE_TABLA_OPERARIO
             };
             // The server receives the table names as one comma-separated value, e.g. "A,B,C" for
             // three tables.

@@ -45,7 +45,7 @@ public partial class FichaOTModeloVista : BaseModeloVista
                 var idTipodocDefecto = InterfazOT.GetOT().IdTipoDocumentoDefecto ?? -1;
                 // With no operation given, an existing document (non-null Id) is modified and
                 // anything else, including a null interfazDocumento, is created.
-                operacion ??= interfazDocumento?.GetDocumento().Id != null ? OperacionFicha.Modificar : OperacionFicha.Crear;
+                operacion ??= interfazDocumento?.GetDocumento().Id != null ? OperacionFicha.Modificacion : OperacionFicha.Alta;
                 
                 BasePopup.PushPopup(new PopupDocumentoVista(interfazDocumento, operacion.Value, AgregarDocumento, ModificarDocumento, EliminarDocumento, solicitaDescripcion, idTipodocDefecto));
             }

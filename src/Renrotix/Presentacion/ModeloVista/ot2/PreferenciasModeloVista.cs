@@ -598,27 +598,27 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         DiaInicio = null;
                         // Option 1 leaves the start open and ends at the end of yesterday. For
                         // example, on 10 March the range ends at the end of 9 March.
-                        DiaFin = DateTime.Today.AddDays(-1).FinDelDia();
+                        DiaFin = UtilidadesFecha.FinDelDia(DateTime.Today.AddDays(-1));
                         break;
                     case FechaVisualizacion.mes_actual:
                         MostrarPickerFecha = false;
                         // Option 2 covers only today, from the start to the end of the day.
-                        DiaInicio = DateTime.Today.InicioDelDia();
-                        DiaFin = DateTime.Today.FinDelDia();
+                        DiaInicio = UtilidadesFecha.InicioDelDia(DateTime.Today);
+                        DiaFin = UtilidadesFecha.FinDelDia(DateTime.Today);
                         break;
                     case FechaVisualizacion.rango_dias:
                         MostrarPickerFecha = false;
                         // Option 3 spans the current week, using the InicioDeSemana and
                         // FinDeSemana helpers.
-                        DiaInicio = DateTime.Today.InicioDeSemana();
-                        DiaFin = DateTime.Today.FinDeSemana();
+                        DiaInicio = UtilidadesFecha.InicioDeSemana(DateTime.Today);
+                        DiaFin = UtilidadesFecha.FinDeSemana(DateTime.Today);
                         break;
                     case 4:
                         MostrarPickerFecha = false;
                         // Option 4 spans the current month. For example, on 10 March it runs from
                         // 1 March to 31 March.
-                        DiaInicio = DateTime.Today.InicioDeMes();
-                        DiaFin = DateTime.Today.FinDeMes();
+                        DiaInicio = UtilidadesFecha.InicioDeMes(DateTime.Today);
+                        DiaFin = UtilidadesFecha.FinDeMes(DateTime.Today);
                         break;
                 }
             }

@@ -56,19 +56,19 @@ public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHor
 
         // An asterisk marks a required field, and only when inserting or modifying. In any other
         // operation the labels show plain text.
-        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Insercion)
+        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Alta)
             LabelTecnico.Text = Traductor.Traducir("popupRegistroHorasTecnico.tecnico") + "*";
         else
             LabelTecnico.Text = Traductor.Traducir("popupRegistroHorasTecnico.tecnico");
 
-        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Insercion)
+        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Alta)
             LabelHoras.Text = Traductor.Traducir("popupRegistroHorasTecnico.horas") + "*";
         else
             LabelHoras.Text = Traductor.Traducir("popupRegistroHorasTecnico.horas");
 
         UtilidadesPresentacion.SubscribirNotificacionCampoObligatorio<PopupRegistroHorasTecnicoModeloVista>(CampoFecha);
 
-        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Insercion)
+        if (Operacion == OperacionFicha.Modificacion || Operacion == OperacionFicha.Alta)
             LabelFecha.Text = Traductor.Traducir("popupRegistroHorasTecnico.fecha") + "*";
         else
             LabelFecha.Text = Traductor.Traducir("popupRegistroHorasTecnico.fecha");
