@@ -14,8 +14,9 @@ public class VisualizadorImagen : ContentPage
     /// </summary>
     public Action EliminarImagen { get; set; }
 
-    public VisualizadorImagen(ImageSource imagen, bool activarBotonEliminar)
+    public VisualizadorImagen(ImageSource imagen, bool activarBotonEliminar, string titulo = null)
     {
+        Title = titulo;
         BackgroundColor = Colors.Black;
 
         if (imagen != null)

@@ -277,9 +277,8 @@ public partial class FichaOTModeloVista : BaseModeloVista
         {
             // Deletion is offered only for an image without an Id, i.e. one not yet stored on the
             // server; deleting removes it from the image list.
-            var visualizadorImagen = new VisualizadorImagen(imagen.Contenido, !documento.Id.HasValue)
+            var visualizadorImagen = new VisualizadorImagen(imagen.Contenido, !documento.Id.HasValue, documento.Nombre + "." + documento.Extension)
             {
-                Title = documento.Nombre + "." + documento.Extension,
                 EliminarImagen = () =>
                 {
                     ListaImagenes.Remove(iDocumento);

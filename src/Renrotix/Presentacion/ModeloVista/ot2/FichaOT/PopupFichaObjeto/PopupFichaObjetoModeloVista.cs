@@ -915,9 +915,8 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
                 if (documentoImagen != null && documentoImagen.Contenido != null)
                 {
                     VisualizadorImagen visualizadorImagen =
-                        new VisualizadorImagen(documentoImagen.Contenido, (documento.Id == null))
+                        new VisualizadorImagen(documentoImagen.Contenido, (documento.Id == null), documento.Nombre + "." + documento.Extension)
                         {
-                            Title = documento.Nombre + "." + documento.Extension,
                             EliminarImagen = () =>
                             {
                                 ListaImagenes.Remove(iDocumento);
