@@ -64,6 +64,7 @@ public static class Plataforma
             .Invoke(null, [(Func<bool>)(() => Bucle.EsHiloUI), (Action<Action>)(accion => Bucle.Dispatch(accion))]);
         DispatcherProvider.SetCurrent(Bucle);
         DependencyService.Register<IFontNamedSizeService, TamanosFuente>();
+        Permisos.Instalar();
     }
 
     static void Fijar(Type tipo, string metodo, object implementacion) =>

@@ -1,8 +1,9 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using Anfitrion;
 using Microsoft.Maui.Controls;
-using RenleZa.Negocio.Servicio;
+using Microsoft.Maui.Devices.Sensors;
 using RenleZa.Negocio.Servicio.solciitudes2;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Elementos;
@@ -19,56 +20,44 @@ namespace RenleZa.Tests;
 public class SolicitudesTests
 {
     [Fact]
-    public void Crear_solicitud_desde_un_servicio_con_sus_campos_atributos_libres_y_foto()
+    public void Crear_solicitud_desde_un_servicio_con_sus_campos_atributos_libres_QR_fotos_y_posicion()
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
         string ficha = entorno.Ordenes("pulsar Mantenimiento", "pulsar Averías eléctricas");
         Assert.Contains("== Averías eléctricas ==", ficha);
-        Assert.Contains("Descripción: *", ficha);
-        Assert.Contains("[QR]", ficha);
         Assert.Contains("Detalles de la avería", ficha);
-        Assert.Contains("Tipo de avería *", ficha);
 
         entorno.Ordenes("escribir Asunto = Enchufe roto", "escribir Descripción = Salen chispas al enchufar",
             "elegir Elija una opción = Alta", "escribir Ubicación = Sala 2");
-        string falta = entorno.Orden("pulsar ENVIAR");
-        Assert.Contains("Faltan campos por informar", falta);
-        Assert.DoesNotContain("confirmación", falta);
-
-        // The photo selector: the camera's own handling of its permission check, then the selector once more.
-        Assert.Contains("-- ventana emergente --", entorno.Orden("pulsar icono_camara"));
-        Assert.DoesNotContain("ventana emergente", entorno.Orden("pulsar Cámara"));
-        Assert.Contains("-- ventana emergente --", entorno.Orden("pulsar icono_camara"));
-        Assert.DoesNotContain("ventana emergente", entorno.Orden("pulsar Cancelar"));
+        Assert.Contains("Faltan campos por informar", entorno.Orden("pulsar ENVIAR"));
 
         entorno.Ordenes("escribir Planta = 2", "escribir Equipos afectados = 3", "escribir Detectada el = 10/03/2025",
             "interruptor Hay riesgo", "elegir Elija una opción = Enchufe");
-        var modelo = ModeloVista(entorno);
-        // What the camera or the gallery hands on once their permission check has passed.
-        entorno.Movil.EnUI(() => modelo.CarrouselImagenes.AgregarImagen(new DocumentoStream { Stream = File.OpenRead(Foto(entorno, 40, 30)) }));
-        Assert.Contains("- [» imagen]", entorno.Orden("pantalla"));
+        Assert.Contains("(cámara leyendo códigos", entorno.Orden("pulsar QR"));
+        Assert.Contains("CE-01 - Cuadro eléctrico CE-01", entorno.Orden("qr QR-OBJ-1"));
+        entorno.Ordenes("pulsar icono_camara", "pulsar Galería", $"archivo {Foto(entorno, 40, 30)}");
+        entorno.Ordenes("pulsar icono_camara", "pulsar Cámara", $"archivo {Foto(entorno, 30, 40)}");
 
-        Assert.Contains("¿Desea enviar esta solicitud?", entorno.Orden("pulsar ENVIAR"));
-        entorno.Orden("responder si");
-
-        // What the send does once the location check has passed: the form's request and its new photos.
-        var servicio = (TipoServicio)typeof(FormularioSolicitudModeloVista).GetField("Servicio", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(modelo);
-        var solicitud = new Solicitud
+        Plataforma.Posicion = new Location(40.4, -3.7);
+        try
         {
-            Servicio = servicio, Asunto = modelo.Asunto, Descripcion = modelo.Descripcion, Ubicacion = modelo.Ubicacion,
-            AtributosLibres = modelo.ListaAtributosLibres, IdPrioridad = modelo.Prioridad?.Valor?.Id,
-            Documentos = new(modelo.CarrouselImagenes.ObtenerNuevasImagenes())
-        };
-        long? id = new ServicioSolicitud().AltaSolicitud(solicitud).GetAwaiter().GetResult();
+            Assert.Contains("¿Desea enviar esta solicitud?", entorno.Orden("pulsar ENVIAR"));
+            Assert.Contains("Se ha creado correctamente la solicitud", entorno.Orden("responder si"));
+        }
+        finally
+        {
+            Plataforma.Posicion = null;
+        }
 
-        var guardada = entorno.Estado.Solicitudes.Single(s => (long)s["idSolicitud"] == id);
-        Assert.Equal("Enchufe roto", (string)guardada["asunto"]);
+        var guardada = entorno.Estado.Solicitudes.Single(s => (string)s["asunto"] == "Enchufe roto");
         Assert.Equal(3, (long)guardada["idPrioridad"]);
         Assert.Equal("Sala 2", (string)guardada["ubicacion"]);
+        Assert.Equal([2L, 1L, 1L], [(long)guardada["idEspacio"], (long)guardada["idZona"], (long)guardada["idElemento"]]);
         var valores = guardada["atributosLibres"].AsArray().ToDictionary(a => (long)a["idAtributo"], a => (string)a["valor"]);
         Assert.Equal(["2", "3", "10/03/2025", "S", "2"], [valores[101], valores[102], valores[103], valores[104], valores[105]]);
-        Assert.Single(guardada["documentos"].AsArray());
+        Assert.Equal(2, guardada["documentos"].AsArray().Count);
+        Assert.Equal((-3.7, 40.4), ((double)guardada["coordenadaX"], (double)guardada["coordenadaY"]));
     }
 
     [Fact]
@@ -136,34 +125,6 @@ public class SolicitudesTests
         Assert.Equal("Sigue goteando", (string)solicitud["observacionesRecepcion"]);
         Assert.Contains("| En curso", entorno.Orden("atras"));
     }
-
-    [Fact]
-    public void Un_codigo_QR_leido_por_la_camara_rellena_inmueble_zona_y_elemento()
-    {
-        using var entorno = new Entorno();
-        entorno.Entrar("ana", "ana123");
-        entorno.Ordenes("pulsar Mantenimiento", "pulsar Averías eléctricas");
-        var modelo = ModeloVista(entorno);
-        // What AbrirLectorQR and the reader do once the camera permission check has passed.
-        entorno.Movil.EnUI(() =>
-        {
-            var leerQR = typeof(FormularioSolicitudModeloVista).GetMethod("LeerQR", BindingFlags.Instance | BindingFlags.NonPublic);
-            var lector = new LectorCodigo { CodigoLeido = leerQR.CreateDelegate<Func<string, Task>>(modelo) };
-            var paginaLector = typeof(LectorCodigo).GetField("ScanPage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lector);
-            var navegacion = typeof(LectorCodigo).GetNestedType("NavigationScannerPage", BindingFlags.NonPublic);
-            _ = Application.Current.MainPage.Navigation.PushModalAsync((Page)Activator.CreateInstance(navegacion, paginaLector));
-        });
-        Assert.Contains("(cámara leyendo códigos", entorno.Orden("pantalla"));
-
-        string ficha = entorno.Orden("qr QR-OBJ-1");
-        Assert.Contains("== Averías eléctricas ==", ficha);
-        Assert.Contains("EC-01 - Planta 1", ficha);
-        Assert.Contains("REC - Recepción", ficha);
-        Assert.Contains("CE-01 - Cuadro eléctrico CE-01", ficha);
-    }
-
-    static FormularioSolicitudModeloVista ModeloVista(Entorno entorno) =>
-        entorno.Movil.EnUI(() => (FormularioSolicitudModeloVista)entorno.Movil.Pagina.BindingContext);
 
     /// <summary>A PNG of the given size in the test's data folder.</summary>
     static string Foto(Entorno entorno, int ancho, int alto)
