@@ -39,7 +39,7 @@ public class AlertaDialogAndroid : IAlertaDialog
 {
     public Task<string> Display(string titulo, string mensaje, string textoSi, string textoNo, string textoCancelar)
     {
-        // Only the three button handlers set the result. Each one returns its own label, so
+        // The three button handlers set the result, and cancelling gives the cancel label. Each one returns its own label, so
         // callers compare against the strings they passed in. Two equal labels cannot be told
         // apart.
         var taskCompletionSource = new TaskCompletionSource<string>();
@@ -66,6 +66,7 @@ public class AlertaDialogAndroid : IAlertaDialog
         });
 
         AndroidX.AppCompat.App.AlertDialog dialog = alert.Create();
+        dialog.CancelEvent += (sender, args) => taskCompletionSource.TrySetResult(textoCancelar);
         
         Android.Widget.Button btnDefaultPositive = dialog.GetButton((int)DialogButtonType.Positive);
         Android.Widget.Button btnDefaultNegative = dialog.GetButton((int)DialogButtonType.Negative);
