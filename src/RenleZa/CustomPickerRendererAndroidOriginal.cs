@@ -31,7 +31,7 @@ namespace RenleZa
         public CustomPicker CustomPicker { get => Element != null ? (CustomPicker)Element : null; }
         
         /// <summary>
-        /// Captured once, in the constructor.
+        /// Captured once, when the element is first attached and the native control exists.
         /// </summary>
         private Microsoft.Maui.Graphics.Color DefaultPlaceholderColor;
         
@@ -41,7 +41,6 @@ namespace RenleZa
         private Drawable GradientDrawableDefgault;
         public CustomPickerRendererAndroidOriginal(Context context) : base(context)
         {
-            DefaultPlaceholderColor = new Android.Graphics.Color((int)Control.HintTextColors).ToColor();
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -64,6 +63,8 @@ namespace RenleZa
             // PlaceholderColor changes.
             if (null != e.NewElement && null == e.OldElement)
             {
+                if (null != Control)
+                    DefaultPlaceholderColor = new Android.Graphics.Color((int)Control.HintTextColors).ToColor();
                 ChangeTextAlignment();
                 HideBorder();
             }
@@ -98,7 +99,7 @@ namespace RenleZa
             {
                 Control.SetHintTextColor(CustomPicker.PlaceholderColor.ToAndroid());
                 
-                if (!CustomPicker.PlaceholderColor.Equals(DefaultPlaceholderColor))
+                if (CustomPicker.PlaceholderColor.Equals(DefaultPlaceholderColor))
                 {
                     Control.SetHintTextColor(DefaultPlaceholderColor.ToAndroid());
                 }
