@@ -230,7 +230,7 @@ namespace RenleZa.Negocio.Servicio
             MemoryStream memoryStream = await ObtenerArchivoServidor(idDocumento: documento.Id.Value);
 
             //Guardamos la imagen en local y actualizamos su PATH o lo creamos en caso de que no exista
-            await GuardarArchivoEnLocal(documento: documento, memoryStream: memoryStream);
+            await GuardarArchivoEnLocal(documento: documento, memoryStream: new MemoryStream(memoryStream.ToArray()));
             
             //Metemos la imagen en el documento.
             return new Documento<MemoryStream>(documento, memoryStream);
