@@ -55,7 +55,14 @@ public class ServicioNotificacion
             // and their failures do not reach this method.
             listaNotificacionesSinFechaRecibida.ForEach(async notificacionSinFechaRecibida =>
             {
-                await NotificacionAppRecibida(notificacionSinFechaRecibida);
+                try
+                {
+                    await NotificacionAppRecibida(notificacionSinFechaRecibida);
+                }
+                catch (Exception ex)
+                {
+                    Log.i($"Error enviando acuse de recibo de notificación: {ex.Message}");
+                }
             });
         }
         
