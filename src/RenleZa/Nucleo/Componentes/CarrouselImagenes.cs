@@ -394,11 +394,17 @@ namespace RenleZa.Nucleo.Componentes
         /// <param name="numeroImagenes">Número de imágenes cargandose en el carrousel.</param>
         public async Task ImagenesCargando(int numeroImagenes)
         {
-            // The count is clamped to the slot count. For example, 6 requested on 4 slots marks 4
-            // as loading; 2 requested marks slots 0–1 as loading and disables slots 2–3.
-            var imagenes = (Imagenes.Count < numeroImagenes) ? Imagenes.Count : numeroImagenes;
+            // Loading starts at the first empty slot and the count is clamped to the free slots.
+            // For example, on 4 empty slots 6 requested marks 4 as loading; 2 requested marks
+            // slots 0–1 as loading and disables slots 2–3. Slots already holding images are kept.
+            var inicio = PrimeraImagenVacia();
+            if (inicio < 0)
+            {
+                inicio = Imagenes.Count;
+            }
+            var imagenes = (Imagenes.Count - inicio < numeroImagenes) ? Imagenes.Count : inicio + numeroImagenes;
 
-            for (int i = 0; i < imagenes; i++)
+            for (int i = inicio; i < imagenes; i++)
             {
                 // The lambda captures the shared loop variable. Each dispatch is awaited before i
                 // advances, so it reads the intended slot.
