@@ -22,9 +22,9 @@ namespace RenleZa.Nucleo.Componentes
             codigoQR = codigoQR.Replace("(", "");
             int i = 0; //mientras encontremos el aparentesis.
             for (; i < codigoQR.Length && codigoQR[i] != '='; i++);
-            // Skips the leading bracket but keeps everything up to '=', including the closing
+            // Skips the leading bracket and takes everything up to '=', without the closing
             // bracket. Input without '=' or with '=' at index 0 makes Substring throw.
-            string entidad = codigoQR.Substring(1, i - 1);
+            string entidad = codigoQR.Substring(1, i - 1).TrimEnd(']');
             info.Add(entidad);
             i++; //saltar =
             int inicio = i;
