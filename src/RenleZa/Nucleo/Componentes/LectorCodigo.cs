@@ -19,6 +19,7 @@ namespace RenleZa.Nucleo.Componentes {
         private Microsoft.Maui.Controls.ContentPage ScanPage = new Microsoft.Maui.Controls.ContentPage();
         private ToolbarItem CloseItem;
         private CameraBarcodeReaderView cameraBarcodeReaderView;
+        private bool CodigoProcesado;
         #endregion
         #region Callbacks
 
@@ -101,6 +102,10 @@ namespace RenleZa.Nucleo.Componentes {
             // run through the dispatcher. Detection is switched off first so later frames do not
             // pop a second modal.
             Application.Current.Dispatcher.Dispatch(() => {
+                if (CodigoProcesado) {
+                    return;
+                }
+                CodigoProcesado = true;
                 cameraBarcodeReaderView.IsDetecting = false;
                 Application.Current.MainPage.Navigation.PopModalAsync();
                 // An empty result list still reaches the callback, as null, so callers must accept
@@ -162,6 +167,9 @@ namespace RenleZa.Nucleo.Componentes {
                     throw new LectorCodigoPermissionException(Traductor.Traducir("permisos.appNoTienePermisoCamara"));
 
                 }
+                CodigoProcesado = false;
+                cameraBarcodeReaderView.IsVisible = true;
+                cameraBarcodeReaderView.IsDetecting = true;
                 // The scan page is wrapped in a navigation page so the toolbar close button and
                 // the bar colours are shown.
                 await Application.Current.MainPage.Navigation.PushModalAsync(
