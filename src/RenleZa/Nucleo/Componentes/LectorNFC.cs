@@ -152,7 +152,7 @@ public class LectorNFC
 				// appears and stops whenever it disappears, whether by cancel, back button or a
 				// read tag.
 				Page.Appearing += (object? sender, EventArgs e) => EncenderLector();
-				Page.Disappearing += (object? sender, EventArgs e) => ApagarLector();
+				Page.Disappearing += (object? sender, EventArgs e) => { ApagarLector(); if (ReferenceEquals(Page, sender)) { Page = null; } };
 
 				// Awaits only the push and opening animation, not a tag read; results arrive later
 				// through TagLeido.
@@ -230,6 +230,7 @@ public class LectorNFC
 		// tag.
 		if (Device.RuntimePlatform == Device.Android)
 		{
+			ApagarLector();
 			if (Page != null)
 			{
 				// The success message stays on screen while the callback runs; Page is cleared at
