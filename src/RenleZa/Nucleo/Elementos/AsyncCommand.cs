@@ -110,13 +110,18 @@ namespace RenleZa.Nucleo.Elementos
         }
 
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        bool ICommand.CanExecute(object? parameter) => CanExecute((T)parameter);
+        bool ICommand.CanExecute(object? parameter) => (parameter is not null || default(T) is null) && CanExecute((T)parameter!);
 
         /// <summary>
         /// Failures are logged with the creation site's file and member, never rethrown to the
         /// binding.
         /// </summary>
-        void ICommand.Execute(object? parameter) => _ = ExecuteAsync((T)parameter).SafeFireAndForget(true, null, _sourceFilePath, _memberName);
+        void ICommand.Execute(object? parameter)
+        {
+            if (parameter is null && default(T) is not null)
+                return;
+            _ = ExecuteAsync((T)parameter!).SafeFireAndForget(true, null, _sourceFilePath, _memberName);
+        }
 
     }
 }
