@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace RenleZa.Nucleo.Modelo.Atributos.Enumerado
 {
-    public class Enumerado
+    public class Enumerado : INotifyPropertyChanged
     {
         private long? _IdValor;
         public bool Obligatorio { get; set; }
