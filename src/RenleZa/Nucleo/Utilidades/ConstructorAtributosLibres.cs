@@ -906,7 +906,7 @@ namespace RenleZa.Nucleo.Utilidades
                 if (value != null && value is DateTime fecha)
                 {
                     // Writes the date back in the same "dd/MM/yyyy" form that Convert parses.
-                    return fecha.ToString("dd/MM/yyyy");
+                    return fecha.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                 }
                 else
                 {
