@@ -153,7 +153,7 @@ namespace RenleZa.Nucleo.Utilidades
                 // days are lost.
                 DateTime fecha = DateTime.MinValue.Date;
                 fecha = fecha.Add(value.Value);
-                string dateString = fecha.ToString(DateTimeFormat);
+                string dateString = fecha.ToString(DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
 
                 writer.WriteValue(dateString);
                 return;
@@ -187,11 +187,11 @@ namespace RenleZa.Nucleo.Utilidades
 
         /// <summary>
         /// Accepts "true/s/1" and "false/n/0", ignoring case and surrounding spaces. A null token
-        /// throws at ToString.
+        /// goes to the default branch.
         /// </summary>
         public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
-            switch (reader.Value.ToString().ToLower().Trim())
+            switch (reader.Value?.ToString().ToLower().Trim())
             {
                 case "true":
                 case "s":
@@ -227,7 +227,11 @@ namespace RenleZa.Nucleo.Utilidades
 
         public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
-            // Parses with the current culture. A null token throws.
+            // Parses with the current culture. A null token gives null.
+            if (reader.Value == null)
+            {
+                return null;
+            }
             return DateTime.ParseExact(reader.Value.ToString(), DateTimeFormat, null);
         }
 
