@@ -182,7 +182,7 @@ public static class UtilidadesPresentacion
         if (modalStack is { Count: > 0 })
         {
             // Only the top modal is examined. If it is a NavigationPage of another type, the check
-            // repeats on that page's own modal stack.
+            // repeats on that page's own navigation stack.
             var lastPage = modalStack[^1];
             // The check is an exact type match, so a subclass of the given type does not count as
             // on top. The generic overload accepts subclasses.
@@ -193,7 +193,7 @@ public static class UtilidadesPresentacion
             }
             else if (lastPage is NavigationPage)
             {
-                estaEnTop = PaginaModalEstaEnTop(type, out page, lastPage);
+                estaEnTop = PaginaEstaEnTop(type, out page, lastPage);
             }
         }
 
@@ -224,7 +224,7 @@ public static class UtilidadesPresentacion
             }
             else if (lastPage is NavigationPage)
             {
-                estaEnTop = PaginaModalEstaEnTop(out page, lastPage);
+                estaEnTop = PaginaEstaEnTop(out page, lastPage);
             }
         }
 
@@ -383,7 +383,11 @@ public static class UtilidadesPresentacion
             return;
         }
 
-        View vistaPadre = ObtenerVistaHijoScrollParent(expander, scrollView);
+        View vistaPadre = expander;
+        while (vistaPadre.Parent is View vistaSuperior && vistaSuperior != scrollView && vistaSuperior != scrollView.Content)
+        {
+            vistaPadre = vistaSuperior;
+        }
 
         if (expander.IsExpanded)
         {
