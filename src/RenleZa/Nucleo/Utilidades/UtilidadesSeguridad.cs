@@ -90,13 +90,23 @@ namespace RenleZa.Nucleo.Utilidades
                 return false;
             }
 
-            // Dots are dropped and the digits are compared as one integer. For example, "4.2.1"
-            // gives 421 and "4.10.0" gives 4100. Non-digit text makes Convert throw
-            // FormatException, and a null minimum throws before the conversion.
-            long versionActualVersionMinimaFuncionalidad = Convert.ToInt64(versionActualStr.Replace(".", ""));
-            long versionMinimaFuncionalidad = Convert.ToInt64(versionMinimaFuncionalidadStr.Replace(".", ""));
+            // Each dot-separated part is compared as an integer, left to right, and missing parts
+            // count as zero. For example, "4.2.1" is lower than "4.10.0". Non-digit text makes
+            // Convert throw FormatException, and a null minimum throws before the conversion.
+            long[] versionActualVersionMinimaFuncionalidad = versionActualStr.Split('.').Select(p => Convert.ToInt64(p)).ToArray();
+            long[] versionMinimaFuncionalidad = versionMinimaFuncionalidadStr.Split('.').Select(p => Convert.ToInt64(p)).ToArray();
 
-            return versionActualVersionMinimaFuncionalidad >= versionMinimaFuncionalidad;
+            for (int i = 0; i < Math.Max(versionActualVersionMinimaFuncionalidad.Length, versionMinimaFuncionalidad.Length); i++)
+            {
+                long parteActual = i < versionActualVersionMinimaFuncionalidad.Length ? versionActualVersionMinimaFuncionalidad[i] : 0;
+                long parteMinima = i < versionMinimaFuncionalidad.Length ? versionMinimaFuncionalidad[i] : 0;
+                if (parteActual != parteMinima)
+                {
+                    return parteActual > parteMinima;
+                }
+            }
+
+            return true;
         }
         #endregion
 
