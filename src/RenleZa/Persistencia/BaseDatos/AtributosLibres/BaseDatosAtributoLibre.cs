@@ -62,9 +62,9 @@ namespace RenleZa.Persistencia.BaseDatos.AtributosLibres
                 throw new PersistenciaException("El objeto no tiene un idApp informado.");
             }
 
-            // Enumerated values are only deleted when more than one attribute has this data type.
+            // Enumerated values are only deleted when this attribute is the only one with this data type.
             // A null data type is counted as id 0.
-            if (CountPorTipoDato(atributoLibre.IdTipoDato ?? 0) > 1)
+            if (CountPorTipoDato(atributoLibre.IdTipoDato ?? 0) == 1)
             {
                 // Blocks until every value deletion has finished, and only then deletes the
                 // attribute itself.
@@ -85,7 +85,7 @@ namespace RenleZa.Persistencia.BaseDatos.AtributosLibres
                 throw new PersistenciaException("El objeto no tiene un idApp informado.");
             }
 
-            if (CountPorTipoDato(atributoLibre.IdTipoDato ?? 0) > 1)
+            if (CountPorTipoDato(atributoLibre.IdTipoDato ?? 0) == 1)
             {
                 // Runs under the same count rule as EliminarAsync, but the deletions here are
                 // synchronous.
