@@ -150,8 +150,8 @@ namespace RenleZa.Persistencia.BaseDatos.AtributosLibres
             string idsString = null;
             if (idsNoEliminar != null)
             {
-                // A null entry in the list joins as an empty item, so {3, null} becomes "3,".
-                idsString = string.Join(",", idsNoEliminar);
+                // Null entries are skipped, so {3, null} becomes "3".
+                idsString = string.Join(",", idsNoEliminar.Where(id => id != null));
             }
 
             StringBuilder query = new StringBuilder();
