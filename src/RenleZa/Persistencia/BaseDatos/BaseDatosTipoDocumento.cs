@@ -45,7 +45,7 @@ namespace RenleZa.Persistencia.BaseDatos
             // Paging is applied in SQL only when there is no search text. With a search term, the
             // whole table is read and filtered in memory, so pagina and numeroElementosPorPagina
             // have no effect.
-            if (nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0)
+            if ((nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0) && pagina.HasValue && numeroElementosPorPagina.HasValue)
             {
                 sql.Append($" LIMIT {numeroElementosPorPagina}");
                 // OFFSET is the page number times the page size. For example, pagina 2 with 20 per
