@@ -42,14 +42,14 @@ public partial class CustomImageButton : Grid
     }
 
 
-    public BindableProperty ButtonBackgroundColorProperty =
+    public static readonly BindableProperty ButtonBackgroundColorProperty =
         BindableProperty.Create(nameof(ButtonBackgroundColor), typeof(Color),
         typeof(CustomImageButton), default(Color), propertyChanged: null);
 
-    public BindableProperty TintColorProperty =
+    public static readonly BindableProperty TintColorProperty =
         BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(CustomImageButton), default(Color), propertyChanged: null);
 
-    public BindableProperty SourceProperty =
+    public static readonly BindableProperty SourceProperty =
         BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(CustomImageButton), default(ImageSource), propertyChanged: null);
 
 
