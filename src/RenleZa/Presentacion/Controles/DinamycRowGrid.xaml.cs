@@ -43,7 +43,7 @@ public class DinamycRowGrid : Grid
         }
 
         Children.Add(view);
-        Grid.SetColumn(view, Children.Count % ColumnDefinitions.Count);
+        Grid.SetColumn(view, (Children.Count - 1) % ColumnDefinitions.Count);
         Grid.SetRow(view, RowDefinitions.Count - 1);
 
         RecaulcularAltura();
@@ -85,7 +85,7 @@ public class DinamycRowGrid : Grid
 
     /// <summary>
     /// Rebuilds the grid after a removal. Row definitions are cleared and children are re-added
-    /// through base.Add, which skips the row and column bookkeeping in Add.
+    /// through Add, which assigns their rows and columns again.
     /// </summary>
     void Reorganizar()
     {
@@ -94,7 +94,7 @@ public class DinamycRowGrid : Grid
         Children.Clear();
         RowDefinitions.Clear();
 
-        childrens.ForEach(item => { base.Add(item); });
+        childrens.ForEach(item => { Add((View)item); });
         childrens.Clear();
 
         RecaulcularAltura();
