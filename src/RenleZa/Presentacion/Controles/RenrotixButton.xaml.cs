@@ -17,6 +17,8 @@ public class RenrotixBoton : Button
     /// </summary>
     Color ColorActivado;
 
+    bool cambiandoEstado;
+
     public BindableProperty EstadoBotonProperty =
         BindableProperty.Create(nameof(Estado), typeof(EstadoBoton), typeof(RenrotixBoton), null);
 
@@ -34,6 +36,7 @@ public class RenrotixBoton : Button
 
     public void CambiarEstado(EstadoBoton Estado)
     {
+        cambiandoEstado = true;
         switch (Estado)
         {
             case EstadoBoton.Activado:
@@ -52,6 +55,7 @@ public class RenrotixBoton : Button
                 BackgroundColor = WhiteSmoke;
                 break;
         }
+        cambiandoEstado = false;
     }
 
     /// <summary>
@@ -63,9 +67,9 @@ public class RenrotixBoton : Button
         if (propertyName == IsEnabledProperty.PropertyName)
             CambiarEstado(IsEnabled ? EstadoBoton.Activado : EstadoBoton.Desactivado);
 
-        // CambiarEstado also sets BackgroundColor. If IsEnabled changes before any explicit
-        // background is set, the state colour becomes the recorded enabled colour.
-        if (propertyName == BackgroundColorProperty.PropertyName && ColorActivado == null)
+        // CambiarEstado also sets BackgroundColor; those state colours are not recorded as the
+        // enabled colour.
+        if (propertyName == BackgroundColorProperty.PropertyName && ColorActivado == null && !cambiandoEstado)
             ColorActivado = BackgroundColor;
 
         // Called last so bindings and listeners still receive every change.
