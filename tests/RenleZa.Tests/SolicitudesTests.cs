@@ -85,6 +85,9 @@ public class SolicitudesTests
         Assert.Contains("QUE REQUIEREN RECEPCIÓN", filtrada);
         Assert.Contains("Puerta atascada", filtrada);
         Assert.DoesNotContain("Luz fundida en recepción", filtrada);
+        filtrada = entorno.Orden("refrescar");
+        Assert.Contains("QUE REQUIEREN RECEPCIÓN", filtrada);
+        Assert.DoesNotContain("Luz fundida en recepción", filtrada);
         Assert.Contains("Luz fundida en recepción", entorno.Orden("pulsar icono_embudo_blanco_original"));
     }
 

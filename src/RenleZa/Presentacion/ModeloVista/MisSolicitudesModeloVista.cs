@@ -178,6 +178,11 @@ public class MisSolicitudesModeloVista : BaseModeloVista
 			// A separate copy of the sections is needed because filtering removes items from
 			// ListaSolicitudes in place.
 			ListaSolicitudesNoFiltrada = CopiarSolicitudesEnObservableCollection(ListaSolicitudes);
+			if (FiltradoRequiereRecepcionar)
+			{
+				FiltradoRequiereRecepcionar = false;
+				FiltrarRequiereRecepcionar();
+			}
 			if (esRecarga)
 			{
 				IsRefreshingListaSolicitudes = false;
