@@ -156,12 +156,12 @@ namespace RenleZa.Presentacion.ModeloVista
                         // Without the local database, each notification is reported as received
                         // with a normalized current date. Its in-memory date is then set back to
                         // the plain current time.
-                        ListaNotificaciones.ForEach(async notificacion =>
+                        foreach (var notificacion in ListaNotificaciones)
                         {
                             notificacion.FechaRecibida = UtilidadesPersistencia.NormalizarFecha(UtilidadesFecha.ObtenerFechaActual());
                             await servicioNotificacion.NotificacionAppRecibida(notificacion);
                             notificacion.FechaRecibida = UtilidadesFecha.ObtenerFechaActual();
-                        });
+                        }
 
 
                     }
@@ -223,9 +223,8 @@ namespace RenleZa.Presentacion.ModeloVista
                         TratarExcepcion(ex, "Error al cargar más la lista de Notificaciones");
                     }
 
+                    CargandoListaNotificaciones = false;
                 }
-
-                CargandoListaNotificaciones = false;
             }
         }
     }
