@@ -78,6 +78,13 @@ public class PrincipalTests
             var solicitud = entorno.Estado.Solicitudes.Last();
             Assert.Equal((90L, 1L, "Falta papel en el baño"), (solicitud.Num("idServicioTipo"), solicitud.Num("idUsuario"), solicitud.Txt("descripcion")));
         }
+
+        // With the server gone the send fails: the user is told and the text is kept.
+        entorno.Servidor.StopAsync().Wait();
+        entorno.Ordenes("escribir Solicitud rápida = Grifo roto", "pulsar imagen");
+        pantalla = entorno.Orden("responder si");
+        Assert.Contains("[alerta]", pantalla);
+        Assert.Contains("campo «Solicitud rápida» = \"Grifo roto\"", pantalla);
     }
 
     [Fact]

@@ -217,11 +217,18 @@ namespace RenleZa.Presentacion.ModeloVista
         {
             get
             {
-                return new Command(() =>
+                return new Command(async () =>
                 {
-                    // The task is not awaited; exceptions from EnviarSolicitudDirecta are not
-                    // observed here.
-                    EnviarSolicitudDirecta().ConfigureAwait(false);
+                    // The task is awaited; exceptions from EnviarSolicitudDirecta are reported
+                    // here.
+                    try
+                    {
+                        await EnviarSolicitudDirecta();
+                    }
+                    catch (System.Exception excepcion)
+                    {
+                        await TratarExcepcionAsync(excepcion, "Error al enviar solicitud directa.");
+                    }
                 });
             }
         }
@@ -428,8 +435,18 @@ namespace RenleZa.Presentacion.ModeloVista
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
                 MostrarCargando = true;
-                await DescargarServicios().CheckFire(VistaCancellationToken);
-                MostrarCargando = false;
+                try
+                {
+                    await DescargarServicios().CheckFire(VistaCancellationToken);
+                }
+                catch (System.Exception excepcion)
+                {
+                    await TratarExcepcionAsync(excepcion, "Error al descargar servicios.");
+                }
+                finally
+                {
+                    MostrarCargando = false;
+                }
             }
 
             // Recargar los botones del menú.
@@ -724,14 +741,15 @@ namespace RenleZa.Presentacion.ModeloVista
                             TextoSolicitudDirecta = null;
                         }
 
-                        // Not in a finally block, so an exception from the send leaves
-                        // EnviarSolicitudDirectaCargando set to true.
+                        // Also reset in the finally block, so an exception from the send does not
+                        // leave EnviarSolicitudDirectaCargando set to true.
                         EnviarSolicitudDirectaCargando = false;
                     }
                 }
             }
             finally
             {
+                EnviarSolicitudDirectaCargando = false;
                 EnableClick();
             }
         }
