@@ -33,9 +33,10 @@ namespace RenleZa.Presentacion.Vista.Elemento
             {
                 waitHandle.Set();
             };
-            await PopupExtensions.ShowPopupAsync(page ??
+            var showTask = PopupExtensions.ShowPopupAsync(page ??
                 (Application.Current.MainPage as NavigationPage).CurrentPage, popup);
             await popup.AnimacionAbrirPopUp();
+            await showTask;
             // Blocks a thread-pool thread, not the UI thread, until Closed fires; the task
             // completes only after the popup has closed.
             await Task.Run(() => waitHandle.WaitOne());
@@ -48,9 +49,10 @@ namespace RenleZa.Presentacion.Vista.Elemento
         public static async void PushPopup(BasePopup popup, Page page = null)
         {
             CurrentPopup = popup;
-            await PopupExtensions.ShowPopupAsync(page ??
+            var showTask = PopupExtensions.ShowPopupAsync(page ??
                 (Application.Current.MainPage as NavigationPage).CurrentPage, CurrentPopup);
             await popup.AnimacionAbrirPopUp();
+            await showTask;
         }
 
         public static async Task PopPopup(Page page = null)
