@@ -82,6 +82,8 @@ namespace RenleZa.Presentacion.Vista.Elemento
                 // page size.
                 Dispatcher.Dispatch(async () =>
                 {
+                    try
+                    {
                     // A new service list always starts again at the first level, so the heading is
                     // cleared and every earlier level is removed.
                     ServicioPadre = null;
@@ -146,6 +148,12 @@ namespace RenleZa.Presentacion.Vista.Elemento
                             var i = (x.Height * (1-GridBotones.ScaleY))/2;
                             GridBotones.TranslationY = i;
                         }
+                    }
+                    }
+                    catch (Exception e)
+                    {
+                        Log.e("Error al cargar los datos del grid de servicios", e);
+                        UtilidadesDialogos.Toast(Traductor.Traducir("general.errorInterno"));
                     }
                 });
             }
@@ -340,6 +348,11 @@ namespace RenleZa.Presentacion.Vista.Elemento
                         try
                         {
                             EliminandoNivel = true;
+                            t = GridBotones.Children.Count - 1;
+                            if (t <= 0)
+                            {
+                                return;
+                            }
                             // A level with more than one page ends in its IndicatorView, so both
                             // the indicator and the carousel before it are removed.
                             if (GridBotones.Children[t] is IndicatorView)
