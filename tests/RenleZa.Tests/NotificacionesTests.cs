@@ -111,7 +111,7 @@ public class NotificacionesTests
     /// <summary>The unread count the main screen's bell shows (as the toolbar item's text), or null when none.</summary>
     private static int? Insignia(string pantalla)
     {
-        var m = Regex.Match(pantalla, @"^barra: \[(\d+)\]", RegexOptions.Multiline);
+        var m = Regex.Match(pantalla, @"^barra: .*?\[(\d+)\]", RegexOptions.Multiline);
         return m.Success ? int.Parse(m.Groups[1].Value) : null;
     }
 

@@ -21,7 +21,7 @@ public class PrincipalTests
         string principal = entorno.Entrar("ana", "ana123");
 
         Assert.Contains("[» Mantenimiento] | [» Limpieza] | [» Informática]", principal);
-        Assert.Contains("barra: [2]", principal);
+        Assert.Contains("barra: [icono_refrescar_lila] [2]", principal);
         var (servicios, cabecera, atras, tamano, acciones, enviarLog) = entorno.Movil.EnUI(() => (
             Principal(entorno).ListaServicios, Ajustes.IdImagenCabecera, Ajustes.IdIconoAtrasMenu, Ajustes.TamanoMaximoFichero,
             Ajustes.AccionesUsuario, Ajustes.EnviarLog));
@@ -41,7 +41,7 @@ public class PrincipalTests
         lock (entorno.Estado)
             entorno.Estado.Notificar(1, "Aviso", "Nuevo aviso");
         entorno.Orden("menu");
-        Assert.Contains("barra: [3]", entorno.Orden("pulsar Refrescar"));
+        Assert.Contains("barra: [icono_refrescar_lila] [3]", entorno.Orden("pulsar Refrescar"));
     }
 
     [Fact]

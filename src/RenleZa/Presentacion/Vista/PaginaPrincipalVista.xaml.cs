@@ -46,7 +46,8 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
     public void AnadirToolbarItemSincronizarOTs(bool mostrarPendienteSincronizar = false)
     {
 	    // StyleId identifies each item, so repeated OnAppearing calls never add duplicates.
-	    if (!ToolbarItems.Any(toolbarItem => toolbarItem.StyleId == "Refrescar"))
+	    var toolbarItemRefrescarExistente = ToolbarItems.FirstOrDefault(toolbarItem => toolbarItem.StyleId == "Refrescar");
+	    if (toolbarItemRefrescarExistente is null)
 	    {
 		    var toolbarItemRefrescar = new ToolbarItem
 		    {
@@ -58,17 +59,13 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
 		
 		    toolbarItemRefrescar.SetBinding(MenuItem.CommandProperty, nameof(PaginaPrincipalModeloVista.CommandActualizarDatosApp));
 
-		    // An empty toolbar gets the refresh item added; otherwise only the first item's icon
-		    // is swapped, so a later call with the alert flag restyles that slot instead of adding
-		    // a second item.
-		    if (ToolbarItems.Count < 1)
-		    {
-			    ToolbarItems.Add(toolbarItemRefrescar);
-		    }
-		    else
-		    {
-			    ToolbarItems[0].IconImageSource = toolbarItemRefrescar.IconImageSource;
-		    }
+		    // The refresh item is added once; a later call with the alert flag restyles the
+		    // existing refresh item instead of adding a second one.
+		    ToolbarItems.Add(toolbarItemRefrescar);
+	    }
+	    else
+	    {
+		    toolbarItemRefrescarExistente.IconImageSource = mostrarPendienteSincronizar ? "icono_refrescar_alerta_blanco" : DeviceInfo.Platform == DevicePlatform.Android ? "icono_refrescar_lila" : "icono_refrescar_blanco";
 	    }
     }
 
@@ -88,6 +85,7 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
 		    toolbarItemNotificaciones.SetBinding(MenuItem.CommandProperty, nameof(PaginaPrincipalModeloVista.CommandNotificaciones));
 	    
 		    ToolbarItems.Add(toolbarItemNotificaciones);
+		    CambiarNumeroNotificacion();
 	    }
     }
 	
@@ -123,9 +121,13 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
 
     void CambiarNumeroNotificacion()
     {
-	    // The badge is always attached to the first toolbar item, so it lands on whichever item
-	    // was added first; this throws if no toolbar item exists yet when the count changes.
-	    ToolbarItemBadgeService.Instance.SetBadge(this, ToolbarItems[0], NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
+	    // The badge is attached to the notifications item; until that item exists nothing is set.
+	    var toolbarItemNotificaciones = ToolbarItems.FirstOrDefault(toolbarItem => toolbarItem.StyleId == "Notificaciones");
+	    if (toolbarItemNotificaciones is null)
+	    {
+		    return;
+	    }
+	    ToolbarItemBadgeService.Instance.SetBadge(this, toolbarItemNotificaciones, NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
     }
     
     protected override bool OnBackButtonPressed()
