@@ -60,6 +60,7 @@ public partial class PopupRecepcionarVista : BasePopup<PopupRecepcionarModeloVis
         // Setting the other box fires its handler, but only when the value actually changes, so
         // the two handlers stop after one round and the boxes stay opposite.
         NoAceptarRecepcion.IsChecked = !e.Value;
+        RecepcionAceptada = e.Value;
     }
 
     /// <summary>
@@ -87,9 +88,8 @@ public partial class PopupRecepcionarVista : BasePopup<PopupRecepcionarModeloVis
                 <PopupRecepcionarModeloVista>(EditorObservaciones);
         }
 
-        // Toggles instead of assigning, so the flag matches the boxes only while this handler runs
-        // exactly once for every real change of NoAceptarRecepcion.
-        RecepcionAceptada = !RecepcionAceptada;
+        // Follows the accept box, so the flag matches the boxes whichever handler runs.
+        RecepcionAceptada = AceptarRecepcion.IsChecked;
     }
 
     /// <summary>
