@@ -227,6 +227,7 @@ namespace RenleZa.ServicioWeb.Modelo
 
 				IdPrioridad = idPrioridad,
 				NombrePrioridad = nombrePrioridad,
+				IdTarea = IdTarea,
 				
 				AtributosLibres = atributosLibres,
 				Documentos = documentos,
