@@ -1,7 +1,9 @@
 using RenleZa.Nucleo;
 using RenleZa.Nucleo.Modelo;
+using RenleZa.Nucleo.Utilidades;
 using RenleZa.ServicioWeb.ModeloJson;
 using RestSharp;
+using System.Globalization;
 
 namespace RenleZa.ServicioWeb.Servicio
 {
@@ -19,9 +21,9 @@ namespace RenleZa.ServicioWeb.Servicio
             parameters.Add(new KeyValuePair<string, string>(PARAMETRO_ID_USUARIO, Ajustes.IdUsuario.ToString()));
             parameters.Add(new KeyValuePair<string, string>(PARAMETRO_NOMBRE_MODULO, Ajustes.NombreModulo));
             // Without a date the parameter is left out entirely. With a date, it is formatted by
-            // DateTime.ToString, so it follows the device culture.
+            // the server's date format with the invariant culture, so it does not depend on the device culture.
             if (fechaUltimaNotificacionRecibida != null)
-                parameters.Add(new KeyValuePair<string, string>(PARAMETRO_FECHA_ULTIMA_NOTIFICACION_RECIBIDA, fechaUltimaNotificacionRecibida.ToString()));
+                parameters.Add(new KeyValuePair<string, string>(PARAMETRO_FECHA_ULTIMA_NOTIFICACION_RECIBIDA, fechaUltimaNotificacionRecibida.Value.ToString(ConversorJson.FormatoFechaHoraJson, CultureInfo.InvariantCulture)));
 
             List<NotificacionJson> respuestaWS = await EjecutarLlamadaWebService<List<NotificacionJson>>(url, Method.Get, parameters);
 
