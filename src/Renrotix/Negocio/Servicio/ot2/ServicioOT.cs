@@ -490,7 +490,7 @@ namespace RenleZa.Negocio.Servicio.ot2
             }
 
             // Gestión de errores
-            for (int index = 0; index < listaIdsOTsEliminar.Count(); index++)
+            for (int index = 0; index < eliminarOTsTasks.Count(); index++)
             {
                 var task = eliminarOTsTasks.ElementAt(index);
                 var ot = OTsEliminar.ElementAt(index);
