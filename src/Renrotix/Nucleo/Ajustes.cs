@@ -528,11 +528,10 @@ namespace Renrotix.Nucleo
         /// </summary>
         public static bool IdentificadorNotificacionAppInformadoServidor
         {
-            // This shares the "IdentificadorNotificacionApp" key with the string property below,
-            // so writing either one overwrites the other. Reading the bool after the string was
-            // saved returns true only if that string equals "True".
-            get { return ObtenerValorBool("IdentificadorNotificacionApp") ?? false; }
-            set { GuardarValorBool("IdentificadorNotificacionApp", value); }
+            // This uses its own key, separate from the string property below, so writing one
+            // does not overwrite the other. An absent key reads as false.
+            get { return ObtenerValorBool("IdentificadorNotificacionAppInformadoServidor") ?? false; }
+            set { GuardarValorBool("IdentificadorNotificacionAppInformadoServidor", value); }
         }
         /// <summary>
         /// Identificador de la notificación de la app
