@@ -81,7 +81,7 @@ namespace Renrotix.Nucleo.Componentes
         //Method to re-size image
         public void ResizeImage(string sourcePath, string destinationPath, int maxWidth, int compressionQuality)
         {
-            using (var sourceStream = File.OpenRead(sourcePath))
+            using (var sourceStream = new MemoryStream(File.ReadAllBytes(sourcePath)))
             using (var sourceBitmap = SKBitmap.Decode(sourceStream))
             {
                 int newHeight = (int)((float)sourceBitmap.Height * maxWidth / sourceBitmap.Width);
