@@ -108,6 +108,8 @@ public class LectorCodigo
         Application.Current.Dispatcher.Dispatch(() => {
             // Stops detection before popping so further frames do not fire again while the page
             // closes.
+            if (!cameraBarcodeReaderView.IsDetecting)
+                return;
             cameraBarcodeReaderView.IsDetecting = false;
             Application.Current.MainPage.Navigation.PopModalAsync();
 
@@ -155,6 +157,8 @@ public class LectorCodigo
                 throw new LectorCodigoPermissionException(Traductor.Traducir("permisos.appNoTienePermisoCamara"));
             }
 
+            cameraBarcodeReaderView.IsVisible = true;
+            cameraBarcodeReaderView.IsDetecting = true;
             await Application.Current.MainPage.Navigation.PushModalAsync(new NavigationScannerPage(ScanPage)
             { 
                 BarTextColor = BarTextColor,
