@@ -163,6 +163,8 @@ public class LectorNFC
                 Page.Disappearing += (object sender, EventArgs e) =>
                 {
                     ApagarLector();
+                    if (ReferenceEquals(Page, sender))
+                        Page = null;
                 };
                 await Page.AbrirPopUp();
             }
@@ -237,6 +239,7 @@ public class LectorNFC
     {
         if (DeviceInfo.Platform == DevicePlatform.Android)
         {
+            ApagarLector();
             if (Page != null)
             {
                 // The close is not awaited, so TagLeido runs while the success message is still on
