@@ -895,7 +895,7 @@ public class ConstructorAtributosLibres
             {
                 // The string is written back in the same format that Convert reads, so values
                 // round-trip.
-                return dt.ToString("dd/MM/yyyy");
+                return dt.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return "";
