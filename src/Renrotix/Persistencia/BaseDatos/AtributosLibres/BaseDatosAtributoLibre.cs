@@ -80,7 +80,7 @@ namespace Renrotix.Persistencia.BaseDatos.AtributosLibres
 			}
 
 			//Elminamos los datos de los hijos
-			if (CountPorTipoDato(atributoLibre.IdTipoDato.Value) > 1)
+			if (atributoLibre.IdTipoDato != null && CountPorTipoDato(atributoLibre.IdTipoDato.Value) == 1)
 			{
 				// Blocks until every value delete has finished before the attribute row is
 				// deleted.
@@ -104,7 +104,7 @@ namespace Renrotix.Persistencia.BaseDatos.AtributosLibres
 				throw new PersistenciaException("El objeto no tiene un idApp informado.");
 
 			//Elminamos los datos de los hijos
-			if (CountPorTipoDato(atributoLibre.IdTipoDato.Value) > 1)
+			if (atributoLibre.IdTipoDato != null && CountPorTipoDato(atributoLibre.IdTipoDato.Value) == 1)
 				atributoLibre.ListaValoresEnumerado.ForEach(persistenciaValorEnumerado.Eliminar);
 			Delete(atributoLibreDAO);
 			atributoLibre.IdApp = null;
