@@ -70,9 +70,9 @@ namespace Renrotix.Persistencia.BaseDatos
             StringBuilder query = new StringBuilder();
             query.Append("SELECT * FROM documento_tipo");
             // Paging applies only when there is no search text, so a search scans the whole table
-            // and filters in memory; with a null page size or page number the LIMIT and OFFSET
-            // values come out empty.
-            if (nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0)
+            // and filters in memory; with a null page size or page number no LIMIT or OFFSET
+            // is written and every row is read.
+            if ((nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0) && pagina.HasValue && numeroElementosPorPagina.HasValue)
             {
                 query.Append(" LIMIT " + numeroElementosPorPagina);
                 // Pages start at 0: page 2 with 20 per page gives OFFSET 40.
