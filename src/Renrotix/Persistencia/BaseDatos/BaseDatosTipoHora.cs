@@ -57,8 +57,8 @@ namespace Renrotix.Persistencia.BaseDatos
             if (numeroElementosPorPagina != null && (nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0))
             {
                 query.Append(" LIMIT " + numeroElementosPorPagina.ToString());
-                // A null page with a set size turns the OFFSET value into empty text.
-                query.Append(" OFFSET " + (pagina * numeroElementosPorPagina).ToString());
+                // A null page with a set size starts at the first page.
+                query.Append(" OFFSET " + ((pagina ?? 0) * numeroElementosPorPagina).ToString());
             }
 
             List<TipoHoraDAO> listaTipoHoraDAO = await FindByQueryListAsync<TipoHoraDAO>(query.ToString());
