@@ -51,9 +51,9 @@ namespace RenleZa.Persistencia.BaseDatos
         {
             StringBuilder query = new StringBuilder();
             query.Append("SELECT * FROM valor_tipo_dato");
-            // The id is nullable here; a null id turns into empty text, which leaves the WHERE
-            // clause with nothing after the equals sign.
-            query.Append(" WHERE id = " + idValorTipoDato.ToString());
+            // The id is nullable here; LongQuery formats it, so a null id still gives a
+            // complete WHERE clause.
+            query.Append(" WHERE id = " + UtilidadesPersistencia.LongQuery(idValorTipoDato));
             ValorTipoDatoDAO dao = FindByQuery<ValorTipoDatoDAO>(query.ToString());
             return dao?.ToObject();
         }
