@@ -749,7 +749,7 @@ namespace RenleZa.Persistencia.BaseDatos.ot2
             // only the one SELECT.
             if (listaIdsAppEliminar != null && listaIdsAppEliminar.Count() > 0)
             {
-                string sIn = listaIdsAppEliminar != null ? string.Join(",", listaIdsAppEliminar) : "";
+                string sIn = listaIdsAppEliminar != null ? string.Join(",", listaIdsAppEliminar.Where(idApp => idApp != null)) : "";
                 sbQuery = new StringBuilder();
                 sbQuery.Append("SELECT * FROM documento documento ");
                 sbQuery.Append(" WHERE ");
@@ -772,12 +772,12 @@ namespace RenleZa.Persistencia.BaseDatos.ot2
                         File.Delete(documentoDAO.Path);
                     Delete(documentoDAO);
                 }
-                // Links are removed by document app id alone, not by order. Any other order's link
-                // to the same app id is removed too, even when the shared document row itself was
-                // kept.
+                // Only this order's links are removed. Another order's link to the same app id
+                // stays, as does the shared document row.
                 sbQuery = new StringBuilder();
                 sbQuery.Append("DELETE FROM ot_documento");
-                sbQuery.Append(" WHERE id_app_documento IN (" + sIn + ") ");
+                sbQuery.Append(" WHERE id_ot = " + UtilidadesPersistencia.LongQuery(idOT));
+                sbQuery.Append(" AND (id_app_documento IS NULL OR id_app_documento IN (" + sIn + ")) ");
                 EjecutarQuery(sbQuery.ToString());
             }
         }
