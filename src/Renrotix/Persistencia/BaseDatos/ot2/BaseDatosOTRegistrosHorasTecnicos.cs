@@ -182,9 +182,9 @@ namespace RenleZa.Persistencia.BaseDatos.ot2
             query.Append("SELECT SUM(total_horas) FROM ot_registro_horas");
             query.Append(" WHERE id_ot = " + UtilidadesPersistencia.LongQuery(idOT));
 
-            // The sum is read as a long before widening, so fractional hours are not kept. For
-            // example, 1.5 + 2.25 would be read as a whole number rather than 3.75.
-            var result = (double?)EjecutarQueryEscalar<long?>(query.ToString());
+            // The sum is read as a double, so fractional hours are kept. For
+            // example, 1.5 + 2.25 is read as 3.75.
+            var result = EjecutarQueryEscalar<double?>(query.ToString());
 
             return result;
         }
