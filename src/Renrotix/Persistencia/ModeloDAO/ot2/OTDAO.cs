@@ -927,14 +927,14 @@ namespace RenleZa.Persistencia.ModeloDAO.ot2
                 // loaded into separate lists.
                 List<Documento> documentos = ot.Id == null ? new List<Documento>() : bdOT.ObtenerDocumentosDeOT((long)ot.Id);
                 List<Documento> documentosGama = ot.Id == null ? new List<Documento>() : bdOT.ObtenerDocumentosGamaDeOT((long)ot.Id);
-                List<OTTarea> listaOTTareas = bdOTTarea.ObtenerTareasDeOT((long)ot.Id);
-                List<OTTraza> listaOTTrazas = bdOTTraza.ObtenerTrazasDeOT((long)ot.Id);
-                List<OTRegistroHorasTecnico> listaOTRegistrosTec = bdOTRegistrosHorasTec.ObtenerRegistroHorasTecnicoDeOT((long)ot.Id);
-                List<OTMaterial> listaOTMateriales = bdOTMaterial.ObtenerMaterialesDeOT((long)ot.Id);
+                List<OTTarea> listaOTTareas = ot.Id == null ? new List<OTTarea>() : bdOTTarea.ObtenerTareasDeOT((long)ot.Id);
+                List<OTTraza> listaOTTrazas = ot.Id == null ? new List<OTTraza>() : bdOTTraza.ObtenerTrazasDeOT((long)ot.Id);
+                List<OTRegistroHorasTecnico> listaOTRegistrosTec = ot.Id == null ? new List<OTRegistroHorasTecnico>() : bdOTRegistrosHorasTec.ObtenerRegistroHorasTecnicoDeOT((long)ot.Id);
+                List<OTMaterial> listaOTMateriales = ot.Id == null ? new List<OTMaterial>() : bdOTMaterial.ObtenerMaterialesDeOT((long)ot.Id);
                 // Free attributes are looked up by this work order's Id together with the entity
                 // name "OT". That entity name must match the one used when the attributes were
                 // stored.
-                List<AtributoLibre> atributosLibres = bdAtributoLibre.ObtenerIdAppPorEntidadYRegistro((long)ot.Id, "OT");
+                List<AtributoLibre> atributosLibres = ot.Id == null ? new List<AtributoLibre>() : bdAtributoLibre.ObtenerIdAppPorEntidadYRegistro((long)ot.Id, "OT");
                 ot.Documentos = documentos;
                 ot.DocumentosGama = documentosGama;
                 ot.OTTareas = listaOTTareas;
