@@ -20,10 +20,10 @@ namespace RenleZa.Presentacion.Converter
             if (value == null)
                 return null;
 
-            // Rewrites the dot as a comma. The parse uses the current culture, and on success the
+            // Rewrites the dot as the current culture's decimal separator. The parse uses the current culture, and on success the
             // rewritten string is returned, not the number.
             var strValue = value as string;
-            strValue = strValue.Replace('.', ',');
+            strValue = strValue.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             if (double.TryParse(strValue, out double resultado))
                 return strValue;
 
