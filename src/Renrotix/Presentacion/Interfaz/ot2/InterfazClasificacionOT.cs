@@ -75,9 +75,10 @@ namespace RenleZa.Presentacion.Interfaz.ot2
         {
             _Nombre = nombre;
             _Expandido = expandido;
-            // Only the visible collection is observed, so changes made only to OTsColapsadas raise
-            // no count notification.
+            // Both the visible collection and OTsColapsadas are observed, so changes to either
+            // raise a count notification.
             CollectionChanged += ClasificacionOT_CollectionChanged;
+            OTsColapsadas.CollectionChanged += ClasificacionOT_CollectionChanged;
         }
 
         /// <summary>
@@ -91,6 +92,7 @@ namespace RenleZa.Presentacion.Interfaz.ot2
             _Nombre = nombre;
             _Expandido = expandido;
             CollectionChanged += ClasificacionOT_CollectionChanged;
+            OTsColapsadas.CollectionChanged += ClasificacionOT_CollectionChanged;
         }
 
         private void ClasificacionOT_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
