@@ -213,12 +213,9 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
                 }
                 else if (page is NavigationPage navPage)
                 {
-                    // Every stacked page is visited, even after a match, so more than one list
-                    // page on the stack could each receive the filters and reload.
-                    foreach (Page paginaEnCola in navPage.Navigation.NavigationStack)
-                    {
-                        await NavegarFiltroMisOts(paginaEnCola);
-                    }
+                    // Only the current page is visited; the walk from there pops or pushes pages
+                    // until a list page is reached.
+                    await NavegarFiltroMisOts(navPage.CurrentPage);
                 }
                 //Navegar a pagina principal y buscar pagina destino o presionar back
                 else
@@ -287,10 +284,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
                 }
                 else if (page is NavigationPage navPage)
                 {
-                    foreach (Page paginaEnCola in navPage.Navigation.NavigationStack)
-                    {
-                        await NavegarFiltroBuscarOts(paginaEnCola);
-                    }
+                    await NavegarFiltroBuscarOts(navPage.CurrentPage);
                 }
                 //Navegar a pagina principal y buscar pagina destino o presionar back
                 else
