@@ -499,7 +499,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
 
             // Rejects an Id already present in the work order's list, so the same object cannot be
             // added twice.
-            bool existeObj = ListaObjetos.ToList().Exists(obj => obj.Id.Equals(Id));
+            bool existeObj = ListaObjetos.ToList().Exists(obj => obj.Id.Equals(Id) && !(Operacion == OperacionFicha.Modificacion && obj.Id.Equals(Objeto?.Id)));
             if (existeObj)
             {
                 UtilidadesDialogos.Alerta(Traductor.Traducir("mensajes.objeto.introducido"));
@@ -782,6 +782,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
         private void VisibilidadSolapas()
         {
             MostrarPestanaDocumentos = !DocumentosVacio;
+            MostrarPestanaAtributosLibres = AtributosLibres != null && AtributosLibres.Count > 0;
         }
 
         private async Task EliminarObjeto()
@@ -907,6 +908,8 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             if (CanClick() && !UtilidadesPresentacion.PaginaEstaEnTop(typeof(VisualizadorImagen)))
             {
                 DisableClick();
+                try
+                {
                 Documento documento = iDocumento.GetDocumento();
                 Documento<ImageSource> documentoImagen = documento as Documento<ImageSource>;
                 // An image whose content is already in memory opens in the viewer. A null Id marks
@@ -977,9 +980,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
                 {
                     UtilidadesDialogos.Toast(Traductor.Traducir("fichaOT.error.sinConexionDescargarDocumento"));
                 }
-                // Clicks are re-enabled on every path, including after a download error, which is
-                // handled inside the try.
-                EnableClick();
+                }
+                finally
+                {
+                    // Clicks are re-enabled on every path, including after a download error, which is
+                    // handled inside the try.
+                    EnableClick();
+                }
             }
         }
         
