@@ -211,11 +211,17 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
                 }
                 else if (page is NavigationPage navPage)
                 {
-                    // Visits all stacked pages without stopping at the first match.
+                    // Uses the first stacked list page, otherwise continues from the page on top.
+                    Page paginaDestino = navPage.CurrentPage;
                     foreach (Page paginaEnCola in navPage.Navigation.NavigationStack)
                     {
-                        await NavegarFiltroMisOts(paginaEnCola);
+                        if (paginaEnCola?.BindingContext is MisOTsModeloVista)
+                        {
+                            paginaDestino = paginaEnCola;
+                            break;
+                        }
                     }
+                    await NavegarFiltroMisOts(paginaDestino);
                 }
                 //Navegar a pagina principal y buscar pagina destino o presionar back
                 else
@@ -280,10 +286,16 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT
                 }
                 else if (page is NavigationPage navPage)
                 {
+                    Page paginaDestino = navPage.CurrentPage;
                     foreach (Page paginaEnCola in navPage.Navigation.NavigationStack)
                     {
-                        await NavegarFiltroBuscarOts(paginaEnCola);
+                        if (paginaEnCola?.BindingContext is ListaOTsModeloVista)
+                        {
+                            paginaDestino = paginaEnCola;
+                            break;
+                        }
                     }
+                    await NavegarFiltroBuscarOts(paginaDestino);
                 }
                 //Navegar a pagina principal y buscar pagina destino o presionar back
                 else
