@@ -639,7 +639,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT {
                 }
 
                 // Se comprueba que es el mismo técnico y seguido que la fecha es la misma
-                if (IdTecnicoSeleccionado == interfazRegistroHorasTecnico.Tecnico.Id.ToString() && Fecha.Equals(interfazRegistroHorasTecnico.Fecha)) {
+                if (IdTecnicoSeleccionado == interfazRegistroHorasTecnico.Tecnico?.Id.ToString() && Fecha.Equals(interfazRegistroHorasTecnico.Fecha)) {
                     // Se comprueba que la hora de inicio y fin no se pueda solapar ni rango de horas entre dos horarios diferentes en una misma fecha.
                     if ((this.HoraInicio != null && this.HoraFin != null && this.HoraInicio >= interfazRegistroHorasTecnico.HoraInicio && this.HoraInicio <= interfazRegistroHorasTecnico.HoraFin) ||
                         (this.HoraFin != null && this.HoraFin >= interfazRegistroHorasTecnico.HoraInicio && this.HoraFin <= interfazRegistroHorasTecnico.HoraFin) ||
@@ -658,7 +658,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT {
             // Se valida que la fecha introducida no este vacia
             if (Fecha != null) {
                 // Se valida que la fecha que se va a usar de comparación no tenga una fecha vacia 
-                if (FechaInicioReal != null) {
+                if (FechaInicioReal != null || FechaInicioPrevista != null) {
                     DateTime? FechaSeleccionada = Fecha;
                     DateTime? FechaDeAcceso = null;
 
