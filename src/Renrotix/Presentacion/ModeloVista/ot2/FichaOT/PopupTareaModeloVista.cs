@@ -584,6 +584,7 @@ public class PopupTareaModeloVista : BaseModeloVista
 
             // Insert the new 'Solicitud' into the server
             idSolicitudCreada = await servicioSolicitud.AltaSolicitudServidor(solicitud);
+            dialog.Dispose();
 
             // Display a success message
             if (idSolicitudCreada != null)
@@ -688,9 +689,8 @@ public class PopupTareaModeloVista : BaseModeloVista
                 }
                 if (5L.Equals(TipoDatoSencillo.Id))
                 {
-                    // This picks the first value belonging to the task's data type, not the value
-                    // whose name equals Valor.
-                    ValorTipoDatoEnumerado = ListaValoresTipoDatoEnumerados.FirstOrDefault(valorTipoDato => valorTipoDato.IdTipoDato.Equals(TipoDato?.Id));
+                    // This picks the value belonging to the task's data type whose name equals Valor.
+                    ValorTipoDatoEnumerado = ListaValoresTipoDatoEnumerados.FirstOrDefault(valorTipoDato => valorTipoDato.IdTipoDato.Equals(TipoDato?.Id) && tarea.Valor.Equals(valorTipoDato.Nombre));
                 }
             }
         }
@@ -1015,8 +1015,8 @@ public class PopupTareaModeloVista : BaseModeloVista
                 return false;
             }
 
-            // The placeholder state is a non-null object, so selecting it still passes this check.
-            if (TareaRealizacion == null && this.EstadoRealizacionObligatorio == true)
+            // The placeholder state with a null Id counts as no state for this check.
+            if ((TareaRealizacion == null || TareaRealizacion.Id == null) && this.EstadoRealizacionObligatorio == true)
             {
                 UtilidadesPresentacion.NotificarCamposObligatorios(this);
                 UtilidadesDialogos.Alerta(Traductor.Traducir("popupTarea.estadoRealizacionObligatorio.mensaje"), Traductor.Traducir("popupTarea.estadoRealizacionObligatorio.titulo"));
@@ -1054,8 +1054,8 @@ public class PopupTareaModeloVista : BaseModeloVista
                         valorDeTexto = 4;
                         if (valorDeTexto.Equals(TipoDatoSencillo.Id))
                         {
-                            // The blank " " boolean entry is not null, so it passes this check.
-                            if (ValorBooleano == null)
+                            // The blank " " boolean entry counts as no choice for this check.
+                            if (string.IsNullOrWhiteSpace(ValorBooleano))
                             {
                                 UtilidadesPresentacion.NotificarCamposObligatorios(this);
                                 UtilidadesDialogos.Alerta(Traductor.Traducir("fichaOT.valorLecturaObligado.mensaje"));
