@@ -282,13 +282,14 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             }
 
             IHudDialog dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.subiendo"), maskType: MaskType.Black);
-            // The order is read outside the try so the error branch can mark and save it.
-            OT ot = await ObtenerOTDeFicha();
+            // The order is declared outside the try so the error branch can mark and save it.
+            OT ot = null;
             try
             {
+                ot = await ObtenerOTDeFicha();
                 ot = await SubirOTYCargarDatosFichaOTYCelda(ot);
             }
-            catch (ElneTia exception) when (exception is WebServiceException || exception is ServerException)
+            catch (ElneTia exception) when (ot != null && (exception is WebServiceException || exception is ServerException))
             {
                 WebServiceException webServiceException = exception as WebServiceException;
                 // Only the web service error code that says the order may not be started rolls the
