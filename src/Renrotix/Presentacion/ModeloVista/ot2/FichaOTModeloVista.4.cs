@@ -115,6 +115,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2 {
                     List<OTRegistroHorasTecnico> listaRegistrosHoraCumplimentados = await servicioOT.Finalizar(ot, fechaActual, tipoClienteModificacionEstado);
                     // Puede ocurrir que la OT se cierre automáticamente al finalizar y por eso recargamos los datos de la ficha OT y celda.
                     await ModificarPopupRegistrosHoraCumplimentados(listaRegistrosHoraCumplimentados, ot, dialog);
+                    if (listaRegistrosHoraCumplimentados != null && listaRegistrosHoraCumplimentados.Count > 0) dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
                     // Reloading comes last so the form shows whatever state the server left,
                     // including an automatic close.
                     await GuardarOTYCargarDatosFichaOTYCelda(ot).CheckFire(VistaCancellationToken);
@@ -241,7 +242,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2 {
                         ot.OTRegistrosHorasTecnicos[ot.OTRegistrosHorasTecnicos.IndexOf(registroHora)] = registroModificado.GetOTRegistroHorasTecnico();
                     }
                 }
-                dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
             }
         }
 
@@ -279,6 +279,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2 {
                     List<OTRegistroHorasTecnico> listaRegistrosHoraCumplimentados = await servicioOT.Cerrar(ot, fechaActual, tipoClienteModificacionEstado);
                     // Puede ocurrir que la OT se cierre automáticamente al cerrar y por eso recargamos los datos de la celda.
                     await ModificarPopupRegistrosHoraCumplimentados(listaRegistrosHoraCumplimentados, ot, dialog);
+                    if (listaRegistrosHoraCumplimentados != null && listaRegistrosHoraCumplimentados.Count > 0) dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
                     await GuardarOTYCargarDatosFichaOTYCelda(ot).CheckFire(VistaCancellationToken);
                 }
                 catch (Exception ex) {
