@@ -269,6 +269,9 @@ public partial class FichaOTModeloVista : BaseModeloVista
 
         DisableClick();
 
+        try
+        {
+
         var documento = iDocumento.GetDocumento();
 
         // Three cases in order: an image already held in memory opens in the viewer, a document
@@ -351,8 +354,16 @@ public partial class FichaOTModeloVista : BaseModeloVista
             }
         }
 
-        // No finally block here, so an exception outside the download try leaves clicks disabled.
-        EnableClick();
+        }
+        catch (Exception e)
+        {
+            await TratarExcepcionAsync(e, "Error al abrir el documento.");
+        }
+        finally
+        {
+            // Clicks are re-enabled even when opening the document fails.
+            EnableClick();
+        }
     }
 
     private async Task AdjuntarDocumentoCarpeta()
