@@ -166,9 +166,9 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
                         dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
-                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT.Id;
+                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
-                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT.Nombre;
+                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT?.Nombre;
                     }
 
                     //comprobar si tiene alguna tarea con NRI, preguntar el estado de finalización sólo si el motivo no lo ha pedido
@@ -190,9 +190,9 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
                         dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
-                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT.Id;
+                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
-                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT.Nombre;
+                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT?.Nombre;
                     }
                 }
             }
@@ -259,13 +259,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
                         Interfaz<string?> interfazObservacionesTraza = new(() => observacionesTraza, (valor) => observacionesTraza = valor);
 
-                        await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.FinalizarOtTareasNRIEstFinalizacionObligatorio == true, ot.FinalizarOtTareasNRIMotivoCambioEstadoObligatorio == true));
+                        await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.CerrarOtTareasNRIEstFinalizacionObligatorio == true, ot.CerrarOtTareasNRIMotivoCambioEstadoObligatorio == true));
 
                         dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
-                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT.Id;
+                        ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
-                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT.Nombre;
+                        ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT?.Nombre;
                     }
                 }
             }
