@@ -448,15 +448,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
             get { return _OTSubestado; }
             set
             {
-                // Unlike the other tracked setters, this one can also set OTModificada back to
-                // false. Selecting the stored sub-state again, or none when the order has none,
-                // clears the modified flag even if other fields were edited.
+                // Like the other tracked setters, this one only ever sets OTModificada to true.
+                // Selecting the stored sub-state again, or none when the order has none, leaves
+                // the modified flag as it is.
                 var oldSubestado = OldOT.OTSubestado;
 
-                if (value is null && (oldSubestado is null || !oldSubestado.Id.HasValue))
-                    OTModificada = false;
-                else
-                    OTModificada = !object.Equals(value?.Id, oldSubestado?.Id);
+                if (!(value is null && (oldSubestado is null || !oldSubestado.Id.HasValue)) && !object.Equals(value?.Id, oldSubestado?.Id))
+                    OTModificada = true;
 
                 // A sub-state without an Id is stored as null, so an empty placeholder entry and
                 // no selection look the same.
