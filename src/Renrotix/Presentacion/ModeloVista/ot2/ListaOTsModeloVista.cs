@@ -463,13 +463,14 @@ public class ListaOTsModeloVista : BaseModeloVista
                 if(pararOTsNuevas)
                 {
                     await servicioOT.PararYActualizarOTs(idsOTsEnEjecucionNuevas);
-                    // The lambdas are async and ForEach does not await them, so the items may
-                    // refresh after this method and the loading dialog have ended.
-                    idsOTsEnEjecucionNuevas.ForEach(async (long idOT) =>
+                    // Each order is read back and its item refreshed before the loading dialog
+                    // ends.
+                    foreach (long idOT in idsOTsEnEjecucionNuevas)
                     {
                         OT? ot = await servicioOT.ObtenerOTLocal(idOT);
-                        listaOTsSeleccionadas.Find(iOT => iOT.Id.Equals(ot.Id))?.SetOT(ot);
-                    });
+                        if (ot != null)
+                            listaOTsSeleccionadas.Find(iOT => iOT.Id.Equals(ot.Id))?.SetOT(ot);
+                    }
                 }
             }
             catch (Exception ex)
