@@ -837,6 +837,8 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 }
 
                 var dialog = Controls.UserDialogs.Maui.UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.desasignando"), null, true, Controls.UserDialogs.Maui.MaskType.Black);
+                try
+                {
 
                 Log.i("**************************************************************************************************************************");
                 Log.i("Inicio proceso de desasignar OTs.");
@@ -912,8 +914,12 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 ModoSeleccion = ElementosSeleccionados > 0;
                 ActualizarTextoContadorOTs();
 
-                // The dialog is only disposed on the path that reaches this line.
-                dialog.Dispose();
+                }
+                finally
+                {
+                    // The dialog is disposed on every path once it has been created.
+                    dialog.Dispose();
+                }
             }
         }
 
