@@ -728,27 +728,27 @@ public class PopupFiltrosModeloVista : BaseModeloVista
 
         if (filtros.TryGetValue("categoria_solicitud", out object idCategoriaSolicitud))
         {
-            // This only logs. The First lookups below still throw if the list is empty.
+            // This only logs. The lookups below then select nothing if the list is empty.
             if (ListaCategorias == null || !ListaCategorias.Any())
             {
                 Log.e("No hay categorías.");
             }
 
             // When "rutinaria" is set, the stored category id, which is Preventivo, is ignored and
-            // the Rutinas entry is selected instead. First throws if ListaCategorias is null or
-            // has no Rutinas entry.
+            // the Rutinas entry is selected instead. Nothing is selected if ListaCategorias is null
+            // or has no Rutinas entry.
             if (filtros.TryGetValue("rutinaria", out object rutinaria) && (bool)rutinaria)
             {
                 Rutinaria = (bool)rutinaria;
-                Categoria = idCategoriaSolicitud != null ? ListaCategorias.First(categoria => categoria.Id.Equals(Rutinas.Id)) : null;
+                Categoria = idCategoriaSolicitud != null ? ListaCategorias?.FirstOrDefault(categoria => categoria.Id.Equals(Rutinas.Id)) : null;
 
             }
             else
             {
                 Rutinaria = null;
-                // First throws when the stored id is missing from the list. The cast requires the
+                // Nothing is selected when the stored id is missing from the list. The cast requires the
                 // stored value to be a boxed long.
-                Categoria = idCategoriaSolicitud != null ? ListaCategorias.First(categoria => categoria.Id.Equals((long)idCategoriaSolicitud)) : null;
+                Categoria = idCategoriaSolicitud != null ? ListaCategorias?.FirstOrDefault(categoria => categoria.Id.Equals((long)idCategoriaSolicitud)) : null;
 
             }
 
@@ -758,7 +758,7 @@ public class PopupFiltrosModeloVista : BaseModeloVista
             IdOT = idOt?.ToString();
 
         if (filtros.TryGetValue("tipo_ot", out object idSolicitudTipo))
-            SolicitudTipo = idSolicitudTipo != null ? ListaSolicitudTipos.First(solicitudTipo => solicitudTipo.Id.Equals((long)idSolicitudTipo)) : null;
+            SolicitudTipo = idSolicitudTipo != null ? ListaSolicitudTipos?.FirstOrDefault(solicitudTipo => solicitudTipo.Id.Equals((long)idSolicitudTipo)) : null;
 
         if (filtros.TryGetValue("asunto_observaciones", out object asuntoObservaciones))
             AsuntoObservaciones = asuntoObservaciones?.ToString();
@@ -784,13 +784,13 @@ public class PopupFiltrosModeloVista : BaseModeloVista
                 valorFiltroEstadoOT = long.TryParse(idEstadoOt?.ToString(), out var result) ? result : null!;
             }
 
-            // FirstOrDefault gives null for an unknown state instead of throwing, unlike the
+            // FirstOrDefault gives null for an unknown state instead of throwing, like the
             // category, type and priority lookups.
             EstadoOT = ListaEstadoOTs?.FirstOrDefault(estadoOT => estadoOT.Id.Equals(valorFiltroEstadoOT));
         }
 
         if (filtros.TryGetValue("prioridad", out object idPrioridad))
-            Prioridad = idPrioridad != null ? ListaPrioridades.First(prioridad => prioridad.Id.Equals((long)idPrioridad)) : null;
+            Prioridad = idPrioridad != null ? ListaPrioridades?.FirstOrDefault(prioridad => prioridad.Id.Equals((long)idPrioridad)) : null;
 
         if (filtros.TryGetValue("id_espacio_zona", out object idEspacioZona))
             IdEspacio = idEspacioZona?.ToString();
