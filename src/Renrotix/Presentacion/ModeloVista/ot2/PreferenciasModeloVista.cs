@@ -678,7 +678,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                 }
                 filtrosListaOTs.Add("fecha_predefinida", Ajustes.Preferencias.FechaVisualizacion.Id);
 
-                // A null date adds no key. Any key already present stays in the filter.
+                // A null start date removes its key. A null end date adds no key, and any key
+                // already present stays in the filter.
+                if (Preferencias.FechaVisualizacionDesde == null)
+                {
+                    filtrosMisOTs.Remove("fecha_prevista_desde");
+                    filtrosListaOTs.Remove("fecha_prevista_desde");
+                }
                 if (Preferencias.FechaVisualizacionDesde != null)
                 {
                     if (filtrosMisOTs.TryGetValue("fecha_prevista_desde", out object fechaPrevistaDesde))
