@@ -75,9 +75,11 @@ namespace Renrotix.Presentacion.Vista
         protected override bool OnBackButtonPressed()
         {
 
-            // Unlike the content pages, the result is ignored here, so a view model cannot block
+            // As in the content pages, a view model returning false blocks
             // the back button on a tabbed page.
-            typeof(T).GetMethod("OnBackButtonPressed").Invoke(BindingContext, new object[0]);
+            object resultado = typeof(T).GetMethod("OnBackButtonPressed").Invoke(BindingContext, new object[0]);
+            if (resultado is bool permitir && !permitir)
+                return true;
 
             return base.OnBackButtonPressed();
         }
