@@ -50,18 +50,20 @@ namespace Renrotix.Presentacion.Vista.Elemento
             };
             // With no page given, MainPage must be a NavigationPage. The popup is then shown on
             // its top page.
-            await (page ?? (Microsoft.Maui.Controls.Application.Current.MainPage as Microsoft.Maui.Controls.NavigationPage)
+            var mostrar = (page ?? (Microsoft.Maui.Controls.Application.Current.MainPage as Microsoft.Maui.Controls.NavigationPage)
                         .CurrentPage).ShowPopupAsync(popup);
             await popup.AnimacionAbrirPopUp();
+            await mostrar;
             // Waits on a pool thread so the UI thread stays free to run the close animation.
             await Task.Run(() => { return waitHandle.WaitOne(); });
         }
         public static async void PushPopup(BasePopup popup, Page page = null)
         {
             CurrentPopup = popup;
-            await (page ?? (Microsoft.Maui.Controls.Application.Current.MainPage as Microsoft.Maui.Controls.NavigationPage)
+            var mostrar = (page ?? (Microsoft.Maui.Controls.Application.Current.MainPage as Microsoft.Maui.Controls.NavigationPage)
                         .CurrentPage).ShowPopupAsync(CurrentPopup);
             await popup.AnimacionAbrirPopUp();
+            await mostrar;
         }
 
         public static async Task PopPopup(Page page = null)
