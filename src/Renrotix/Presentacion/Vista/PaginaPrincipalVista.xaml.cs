@@ -82,7 +82,7 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
         // toolbar has one item fewer.
         if (Ajustes.IdAppOneSignal != null)
         {
-            ToolbarItem toolbarItemNotificaciones = new ToolbarItem() { Priority = 1, Order = ToolbarItemOrder.Primary };
+            ToolbarItem toolbarItemNotificaciones = new ToolbarItem() { StyleId = "Notificaciones", Priority = 1, Order = ToolbarItemOrder.Primary };
             toolbarItemNotificaciones.IconImageSource = "icono_notificaciones";
             toolbarItemNotificaciones.SetBinding(MenuItem.CommandProperty, nameof(PaginaPrincipalModeloVista.CommandNotificaciones));
             ToolbarItems.Add(toolbarItemNotificaciones);
@@ -128,12 +128,15 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
     }
     void CambiarNumeroNotificacion()
     {
-        // Which toolbar index gets the badge depends on the user's functionality token. The chosen
-        // index must exist when this runs. A zero count gives an empty badge text rather than "0".
+        // The badge goes on the notifications button, found by its StyleId; without it nothing is
+        // shown. A zero count gives an empty badge text rather than "0".
+        ToolbarItem toolbarItemNotificaciones = ToolbarItems.FirstOrDefault(toolbarItem => toolbarItem.StyleId == "Notificaciones");
+        if (toolbarItemNotificaciones == null)
+            return;
         if(UtilidadesSeguridad.UsuarioTieneTokenFuncionalidad(Constantes.TOKEN_FUNCIONALIDAD_LECTURA_QR_OBJETOS_AVANZADA))
-            ToolbarItemBadgeService.Instance.SetBadge(this, ToolbarItems[1], NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
+            ToolbarItemBadgeService.Instance.SetBadge(this, toolbarItemNotificaciones, NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
         else
-            ToolbarItemBadgeService.Instance.SetBadge(this, ToolbarItems[0], NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
+            ToolbarItemBadgeService.Instance.SetBadge(this, toolbarItemNotificaciones, NumeroNotificaciones == 0 ? string.Empty : NumeroNotificaciones.ToString(), Colors.Red, Colors.White);
     }
     protected override void OnAppearing()
     {
@@ -148,6 +151,7 @@ public partial class PaginaPrincipalVista : BaseContentPage<PaginaPrincipalModel
             AnadirToolbarItemNotificaciones();
             AnadirToolbarMenu();
             AnadirToolbarItemLeerQr(MostrarToolbarItemQR);
+            CambiarNumeroNotificacion();
         });
         UtilidadesPresentacion.RecargarMenuLateral();
     }
