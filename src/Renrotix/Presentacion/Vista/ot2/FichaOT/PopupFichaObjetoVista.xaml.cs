@@ -58,8 +58,7 @@ public partial class PopupFichaObjetoVista : BasePopup<PopupFichaObjetoModeloVis
 
     /// <summary>
     /// This constructor keeps no change callback, so MarcarModificada stays null here and an edited
-    /// field would raise NullReferenceException, which the catch in CrearListaAtributosLibres does
-    /// not cover because it runs later.
+    /// field flags nothing.
     /// </summary>
     public PopupFichaObjetoVista(Objeto objeto, OperacionFicha operacion)
         : base(objeto, operacion)
@@ -94,7 +93,7 @@ public partial class PopupFichaObjetoVista : BasePopup<PopupFichaObjetoModeloVis
             BindingOperacion = nameof(PopupFichaObjetoModeloVista.Operacion),
             OnValueChanged = (sender, e) =>
             {
-                MarcarModificada();
+                MarcarModificada?.Invoke();
             }
         };
 
