@@ -202,7 +202,7 @@ public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>
     {
         if (bindable is PopupTareaVista popupTareaVista)
         {
-            popupTareaVista.CambiaVisibilidadCamposUnidadMedida(newValue.ToString());
+            popupTareaVista.CambiaVisibilidadCamposUnidadMedida(newValue?.ToString() ?? string.Empty);
         }
     }
 
@@ -320,9 +320,12 @@ public partial class PopupTareaVista : BasePopup<PopupTareaModeloVista>
     public void ObligaCampoObservacionesTareaRealizacionChanged(TareaRealizacion tareaRealizacion)
     {
         // A state only counts as incorrect once one is actually chosen (non-null with an Id). The
-        // task-level flag forces observations regardless of the state.
+        // task-level flag forces observations regardless of the state, and so does an out-of-range
+        // reading while range enforcement is on.
+        double valorLecturaActual = (double)GetValue(ValorLecturaProperty);
         if ((tareaRealizacion != null && tareaRealizacion.Id != null && !tareaRealizacion.Correcto &&
             (this.ObligarCampoObservacionesEstadoIncorrecto ?? false)) ||
+            ((valorLecturaActual < ValorLecturaMin || valorLecturaActual > ValorLecturaMax) && (ObligarCampoObservaciones ?? false)) ||
             (this.ObservacionesTareaObligadas ?? false))
         {
             this.TituloObservaciones.Text = Traductor.Traducir("popupTarea.observaciones") + "*";
