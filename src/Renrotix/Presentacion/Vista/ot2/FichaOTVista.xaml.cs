@@ -56,7 +56,7 @@ public partial class FichaOTVista : BaseContentPage<FichaOTModeloVista>
 
     public static BindableProperty OTModificadaProperty = BindableProperty.Create(nameof(OTModificada),
         typeof(bool),
-        typeof(FichaOTVista));
+        typeof(FichaOTVista), defaultBindingMode: BindingMode.TwoWay);
     public bool OTModificada
     {
         get => (bool)GetValue(OTModificadaProperty);
