@@ -23,7 +23,7 @@ public partial class PopupFiltrosVista : Vista.Elemento.BasePopup<PopupFiltrosMo
 		// use the named expanders it creates.
 		InitializeComponent();
 				
-		this.popupFiltrosModeloVista = new PopupFiltrosModeloVista(vistaMisOTs,filtros,MarcarEmbudoAlerta,esOnline);
+		this.popupFiltrosModeloVista = (PopupFiltrosModeloVista)this.BindingContext;
 		
 		// Each model-view event is wired to its own expander, so a size change in one filter
 		// section re-lays out only that section.
