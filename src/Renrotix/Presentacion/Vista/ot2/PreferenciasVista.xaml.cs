@@ -17,6 +17,7 @@ public partial class PreferenciasVista : BaseContentPage<PreferenciasModeloVista
         // Subscribed only after InitializeComponent, because the handler uses ExpanderFiltros,
         // which the XAML load creates.
         preferenciasModeloVista.ForceUpdateSizeEventExpanderFiltros += OnForceUpdateSizeEventExpanderFiltros;
+        BindingContext = preferenciasModeloVista;
     }
 
     void OnForceUpdateSizeEventExpanderFiltros(object sender, System.EventArgs e)
