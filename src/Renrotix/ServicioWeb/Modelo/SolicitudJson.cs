@@ -184,6 +184,7 @@ namespace Renrotix.ServicioWeb.Modelo
 
             long? idPrioridad = IdPrioridad;
             string nombrePrioridad = NombrePrioridad;
+            long? idTarea = IdTarea;
 
             List<AtributoLibre> atributosLibres = AtributosLibresJson?.Select((atributosLibre) => atributosLibre.ToObject()).ToList();
             // Every document in the reply is mapped, including ones that already have an id. This
@@ -218,6 +219,7 @@ namespace Renrotix.ServicioWeb.Modelo
 
                 IdPrioridad = idPrioridad,
                 NombrePrioridad = nombrePrioridad,
+                IdTarea = idTarea,
 
                 AtributosLibres = atributosLibres,
                 Documentos = documentos,
