@@ -499,12 +499,11 @@ namespace RenleZa.ServicioWeb.ModeloJson.ot2
             var estadoOT = IdEstadoOT.HasValue == false
                 ? new EstadoOT { Id = IdEstadoOT, Nombre = NombreEstadoOT }
                 : baseDatosEstadoOT.Obtener(IdEstadoOT.Value);
-            // Unlike the other catalog values, the fallback Prioridad keeps only the icon mapped
-            // from IconoPrioridad. Its Id and name are not copied, even when IdPrioridad has a
-            // value and informarAtributosDeBBDD is false.
+            // The fallback Prioridad keeps the id and name from the JSON and the icon mapped
+            // from IconoPrioridad.
             var prioridad = informarAtributosDeBBDD && IdPrioridad.HasValue
                 ? baseDatosPrioridad.Obtener(IdPrioridad)
-                : new Prioridad { Icono = Prioridad.IconoPrioridadDeIconoRenrotix(IconoPrioridad) };
+                : new Prioridad { Id = IdPrioridad, Nombre = NombrePrioridad, Icono = Prioridad.IconoPrioridadDeIconoRenrotix(IconoPrioridad) };
             
             // Same rule as the solicitud tipo: a database lookup only when allowed and an id is
             // present, otherwise the values from the JSON.
