@@ -36,7 +36,7 @@ public class ServicioWebEspacio : ServicioWebBase
             parameters.Add(new (PARAMETRO_ELEMENTOS_PAGINA, elementosPagina.ToString()));
 
 
-        var result = await EjecutarLlamadaAsync<RespuestaWS<List<EspacioJson>>>(path, Method.GET, parameters);
+        var result = await EjecutarLlamadaAsync<RespuestaWS<List<EspacioJson>>>(path, Method.Get, parameters);
 
         // A missing response code counts as success; any nonzero code becomes a ServerException
         // carrying the server's message and code.
