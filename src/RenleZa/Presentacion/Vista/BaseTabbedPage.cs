@@ -61,8 +61,7 @@ public abstract class BaseTabbedPage<T> : BaseTabbedPage where T : ModeloVista.B
     protected override bool OnBackButtonPressed()
     {
         // Llama al método "OnBackButtonPressed" del ViewModel
-        typeof(T).GetMethod("OnBackButtonPressed").Invoke(BindingContext, null);
-        // The view model is notified, but only the base page's result is returned.
-        return base.OnBackButtonPressed();
+        bool backButtonHandled = (bool)typeof(T).GetMethod("OnBackButtonPressed").Invoke(BindingContext, null);
+        return !backButtonHandled || base.OnBackButtonPressed();
     }
 }
