@@ -837,7 +837,7 @@ namespace RenleZa.Nucleo.Utilidades
                     }
                     DateTime resultado = fecha.Date;
                     resultado = resultado.Add(horaActual.TimeOfDay);
-                    return resultado.ToString("dd/MM/yyyy HH:mm:ss");
+                    return resultado.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -876,7 +876,7 @@ namespace RenleZa.Nucleo.Utilidades
                     }
                     DateTime resultado = fechaActual.Date;
                     resultado = resultado.Add(hora);
-                    return resultado.ToString("dd/MM/yyyy HH:mm:ss");
+                    return resultado.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 }
                 else
                 {

@@ -828,7 +828,7 @@ public class ConstructorAtributosLibres
                 dt = dt.Date;
                 dt = dt.Add(hora.TimeOfDay);
 
-                return dt.ToString("dd/MM/yyyy HH:mm:ss");
+                return dt.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return "";
@@ -867,7 +867,7 @@ public class ConstructorAtributosLibres
                 fecha = fecha.Date;
                 fecha = fecha.Add(tiempo);
 
-                return fecha.ToString("dd/MM/yyyy HH:mm:ss");
+                return fecha.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return "";
