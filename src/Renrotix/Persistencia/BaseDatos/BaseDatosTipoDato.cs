@@ -39,9 +39,8 @@ namespace RenleZa.Persistencia.BaseDatos
         {
             StringBuilder query = new StringBuilder();
             query.Append("SELECT * FROM tipo_dato");
-            // A null idTipoDato concatenates as an empty string, giving "WHERE id = " with no
-            // value.
-            query.Append(" WHERE id = " + idTipoDato);
+            // LongQuery formats the nullable id, so a null id still gives a complete WHERE clause.
+            query.Append(" WHERE id = " + UtilidadesPersistencia.LongQuery(idTipoDato));
 
             TipoDatoDAO dao = FindByQuery<TipoDatoDAO>(query.ToString());
 

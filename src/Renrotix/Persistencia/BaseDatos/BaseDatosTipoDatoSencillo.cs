@@ -39,9 +39,8 @@ namespace RenleZa.Persistencia.BaseDatos
         {
             StringBuilder query = new StringBuilder();
             query.Append("SELECT * FROM tipo_dato_sencillo");
-            // A null idTipoDatoSencillo concatenates as an empty string, leaving the WHERE clause
-            // without a value.
-            query.Append(" WHERE id = " + idTipoDatoSencillo);
+            // LongQuery formats the nullable id, so a null id still gives a complete WHERE clause.
+            query.Append(" WHERE id = " + UtilidadesPersistencia.LongQuery(idTipoDatoSencillo));
 
             TipoDatoSencilloDAO dao = FindByQuery<TipoDatoSencilloDAO>(query.ToString());
 
