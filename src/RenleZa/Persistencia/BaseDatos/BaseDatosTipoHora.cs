@@ -43,7 +43,7 @@ namespace RenleZa.Persistencia.BaseDatos
             if (numeroElementosPorPagina != null && (nombreBusqueda == null || nombreBusqueda.Trim().Count() == 0))
             {
                 sb.Append(" LIMIT " + numeroElementosPorPagina);
-                sb.Append(" OFFSET " + (pagina * numeroElementosPorPagina));
+                sb.Append(" OFFSET " + ((pagina ?? 0) * numeroElementosPorPagina));
             }
 
             // Rows with a blank name are always dropped, even when no search text is given.
