@@ -816,7 +816,7 @@ namespace RenleZa.Persistencia.BaseDatos.ot2
             List<long?>? listaIdsAppEliminar = EjecutarQueryEscalarLista<long?>(sbQuery.ToString());
             if (listaIdsAppEliminar != null && listaIdsAppEliminar.Count() > 0)
             {
-                string sIn = listaIdsAppEliminar != null ? string.Join(",", listaIdsAppEliminar) : "";
+                string sIn = listaIdsAppEliminar != null ? string.Join(",", listaIdsAppEliminar.Where(idApp => idApp != null)) : "";
                 sbQuery = new StringBuilder();
                 sbQuery.Append("SELECT * FROM documento documento ");
                 sbQuery.Append(" WHERE ");
@@ -836,10 +836,11 @@ namespace RenleZa.Persistencia.BaseDatos.ot2
                     Delete(documentoDAO);
                 }
 
-                // As with ot_documento, the links are removed by app id regardless of order.
+                // As with ot_documento, only this order's links are removed.
                 sbQuery = new StringBuilder();
                 sbQuery.Append("DELETE FROM ot_documento_gama");
-                sbQuery.Append(" WHERE id_app_documento IN (" + sIn + ") ");
+                sbQuery.Append(" WHERE id_ot = " + UtilidadesPersistencia.LongQuery(idOT));
+                sbQuery.Append(" AND (id_app_documento IS NULL OR id_app_documento IN (" + sIn + ")) ");
                 EjecutarQuery(sbQuery.ToString());
             }
         }
