@@ -108,7 +108,7 @@ public class ControlMultimedia{
     /// <param name="compressionQuality">Calidad a configurar para la compresión.</param>
     public void ResizeImage(string sourcePath, string destinationPath, int maxWidth, int compressionQuality)
     {
-        using var inputStream = File.OpenRead(sourcePath);
+        using var inputStream = new MemoryStream(File.ReadAllBytes(sourcePath));
         using var original = SKBitmap.Decode(inputStream);
 
         // Calcular nuevas dimensiones, respetando la proporción
