@@ -19,7 +19,7 @@ public class RenrotixBoton : Button
 
     bool cambiandoEstado;
 
-    public BindableProperty EstadoBotonProperty =
+    public static readonly BindableProperty EstadoBotonProperty =
         BindableProperty.Create(nameof(Estado), typeof(EstadoBoton), typeof(RenrotixBoton), null);
 
     public EstadoBoton Estado
