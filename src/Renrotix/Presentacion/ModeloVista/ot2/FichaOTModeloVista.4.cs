@@ -110,6 +110,8 @@ namespace RenleZa.Presentacion.ModeloVista.ot2 {
                     // coordinates travel with the finish call.
                     await InformarLocalizacion(ot);
                     string tipoClienteModificacionEstado = await GestionarEstadoFinalizacionFinalizarOt(ot, dialog);
+                    dialog.Dispose();
+                    dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
                     // The server may return hour records that still need completing; they are
                     // shown for editing before the order is reloaded.
                     List<OTRegistroHorasTecnico> listaRegistrosHoraCumplimentados = await servicioOT.Finalizar(ot, fechaActual, tipoClienteModificacionEstado);
@@ -276,6 +278,8 @@ namespace RenleZa.Presentacion.ModeloVista.ot2 {
                     ValidarObjetoObligatorio();
                     await InformarLocalizacion(ot);
                     string tipoClienteModificacionEstado = await GestionarEstadoFinalizacionCerrarOt(ot, dialog);
+                    dialog.Dispose();
+                    dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
                     List<OTRegistroHorasTecnico> listaRegistrosHoraCumplimentados = await servicioOT.Cerrar(ot, fechaActual, tipoClienteModificacionEstado);
                     // Puede ocurrir que la OT se cierre automáticamente al cerrar y por eso recargamos los datos de la celda.
                     await ModificarPopupRegistrosHoraCumplimentados(listaRegistrosHoraCumplimentados, ot, dialog);

@@ -70,11 +70,9 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
                     // The required flags here are (generic state required and no state chosen yet)
                     // or generic reason required, since && binds tighter than ||. The loading
-                    // dialog is closed before the popup so it does not cover it, and reopened
-                    // afterwards.
+                    // dialog is closed before the popup so it does not cover it, and the caller
+                    // reopens it afterwards.
                     await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.EstadoFinalizacionObligatorioGenerico == true, ot.MotivoFinalizacionObligatorioGenerico == true));
-
-                    dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
                     // Assigning the OT and the view model together keeps them in sync. If the
                     // popup returns no state, both become null and the later validation rejects
@@ -106,8 +104,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         // set on the OT.
                         await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.FinalizarOtEstadoFinalizacionObligatorio == true || ot.EstadoFinalizacionObligatorioGenerico == true || ot.OTTareas.Any(tarea => !tarea.Realizada || tarea.TareaRealizacion is null || !tarea.TareaRealizacion.Correcto) && ot.FinalizarOtTareasNRIEstFinalizacionObligatorio == true, ot.FinalizarOtMotivoCambioEstadoObligatorio == true || ot.MotivoFinalizacionObligatorioGenerico == true || ot.OTTareas.Any(tarea => !tarea.Realizada || tarea.TareaRealizacion is null || !tarea.TareaRealizacion.Correcto) && ot.FinalizarOtTareasNRIMotivoCambioEstadoObligatorio == true));
 
-                        dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
-
                         // Reached only when the server time is past the service end date and the
                         // OT allows finishing out of tolerance.
                         ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
@@ -133,8 +129,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         // reason is still missing. The popup then also honours the generic
                         // required flags.
                         await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.EstadoFinalizacionObligatorioGenerico == true || ot.FinalizarOtTareasNRIEstFinalizacionObligatorio == true, ot.MotivoFinalizacionObligatorioGenerico == true || ot.FinalizarOtTareasNRIMotivoCambioEstadoObligatorio == true));
-
-                        dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
                         ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
@@ -164,8 +158,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         // Under the rule path both the state and the reason are always required.
                         await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, true, true));
 
-                        dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
-
                         ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
                         ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT?.Nombre;
@@ -187,8 +179,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         Interfaz<string?> interfazObservacionesTraza = new(() => observacionesTraza, (valor) => observacionesTraza = valor);
 
                         await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, true, true));
-
-                        dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
                         ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
@@ -236,8 +226,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
 
                     await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.EstadoFinalizacionObligatorioGenerico == true, ot.MotivoFinalizacionObligatorioGenerico == true));
 
-                    dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
-
                     ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
                     ot.NombreEstadoFinalizacionOT = NombreEstadoFinalizacionOT = estadoFinalizacionOT?.Nombre;
@@ -260,8 +248,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2
                         Interfaz<string?> interfazObservacionesTraza = new(() => observacionesTraza, (valor) => observacionesTraza = valor);
 
                         await BasePopup.PushPopupAsync(new PopupEstadoFinalizacionOTVista(interfazEstadoRequerimiento, interfazObservacionesTraza, ot.CerrarOtTareasNRIEstFinalizacionObligatorio == true, ot.CerrarOtTareasNRIMotivoCambioEstadoObligatorio == true));
-
-                        dialog = UserDialogs.Instance.Loading(Traductor.Traducir("fichaOT.guardando"));
 
                         ot.IdEstadoFinalizacionOT = IdEstadoFinalizacionOT = estadoFinalizacionOT?.Id;
 
