@@ -1041,10 +1041,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             }
             else if (page is NavigationPage navigationPage)
             {
-                foreach (Page innerPage in navigationPage.Navigation.NavigationStack)
-                {
-                    await NavegarFiltroMisOts(innerPage);
-                }
+                await NavegarFiltroMisOts(navigationPage.CurrentPage);
             }
             else if(page.BindingContext is PaginaPrincipalModeloVista)
             {
@@ -1102,10 +1099,7 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT.PopupFichaObjeto
             }
             else if (page is NavigationPage navigationPage)
             {
-                foreach (Page innerPage in navigationPage.Navigation.NavigationStack)
-                {
-                    await NavegarFiltroBuscarOts(innerPage);
-                }
+                await NavegarFiltroBuscarOts(navigationPage.CurrentPage);
             }
             else if(page.BindingContext is PaginaPrincipalModeloVista)
             {
