@@ -1093,7 +1093,7 @@ public class PopupTareaModeloVista : BaseModeloVista
                                     valorDeTexto = 5;
                                     if (valorDeTexto.Equals(TipoDatoSencillo.Id))
                                     {
-                                        if (ValorTipoDatoEnumerado == null)
+                                        if (ValorTipoDatoEnumerado == null || string.IsNullOrWhiteSpace(ValorTipoDatoEnumerado.Nombre))
                                         {
                                             UtilidadesPresentacion.NotificarCamposObligatorios(this);
                                             UtilidadesDialogos.Alerta(Traductor.Traducir("fichaOT.valorLecturaObligado.mensaje"));
