@@ -86,7 +86,7 @@ public partial class FichaOTVista : BaseContentPage<FichaOTModeloVista>
     {
         InitializeComponent();
 
-        fichaOTModeloVista = new FichaOTModeloVista(interfazOT);
+        fichaOTModeloVista = (FichaOTModeloVista)this.BindingContext;
 
         // The view model asks the expander to re-measure, for example after its content changes
         // size.
