@@ -4,11 +4,11 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Notifications: the bell and its count, the unread list, pushes (J14), and push actions on work orders (J20).</summary>
+/// <summary>Notifications: the bell and its count, the unread list, pushes, and push actions on work orders.</summary>
 public class NotificacionesTests
 {
     [Fact]
-    public void J14_campana_con_no_leidas_lista_que_las_marca_recibidas_y_push_que_actualiza_la_cuenta()
+    public void Campana_con_no_leidas_lista_que_las_marca_recibidas_y_push_que_actualiza_la_cuenta()
     {
         using var entorno = new Entorno();
         Assert.Equal(2, Insignia(entorno.Entrar("ana", "ana123")));
@@ -87,7 +87,7 @@ public class NotificacionesTests
         [InlineData("{\"accion\":\"APPRESTOT2ASIGNAROT\",\"idOt\":\"siete\"}", false, true)]
         [InlineData("{\"accion\":\"APPRESTOT2FINALIZAROT\",\"idOt\":7002}", false, true)]
         [InlineData("{\"idOt\":7002}", false, true)]
-        public void J20_cada_accion_push_de_OT_llega_a_su_tratamiento(string datos, bool bloqueada, bool recargada)
+        public void Cada_accion_push_de_OT_llega_a_su_tratamiento(string datos, bool bloqueada, bool recargada)
         {
             JsonObject ot;
             lock (entorno.Estado)

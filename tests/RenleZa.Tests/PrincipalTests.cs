@@ -11,11 +11,11 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Main screen, catalogue, direct request, contact, log out and errors sent to the server (J7, J8, J10, J15, J17, J19).</summary>
+/// <summary>Main screen, catalogue, direct request, contact, log out and errors sent to the server.</summary>
 public class PrincipalTests
 {
     [Fact]
-    public void J7_la_pagina_principal_carga_catalogo_usuario_constantes_menu_e_insignia_y_refresca()
+    public void La_pagina_principal_carga_catalogo_usuario_constantes_menu_e_insignia_y_refresca()
     {
         using var entorno = new Entorno();
         string principal = entorno.Entrar("ana", "ana123");
@@ -45,7 +45,7 @@ public class PrincipalTests
     }
 
     [Fact]
-    public void J8_el_catalogo_abre_y_deja_niveles_y_un_servicio_solicitable_abre_su_formulario()
+    public void El_catalogo_abre_y_deja_niveles_y_un_servicio_solicitable_abre_su_formulario()
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
@@ -61,7 +61,7 @@ public class PrincipalTests
     }
 
     [Fact]
-    public void J10_la_solicitud_directa_pide_confirmacion_y_queda_en_el_servidor()
+    public void La_solicitud_directa_pide_confirmacion_y_queda_en_el_servidor()
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
@@ -101,7 +101,7 @@ public class PrincipalTests
     }
 
     [Fact]
-    public void J15_contacto_muestra_los_datos_del_servidor_y_abre_correo_y_telefono()
+    public void Contacto_muestra_los_datos_del_servidor_y_abre_correo_y_telefono()
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
@@ -118,7 +118,7 @@ public class PrincipalTests
     [Theory]
     [InlineData("soporte@empresa.example", "[copiado] soporte@empresa.example")]
     [InlineData("+34 900 000 000", "[copiado] +34900000000")]
-    public void J15_si_no_se_puede_abrir_el_valor_va_al_portapapeles(string valor, string copiado)
+    public void Si_no_se_puede_abrir_el_valor_va_al_portapapeles(string valor, string copiado)
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
@@ -133,7 +133,7 @@ public class PrincipalTests
     }
 
     [Fact]
-    public void J17_cerrar_sesion_borra_la_sesion_y_vuelve_al_login_tambien_al_reiniciar()
+    public void Cerrar_sesion_borra_la_sesion_y_vuelve_al_login_tambien_al_reiniciar()
     {
         using var entorno = new Entorno();
         entorno.Entrar("ana", "ana123");
@@ -148,7 +148,7 @@ public class PrincipalTests
     [Theory]
     [InlineData(true, 1)]
     [InlineData(false, 0)]
-    public void J19_un_error_tratado_se_envia_al_servidor_solo_con_enviarLog(bool enviarLog, int registros)
+    public void Un_error_tratado_se_envia_al_servidor_solo_con_enviarLog(bool enviarLog, int registros)
     {
         using var entorno = new Entorno();
         lock (entorno.Estado)

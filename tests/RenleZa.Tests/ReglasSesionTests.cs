@@ -9,7 +9,7 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Rules the sign-in rests on: server address, server version, session token, UI language (J2, J3, J21).</summary>
+/// <summary>Rules the sign-in rests on: server address, server version, session token, UI language.</summary>
 public class ReglasSesionTests : IDisposable
 {
     private readonly string carpeta;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Start, server, sign-in, two-factor, change password, About, forced update (J1-J4, J6, J16, J18).</summary>
+/// <summary>Start, server, sign-in, two-factor, change password, About, forced update.</summary>
 public class SesionTests
 {
     [Fact]

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Create a request, my requests, a request's details, receive it (J9, J11, J12, J13).</summary>
+/// <summary>Create a request, my requests, a request's details, receive it.</summary>
 public class SolicitudesTests
 {
     [Fact]

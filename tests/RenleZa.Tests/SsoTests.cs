@@ -5,7 +5,7 @@ using Xunit;
 
 namespace RenleZa.Tests;
 
-/// <summary>Single sign-on with the server's gestorLogin 8 (J5).</summary>
+/// <summary>Single sign-on with the server's gestorLogin 8.</summary>
 public class SsoTests
 {
     /// <summary>With LOGINV2 the token goes to G2/login; without it the user name of the token goes to the old login.</summary>
