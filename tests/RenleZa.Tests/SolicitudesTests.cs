@@ -4,7 +4,7 @@ using System.Text.Json.Nodes;
 using Anfitrion;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices.Sensors;
-using RenleZa.Negocio.Servicio.solciitudes2;
+using RenleZa.Negocio.Servicio.solicitudes2;
 using RenleZa.Nucleo.Componentes;
 using RenleZa.Nucleo.Elementos;
 using RenleZa.Nucleo.Modelo;

@@ -8,7 +8,7 @@ using RenleZa.Nucleo.Utilidades;
 using RenleZa.Recursos.Diccionario;
 using RenleZa.ServicioWeb.Modelo;
 using RenleZa.ServicioWeb.Servicio;
-using RenleZa.ServicioWeb.Servicio.solciitudes2;
+using RenleZa.ServicioWeb.Servicio.solicitudes2;
 
 namespace RenleZa.Negocio.Servicio
 {

@@ -8,7 +8,7 @@ using RenleZa.Nucleo.Utilidades;
 using RenleZa.Recursos;
 using RenleZa.Recursos.Diccionario;
 using RenleZa.Negocio.Servicio;
-using RenleZa.Negocio.Servicio.solciitudes2;
+using RenleZa.Negocio.Servicio.solicitudes2;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Controls.UserDialogs.Maui;

@@ -6,7 +6,7 @@ using RenleZa.ServicioWeb.ModeloJson;
 using System.Threading.Tasks;
 using System.Net;
 
-namespace RenleZa.Negocio.Servicio.solciitudes2
+namespace RenleZa.Negocio.Servicio.solicitudes2
 {
     public class ServicioQR
     {
@@ -16,7 +16,7 @@ namespace RenleZa.Negocio.Servicio.solciitudes2
             // without calling the server.
             if(!string.IsNullOrWhiteSpace(codigoQR))
             {
-                var sw = new ServicioWeb.Servicio.solciitudes2.ServicioWebQR();
+                var sw = new ServicioWeb.Servicio.solicitudes2.ServicioWebQR();
                 (EspacioJson espacioJson, ZonaJson zonaJson, ObjetoJson objetoJson) resultado;
                 try
                 {

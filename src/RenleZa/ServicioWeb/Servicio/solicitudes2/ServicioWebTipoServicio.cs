@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace RenleZa.ServicioWeb.Servicio.solciitudes2
+namespace RenleZa.ServicioWeb.Servicio.solicitudes2
 {
 	/// <summary>
 	/// Client for service types. URLs are built from Ajustes.UrlServidor plus PATH_SERVICIO.

@@ -9,7 +9,7 @@ using RenleZa.ServicioWeb.ModeloJson;
 using Newtonsoft.Json;
 using RestSharp;
 
-namespace RenleZa.ServicioWeb.Servicio.solciitudes2
+namespace RenleZa.ServicioWeb.Servicio.solicitudes2
 {
     /// <summary>
     /// Turns a scanned QR code into the space, zone or object it points to.

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-namespace RenleZa.ServicioWeb.Servicio.solciitudes2
+namespace RenleZa.ServicioWeb.Servicio.solicitudes2
 {
 	/// <summary>
 	/// Client for the request endpoint. Every URL is built from Ajustes.UrlServidor plus
