@@ -1,8 +1,0 @@
-namespace RenleZa.Presentacion.Vista;
-
-using RenleZa.Presentacion.ModeloVista;
-
-
-public partial class CambiarPasswordVista : BaseContentPage<CambiarPasswordModeloVista>
-{
-}
