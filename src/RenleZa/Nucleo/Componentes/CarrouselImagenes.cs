@@ -402,9 +402,9 @@ namespace RenleZa.Nucleo.Componentes
             {
                 inicio = Imagenes.Count;
             }
-            var imagenes = (Imagenes.Count - inicio < numeroImagenes) ? Imagenes.Count : inicio + numeroImagenes;
+            var fin = (Imagenes.Count - inicio < numeroImagenes) ? Imagenes.Count : inicio + numeroImagenes;
 
-            for (int i = inicio; i < imagenes; i++)
+            for (int i = inicio; i < fin; i++)
             {
                 // The lambda captures the shared loop variable. Each dispatch is awaited before i
                 // advances, so it reads the intended slot.
@@ -416,7 +416,7 @@ namespace RenleZa.Nucleo.Componentes
                 });
             }
 
-            for (int i = imagenes; i < Imagenes.Count; i++)
+            for (int i = fin; i < Imagenes.Count; i++)
             {
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {

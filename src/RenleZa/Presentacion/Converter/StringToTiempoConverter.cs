@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Microsoft.Maui.Controls;
+using RenleZa.Nucleo.Utilidades;
 
 namespace RenleZa.Presentacion.Converter;
 
@@ -18,7 +19,7 @@ public class StringToTiempoConverter : IValueConverter
         {
             // "HH:mm" is the stored form; "HH:mm:ss" is also read so a value with seconds is not
             // lost.
-            if (DateTime.TryParseExact(valor.Trim(), new[] { FORMATO_HORA, "HH:mm:ss" }, CultureInfo.InvariantCulture,
+            if (DateTime.TryParseExact(valor.Trim(), new[] { FORMATO_HORA, UtilidadesFecha.FormatoHora }, CultureInfo.InvariantCulture,
                     DateTimeStyles.None, out DateTime hora))
             {
                 return (TimeSpan?)hora.TimeOfDay;

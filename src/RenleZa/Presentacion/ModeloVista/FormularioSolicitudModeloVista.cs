@@ -1085,7 +1085,7 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
         ServicioQR servicioQR = new();
         try
         {
-            using var upload = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
+            using var dialogoCargando = UserDialogs.Instance.Loading(Traductor.Traducir("general.cargando"));
             (Espacio inmueble, Zona zona, Objeto elemento) = await servicioQR.LeerQR(codigoQR);
 
             // Each scan replaces all three values. A scan that resolves only a building clears any
