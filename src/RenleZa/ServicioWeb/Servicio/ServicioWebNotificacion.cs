@@ -20,8 +20,8 @@ namespace RenleZa.ServicioWeb.Servicio
             var parameters = new List<KeyValuePair<string, string>>();
             parameters.Add(new KeyValuePair<string, string>(PARAMETRO_ID_USUARIO, Ajustes.IdUsuario.ToString()));
             parameters.Add(new KeyValuePair<string, string>(PARAMETRO_NOMBRE_MODULO, Ajustes.NombreModulo));
-            // Without a date the parameter is left out entirely. With a date, it is formatted by
-            // the server's date format with the invariant culture, so it does not depend on the device culture.
+            // Without a date the parameter is left out entirely. With a date, it is written in the
+            // server's dd/MM/yyyy HH:mm:ss form with the invariant culture, whatever the device culture.
             if (fechaUltimaNotificacionRecibida != null)
                 parameters.Add(new KeyValuePair<string, string>(PARAMETRO_FECHA_ULTIMA_NOTIFICACION_RECIBIDA, fechaUltimaNotificacionRecibida.Value.ToString(ConversorJson.FormatoFechaHoraJson, CultureInfo.InvariantCulture)));
 
