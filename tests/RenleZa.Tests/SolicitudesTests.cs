@@ -61,6 +61,20 @@ public class SolicitudesTests
     }
 
     [Fact]
+    public void Una_descripcion_y_una_ubicacion_obligatorias_se_muestran_aunque_el_servicio_no_pida_mostrarlas()
+    {
+        using var entorno = new Entorno();
+        var servicio = entorno.Estado.Datos["servicios"]![0]!["listaHijos"]![0]!;
+        servicio["mostrarDescripcionDetallada"] = false;
+        servicio["mostrarUbicacion"] = false;
+        servicio["obligatorioUbicacion"] = true;
+        entorno.Entrar("ana", "ana123");
+        string ficha = entorno.Ordenes("pulsar Mantenimiento", "pulsar Averías eléctricas");
+        Assert.Contains("[» Descripción: *]", ficha);
+        Assert.Contains("[» Ubicación: *]", ficha);
+    }
+
+    [Fact]
     public void Mis_solicitudes_por_meses_se_refrescan_y_se_filtran_las_que_requieren_recepcion()
     {
         using var entorno = new Entorno();

@@ -635,13 +635,11 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
             MostrarAsunto = Servicio.MostrarAsunto || ObligatorioAsunto;
             ActivarAsunto = true;
 
-            // The Obligatorio flag is read here before it is assigned two lines below. On the
-            // first load it is still false, so only Servicio.MostrarDescripcionDetallada decides
-            // visibility. Moving the assignment above this line would let a required description
-            // force the field visible.
+            // The Obligatorio flag is assigned first, so a required description forces the field
+            // visible.
+            ObligatorioDescripcion = Servicio.ObligatorioDescripcionDetallada;
             MostrarDescripcion = Servicio.MostrarDescripcionDetallada || ObligatorioDescripcion;
             ActivarDescripcion = MostrarDescripcion;
-            ObligatorioDescripcion = Servicio.ObligatorioDescripcionDetallada;
 
             MostrarPrioridad = Servicio.MostrarPrioridad;
             ActivarPrioridad = MostrarPrioridad;
@@ -655,12 +653,10 @@ public class FormularioSolicitudModeloVista : BaseModeloVista
             MostrarZona = false;
             MostrarElemento = false;
 
-            // This follows the same order as the description: ObligatorioUbicacion is read before
-            // it is assigned from the service, so on the first load only Servicio.MostrarUbicacion
-            // counts.
+            // Same order as the description: a required location forces the field visible.
+            ObligatorioUbicacion = Servicio.ObligatorioUbicacion;
             MostrarUbicacion = Servicio.MostrarUbicacion || ObligatorioUbicacion;
             ActivarUbicacion = MostrarUbicacion;
-            ObligatorioUbicacion = Servicio.ObligatorioUbicacion;
 
             MostrarFotos = Servicio.MostrarFotos;
 
