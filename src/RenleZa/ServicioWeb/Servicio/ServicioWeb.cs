@@ -131,8 +131,8 @@ namespace RenleZa.ServicioWeb.Servicio
             }
 
             // A new client is built for each call, so options such as the authenticator and
-            // timeout never leak between calls.
-            RestSharp.RestClient client = new(options, configureDefaultHeaders: null, configureSerialization: null);
+            // timeout never leak between calls; it is disposed when the call returns.
+            using RestSharp.RestClient client = new(options, configureDefaultHeaders: null, configureSerialization: null);
 
             //añadimos parámetros a la cabecera
             request.AddHeader(HEADER_PARAM_MODULO, Nucleo.Ajustes.NombreModulo);
