@@ -21,9 +21,9 @@ namespace RenleZa.ServicioWeb.ModeloJson.ot2
         /// IdApp is resolved whenever Id is present. This lookup does not check Ajustes.BDActivada.
         /// </summary>
         public EstadoFinalizacionOT ToObject() {
-            var BDPrioridad = new BaseDatosPrioridad();
+            var BDEstadoFinalizacionOT = new BaseDatosEstadoFinalizacionOT();
             return new EstadoFinalizacionOT() {
-                IdApp = (Id != null) ? BDPrioridad.ObtenerIdApp(Id) : null,
+                IdApp = (Id != null) ? BDEstadoFinalizacionOT.ObtenerIdApp(Id) : null,
                 Id = Id,
                 Nombre = Nombre,
                 Descripcion = Descripcion,
