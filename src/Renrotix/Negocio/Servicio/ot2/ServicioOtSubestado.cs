@@ -9,8 +9,8 @@ namespace RenleZa.Negocio.Servicio.ot2;
 public class ServicioOtSubestado
 {
     /// <summary>
-    /// The local table is emptied before the check for an empty download, so a null or empty result
-    /// leaves no sub-states on the device and no sync date is recorded.
+    /// The local table is replaced only when the download brings rows; a null or empty result
+    /// keeps the stored sub-states and records no sync date.
     /// </summary>
     public async Task DescargarOtSubestados(int? requestTimeOut=null)
     {
@@ -20,9 +20,9 @@ public class ServicioOtSubestado
         BaseDatosEntidad baseDatosEntidad = new BaseDatosEntidad();
 
         List<OTSubestado> listaOtSubestados = await servicioWebOtSubestado.DescargarOtSubestados(requestTimeOut);
-        await EliminarDeLocal();
         if (listaOtSubestados != null && listaOtSubestados.Count > 0)
         {
+            await EliminarDeLocal();
             await baseDatosOtSubestado.GuardarTodoAsync(listaOtSubestados);
             // The sync date for this catalogue is recorded only when rows were actually stored.
             await baseDatosEntidad.GuardarAsync("OTSUBESTADO",UtilidadesFecha.ObtenerFechaActual());
