@@ -577,12 +577,13 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.FichaOT {
             _OTRegistroHorasTecnico.Id = Id;
             _OTRegistroHorasTecnico.IdApp = IdApp;
             _OTRegistroHorasTecnico.IdOt = Id_Ot;
-            // Needs a technician id. long.Parse throws when IdTecnicoSeleccionado is null, and
-            // that error is caught by Aplicar.
-            _OTRegistroHorasTecnico.Tecnico = new Operario {
-                Id = long.Parse(IdTecnicoSeleccionado),
-                Nombre = NombreTecnicoSeleccionado
-            };
+            // A record with no technician keeps the one it was loaded with (none).
+            if (IdTecnicoSeleccionado != null) {
+                _OTRegistroHorasTecnico.Tecnico = new Operario {
+                    Id = long.Parse(IdTecnicoSeleccionado),
+                    Nombre = NombreTecnicoSeleccionado
+                };
+            }
             _OTRegistroHorasTecnico.Fecha = Fecha;
 
             // Se añade el tipo de hora que se va aplicar al registro de OT
