@@ -82,9 +82,8 @@ public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHor
         {
             if (resultado > 23)
             {
-                // The first value over 23 is kept as it is, and only later ones are clamped to 23.
-                // This presumably lets a stored value load unchanged, but the flag is set by any
-                // first out-of-range value, typed or loaded, and it is never reset.
+                // The first value the field gets is the loaded one: over 23 it is kept as it is,
+                // and every later value over 23 is clamped to 23.
                 if (CampoHorasCargadoPrimeraVez == false)
                 {
                     CampoHorasCargadoPrimeraVez = true;
@@ -97,6 +96,10 @@ public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHor
                     CampoHoras.Text = "23";
                     return;
                 }
+            }
+            else
+            {
+                CampoHorasCargadoPrimeraVez = true;
             }
         }
         else
@@ -112,8 +115,8 @@ public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHor
         {
             if (resultado > 59)
             {
-                // Same rule as for hours: the first value over 59 is left alone, and every later
-                // one is clamped to 59.
+                // Same rule as for hours: a first, loaded value over 59 is left alone, and every
+                // later one is clamped to 59.
                 if (CampoMinutosCargadoPrimeraVez == false)
                 {
                     CampoMinutosCargadoPrimeraVez = true;
@@ -124,6 +127,10 @@ public partial class PopupRegistroHorasTecnicoVista : BasePopup<PopupRegistroHor
                     CampoMinutos.Text = "59";
                     return;
                 }
+            }
+            else
+            {
+                CampoMinutosCargadoPrimeraVez = true;
             }
         }
         else
