@@ -228,6 +228,11 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
                     lista = await servicio.ObtenerPaginaOperariosServidor(Pagina, NumeroElementosPorPagina, TextoBusquedaActual, this.Filtros, this.IdOt);
                 }
 
+                // Subscribes before the rows are added, so the first page already preselects the
+                // record's technician. Each call subscribes again, so a reload adds one more
+                // handler to the same collection.
+                Lista.CollectionChanged += Lista_CollectionChanged;
+
                 if (lista != null)
                 {
                     if (recargar)
@@ -238,11 +243,6 @@ namespace RenleZa.Presentacion.ModeloVista.ot2.Elemento.ListaSelector
                     }
                     Lista.AddRange(lista);
                 }
-
-                // Subscribes after the rows are added, so the first page alone does not trigger
-                // preselection; the handler fires on later changes. Each call subscribes again, so
-                // a reload adds one more handler to the same collection.
-                Lista.CollectionChanged += Lista_CollectionChanged;
 
             }
             catch (Exception ex)
