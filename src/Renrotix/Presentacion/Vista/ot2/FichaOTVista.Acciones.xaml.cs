@@ -13,6 +13,7 @@ public partial class FichaOTVista : BaseContentPage<FichaOTModeloVista>
     private View CrearAccionesOT()
     {
         var botonAsignar = new Button();
+        botonAsignar.SetBinding(Button.CommandProperty, nameof(FichaOTModeloVista.CommandAsignarOT));
         // nameof keeps the binding path in step with the view model property, so renaming it there
         // cannot silently break visibility.
         botonAsignar.SetBinding(VisualElement.IsVisibleProperty, nameof(FichaOTModeloVista.MostrarBotonAsignar));
