@@ -96,6 +96,7 @@ public partial class FormularioSolicitudVista : BaseContentPage<FormularioSolici
         // object is replaced and when its Imagenes collection changes, provided both raise change
         // notifications.
         carruselFotos.SetBinding(ItemsView.ItemsSourceProperty, $"{nameof(FormularioSolicitudModeloVista.CarrouselImagenes)}.{nameof(CarrouselImagenes.Imagenes)}");
+        carruselFotos.ItemTemplate = CrearPlantillaImagenCarrousel();
         contenedorFotos.Children.Add(carruselFotos);
 
         var indicadorFotos = new IndicatorView();
